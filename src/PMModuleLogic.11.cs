@@ -25,7 +25,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
         /// <returns>校验结果</returns>
         public static CheckProcedureUserResult CheckProcedureUser(int procedureID,string UserCode , SUserInfo sUserInfo)
         {
-            IDBConnection idb = ClsDbFactory.CreateDBConnection(DataBaseType.Oracle, DataManager.ConnectionString);
+            IDBConnection idb = ClsDbFactory.CreateDBConnection(DataBaseType.OracleDataBase, DataManager.ConnectionString);
             try
             {
                 idb.Open();
@@ -120,7 +120,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
         /// <returns>生产数据</returns>
         public static DataSet GetProductionByBarcode(int procedureID, string barcode)
         {
-            IDBConnection idb = ClsDbFactory.CreateDBConnection(DataBaseType.Oracle, DataManager.ConnectionString);
+            IDBConnection idb = ClsDbFactory.CreateDBConnection(DataBaseType.OracleDataBase, DataManager.ConnectionString);
             try
             {
                 idb.Open();
@@ -161,7 +161,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
         /// <returns>生产后序工序数据</returns>
         public static DataSet GetReworkProcedureByBarcode(int procedureID, string barcode)
         {
-            IDBConnection idb = ClsDbFactory.CreateDBConnection(DataBaseType.Oracle, DataManager.ConnectionString);
+            IDBConnection idb = ClsDbFactory.CreateDBConnection(DataBaseType.OracleDataBase, DataManager.ConnectionString);
             try
             {
                 idb.Open();
@@ -199,7 +199,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
         /// <returns>生产后序工序数据</returns>
         public static DataSet GetReworkProcedureByProcedureID(int procedureID)
         {
-            IDBConnection idb = ClsDbFactory.CreateDBConnection(DataBaseType.Oracle, DataManager.ConnectionString);
+            IDBConnection idb = ClsDbFactory.CreateDBConnection(DataBaseType.OracleDataBase, DataManager.ConnectionString);
             try
             {
                 idb.Open();
@@ -243,7 +243,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
         /// <returns>产品缺陷数据</returns>
         public static DataSet GetProductionDefectByProductionDataID(int ProductionDataID)
         {
-            IDBConnection idb = ClsDbFactory.CreateDBConnection(DataBaseType.Oracle, DataManager.ConnectionString);
+            IDBConnection idb = ClsDbFactory.CreateDBConnection(DataBaseType.OracleDataBase, DataManager.ConnectionString);
             try
             {
                 idb.Open();
@@ -296,7 +296,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
         /// <returns>错误信息、缺陷位置ID及缺陷位置名称</returns>
         public static object GetDefectPosition(string positionCode, SUserInfo sUserInfo)
         {
-            IDBConnection idb = ClsDbFactory.CreateDBConnection(DataBaseType.Oracle, DataManager.ConnectionString);
+            IDBConnection idb = ClsDbFactory.CreateDBConnection(DataBaseType.OracleDataBase, DataManager.ConnectionString);
             try
             {
                 idb.Open();
@@ -360,7 +360,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
         //获取半成品抽检信息
         public static DataSet GetSemiTestByID(int semiTestID)
         {
-            IDBConnection idb = ClsDbFactory.CreateDBConnection(DataBaseType.Oracle, DataManager.ConnectionString);
+            IDBConnection idb = ClsDbFactory.CreateDBConnection(DataBaseType.OracleDataBase, DataManager.ConnectionString);
             try
             {
                 idb.Open();
@@ -455,7 +455,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
         /// </summary>
         public static DataSet SearchSemiTestList(SemiTestEntity semiTestEntity, SUserInfo user)
         {
-            IDBConnection db = ClsDbFactory.CreateDBConnection(DataBaseType.Oracle, DataManager.ConnectionString);
+            IDBConnection db = ClsDbFactory.CreateDBConnection(DataBaseType.OracleDataBase, DataManager.ConnectionString);
             try
             {
                 db.Open();
@@ -494,7 +494,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
         /// </summary>
         public static DataSet SearchSemiTestInfo(int semitestID, SUserInfo user)
         {
-            IDBConnection db = ClsDbFactory.CreateDBConnection(DataBaseType.Oracle, DataManager.ConnectionString);
+            IDBConnection db = ClsDbFactory.CreateDBConnection(DataBaseType.OracleDataBase, DataManager.ConnectionString);
             try
             {
                 db.Open();
@@ -526,7 +526,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
         /// </summary>
         public static DataSet SearchSemiTestDetailInfo(int semitestDetailID, SUserInfo user)
         {
-            IDBConnection db = ClsDbFactory.CreateDBConnection(DataBaseType.Oracle, DataManager.ConnectionString);
+            IDBConnection db = ClsDbFactory.CreateDBConnection(DataBaseType.OracleDataBase, DataManager.ConnectionString);
             try
             {
                 db.Open();
@@ -558,7 +558,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
         /// </summary>
         public static DataSet GetReFine(string barcode)
         {
-            IDBConnection db = ClsDbFactory.CreateDBConnection(DataBaseType.Oracle, DataManager.ConnectionString);
+            IDBConnection db = ClsDbFactory.CreateDBConnection(DataBaseType.OracleDataBase, DataManager.ConnectionString);
             try
             {
 
@@ -598,7 +598,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
         /// <returns>条码解析结果</returns>
         public static DataSet CheckDryRepairBarcode(int procedureID, string barcode, SUserInfo sUserInfo)
         {
-            IDBConnection idb = ClsDbFactory.CreateDBConnection(DataBaseType.Oracle, DataManager.ConnectionString);
+            IDBConnection idb = ClsDbFactory.CreateDBConnection(DataBaseType.OracleDataBase, DataManager.ConnectionString);
             try
             {
                 idb.Open();

@@ -25,7 +25,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
         {
             //查询该条码的相关信息
             IDBConnection dbConn = ClsDbFactory
-                                    .CreateDBConnection(DataBaseType.Oracle, DataManager.ConnectionString);
+                                    .CreateDBConnection(DataBaseType.OracleDataBase, DataManager.ConnectionString);
             // Returns the user id, code and name recorded on the production entry. The result
             // holds one table, which is empty when no entry has this id.
             try
@@ -82,7 +82,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
         /// </returns>
         public static DataSet CheckBarcodeDeliverMud(int procedureID, string barcode, SUserInfo sUserInfo, bool isInn = false)
         {
-            IDBConnection dbConn = ClsDbFactory.CreateDBConnection(DataBaseType.Oracle, DataManager.ConnectionString);
+            IDBConnection dbConn = ClsDbFactory.CreateDBConnection(DataBaseType.OracleDataBase, DataManager.ConnectionString);
             try
             {
                 // IgnoreCase is turned off before opening. Its effect on queries belongs to the
@@ -297,7 +297,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
         {
             //查询该条码的相关信息
             IDBConnection dbConn = ClsDbFactory
-                                    .CreateDBConnection(DataBaseType.Oracle, DataManager.ConnectionString);
+                                    .CreateDBConnection(DataBaseType.OracleDataBase, DataManager.ConnectionString);
             try
             {
                 dbConn.Open();
@@ -455,7 +455,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
         {
             //查询该条码的相关信息
             IDBConnection dbConn = ClsDbFactory
-                                    .CreateDBConnection(DataBaseType.Oracle, DataManager.ConnectionString);
+                                    .CreateDBConnection(DataBaseType.OracleDataBase, DataManager.ConnectionString);
             try
             {
                 dbConn.Open();

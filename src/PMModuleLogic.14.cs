@@ -27,7 +27,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
         {
             // Each call opens its own connection. The finally block closes it on both success and
             // exception.
-            IDBConnection oracleTrConn = ClsDbFactory.CreateDBConnection(DataBaseType.Oracle, DataManager.ConnectionString);
+            IDBConnection oracleTrConn = ClsDbFactory.CreateDBConnection(DataBaseType.OracleDataBase, DataManager.ConnectionString);
             try
             {
                 oracleTrConn.Open();
@@ -127,7 +127,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
         /// <returns></returns>
         public static DataSet GetFinishedHandover(SearchFinishedProductEntity entity, SUserInfo sUserInfo)
         {
-            IDBConnection oracleTrConn = ClsDbFactory.CreateDBConnection(DataBaseType.Oracle, DataManager.ConnectionString);
+            IDBConnection oracleTrConn = ClsDbFactory.CreateDBConnection(DataBaseType.OracleDataBase, DataManager.ConnectionString);
             try
             {
                 oracleTrConn.Open();
@@ -255,7 +255,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
         /// <returns></returns>
         public static ServiceResultEntity FinishedHandoverBarcode(string barcode, SUserInfo sUserInfo, int handoverFlag=0)
         {
-            IDBConnection oracleTrConn = ClsDbFactory.CreateDBConnection(DataBaseType.Oracle, DataManager.ConnectionString);
+            IDBConnection oracleTrConn = ClsDbFactory.CreateDBConnection(DataBaseType.OracleDataBase, DataManager.ConnectionString);
             try
             {
                 oracleTrConn.Open();

@@ -21,7 +21,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
         /// <returns></returns>
         public static ServiceResultEntity CancelFinishedHandoverBarcode(string barcode, SUserInfo sUserInfo)
         {
-            IDBConnection dbConn = ClsDbFactory.CreateDBConnection(DataBaseType.ORACLE, DataManager.ConnectionString);
+            IDBConnection dbConn = ClsDbFactory.CreateDBConnection(DataBaseType.OracleDataBase, DataManager.ConnectionString);
             try
             {
                 dbConn.Open();
@@ -166,7 +166,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
             // Returns one row from CreateBarCodeResultTable. A non-empty Description means
             // recycling is refused, and its text gives the first reason found. The goods fields
             // are filled whether or not the piece is refused.
-            IDBConnection dbConn = ClsDbFactory.CreateDBConnection(DataBaseType.ORACLE, DataManager.ConnectionString);
+            IDBConnection dbConn = ClsDbFactory.CreateDBConnection(DataBaseType.OracleDataBase, DataManager.ConnectionString);
 
             try
             {

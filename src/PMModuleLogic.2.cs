@@ -25,7 +25,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
         {
             // The connection is created outside try, so a failure here reaches the caller directly
             // without running the finally block.
-            IDBConnection dbConnection = ClsDbFactory.CreateDBConnection(DataBaseType.Oracle, DataManager.ConnectionString);
+            IDBConnection dbConnection = ClsDbFactory.CreateDBConnection(DataBaseType.OracleDataBase, DataManager.ConnectionString);
             try
             {
 
@@ -86,7 +86,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
         /// <returns>在线产品查询</returns>
         public static DataSet GetInProductionData(SearchInProductionEntity searchInProductionEntity, SUserInfo sUserInfo)
         {
-            IDBConnection dbConnection = ClsDbFactory.CreateDBConnection(DataBaseType.Oracle, DataManager.ConnectionString);
+            IDBConnection dbConnection = ClsDbFactory.CreateDBConnection(DataBaseType.OracleDataBase, DataManager.ConnectionString);
             try
             {
 
@@ -148,7 +148,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
         /// <returns>成品查询</returns>
         public static DataSet GetFinishedProductionData(SearchFinishedProductEntity searchFinishedProductionEntity, SUserInfo sUserInfo)
         {
-            IDBConnection dbConnection = ClsDbFactory.CreateDBConnection(DataBaseType.Oracle, DataManager.ConnectionString);
+            IDBConnection dbConnection = ClsDbFactory.CreateDBConnection(DataBaseType.OracleDataBase, DataManager.ConnectionString);
             try
             {
 
@@ -211,7 +211,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
         /// <returns>查询结果</returns>
         public static DataSet GetSearchSemiTestListModule(SemiTestDetailEntity semiTestDetailEntity, SUserInfo sUserInfo)
         {
-            IDBConnection dbConnection = ClsDbFactory.CreateDBConnection(DataBaseType.Oracle, DataManager.ConnectionString);
+            IDBConnection dbConnection = ClsDbFactory.CreateDBConnection(DataBaseType.OracleDataBase, DataManager.ConnectionString);
             try
             {
 
@@ -272,7 +272,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
         {
             // The procedure reports its result only through the output parameters below. Their
             // sizes (200 and 50) cap the text it can return.
-            IDBConnection dbConnection = ClsDbFactory.CreateDBConnection(DataBaseType.Oracle, DataManager.ConnectionString);
+            IDBConnection dbConnection = ClsDbFactory.CreateDBConnection(DataBaseType.OracleDataBase, DataManager.ConnectionString);
             try
             {
                 #region ExecNoneQuery
@@ -336,7 +336,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
         /// <returns>该生产数据信息</returns>
         public static DataSet GetProductionDataByID(int productionDataID)
         {
-            IDBConnection dbConnection = ClsDbFactory.CreateDBConnection(DataBaseType.Oracle, DataManager.ConnectionString);
+            IDBConnection dbConnection = ClsDbFactory.CreateDBConnection(DataBaseType.OracleDataBase, DataManager.ConnectionString);
             try
             {
 
@@ -556,7 +556,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
         /// <returns>条码对应的完成工序ID；已是成品返回-2；不存在返回-1</returns>
         public static int GetCompleteProcedureID(string barcode)
         {
-            IDBConnection dbConnection = ClsDbFactory.CreateDBConnection(DataBaseType.Oracle, DataManager.ConnectionString);
+            IDBConnection dbConnection = ClsDbFactory.CreateDBConnection(DataBaseType.OracleDataBase, DataManager.ConnectionString);
             try
             {
 
@@ -654,7 +654,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
             int idest = 0;
             // A transaction object is used instead of a plain connection so that all five flag
             // updates commit together.
-            IDBTransaction dbTransaction = ClsDbFactory.CreateDBTransaction(DataBaseType.Oracle, DataManager.ConnectionString);
+            IDBTransaction dbTransaction = ClsDbFactory.CreateDBTransaction(DataBaseType.OracleDataBase, DataManager.ConnectionString);
             try
             {
                 // The transaction must be connected before ExecuteNonQuery. The finally block

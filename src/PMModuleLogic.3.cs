@@ -15,7 +15,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
         /// </summary>
         public static DataSet GetGroutingProducttByBarCode(string barcode)
         {
-            IDBConnection iDB = ClsDbFactory.CreateDBConnection(DataBaseType.Oracle, DataManager.ConnectionString);
+            IDBConnection iDB = ClsDbFactory.CreateDBConnection(DataBaseType.OracleDataBase, DataManager.ConnectionString);
             try
             {
                 iDB.Open();
@@ -65,7 +65,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
         /// <returns></returns>
         public static DataSet GetDutyStaffByUserID(int jobs, SUserInfo sUserInfo)
         {
-            IDBConnection iDB = ClsDbFactory.CreateDBConnection(DataBaseType.Oracle, DataManager.ConnectionString);
+            IDBConnection iDB = ClsDbFactory.CreateDBConnection(DataBaseType.OracleDataBase, DataManager.ConnectionString);
             try
             {
                 iDB.Open();
@@ -102,7 +102,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
         /// <returns></returns>
         public static DataSet GetMissedStaffByUserID(int userid, SUserInfo sUserInfo)
         {
-            IDBConnection iDB = ClsDbFactory.CreateDBConnection(DataBaseType.Oracle, DataManager.ConnectionString);
+            IDBConnection iDB = ClsDbFactory.CreateDBConnection(DataBaseType.OracleDataBase, DataManager.ConnectionString);
             try
             {
                 iDB.Open();
@@ -140,7 +140,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
         /// <returns></returns>
         public static DataSet GetDutyStaffByUserJobsID(int jobs, SUserInfo sUserInfo, int userid)
         {
-            IDBConnection iDB = ClsDbFactory.CreateDBConnection(DataBaseType.Oracle, DataManager.ConnectionString);
+            IDBConnection iDB = ClsDbFactory.CreateDBConnection(DataBaseType.OracleDataBase, DataManager.ConnectionString);
             try
             {
                 iDB.Open();
@@ -175,7 +175,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
         /// </summary>
         public static int GetSpecialRepairflagByBarcode(string barcode, SUserInfo sUserInfo)
         {
-            IDBConnection iDB = ClsDbFactory.CreateDBConnection(DataBaseType.Oracle, DataManager.ConnectionString);
+            IDBConnection iDB = ClsDbFactory.CreateDBConnection(DataBaseType.OracleDataBase, DataManager.ConnectionString);
             try
             {
                 iDB.Open();
@@ -229,7 +229,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
         /// <returns></returns>
         public static DataSet GetKilnCarGoodsByKilnCarID(int KilnCarID)
         {
-            IDBConnection iDB = ClsDbFactory.CreateDBConnection(DataBaseType.Oracle, DataManager.ConnectionString);
+            IDBConnection iDB = ClsDbFactory.CreateDBConnection(DataBaseType.OracleDataBase, DataManager.ConnectionString);
             try
             {
                 iDB.Open();
@@ -302,7 +302,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
         /// <returns></returns>
         public static DataSet GetBarCodeInGroutingDailyDetail(string barcode)
         {
-            IDBConnection iDB = ClsDbFactory.CreateDBConnection(DataBaseType.Oracle, DataManager.ConnectionString);
+            IDBConnection iDB = ClsDbFactory.CreateDBConnection(DataBaseType.OracleDataBase, DataManager.ConnectionString);
             try
             {
                 iDB.Open();
@@ -346,7 +346,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
         /// <returns></returns>
         public static int GetCompleteProductionDataID(string barcode)
         {
-            IDBConnection iDB = ClsDbFactory.CreateDBConnection(DataBaseType.Oracle, DataManager.ConnectionString);
+            IDBConnection iDB = ClsDbFactory.CreateDBConnection(DataBaseType.OracleDataBase, DataManager.ConnectionString);
             try
             {
                 iDB.Open();
@@ -396,7 +396,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
         /// </summary>
         public static DataSet GetInProductionDataList(string barcode)
         {
-            IDBConnection iDB = ClsDbFactory.CreateDBConnection(DataBaseType.Oracle, DataManager.ConnectionString);
+            IDBConnection iDB = ClsDbFactory.CreateDBConnection(DataBaseType.OracleDataBase, DataManager.ConnectionString);
             try
             {
                 iDB.Open();
@@ -436,7 +436,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
         /// </summary>
         public static int CheckScrapProduct(string barcode)
         {
-            IDBConnection iDB = ClsDbFactory.CreateDBConnection(DataBaseType.Oracle, DataManager.ConnectionString);
+            IDBConnection iDB = ClsDbFactory.CreateDBConnection(DataBaseType.OracleDataBase, DataManager.ConnectionString);
             try
             {
                 iDB.Open();
@@ -475,7 +475,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
         /// <returns></returns>
         public static DataSet GetCompleteProcedureIDPDA(string barcode)
         {
-            IDBConnection iDB = ClsDbFactory.CreateDBConnection(DataBaseType.Oracle, DataManager.ConnectionString);
+            IDBConnection iDB = ClsDbFactory.CreateDBConnection(DataBaseType.OracleDataBase, DataManager.ConnectionString);
             try
             {
                 iDB.Open();
@@ -529,7 +529,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
         /// <returns></returns>
         public static DataSet GetGoodsInfoBybarcode(string barcode)
         {
-            IDBConnection iDB = ClsDbFactory.CreateDBConnection(DataBaseType.Oracle, DataManager.ConnectionString);
+            IDBConnection iDB = ClsDbFactory.CreateDBConnection(DataBaseType.OracleDataBase, DataManager.ConnectionString);
             try
             {
                 iDB.Open();
@@ -585,7 +585,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
         /// <returns></returns>
         public static DataSet GetInCheckedDetail(string ProcedureIDS, SUserInfo sUserInfo)
         {
-            IDBConnection iDB = ClsDbFactory.CreateDBConnection(DataBaseType.Oracle, DataManager.ConnectionString);
+            IDBConnection iDB = ClsDbFactory.CreateDBConnection(DataBaseType.OracleDataBase, DataManager.ConnectionString);
             try
             {
                 iDB.Open();
@@ -655,7 +655,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
         /// <returns></returns>
         public static DataSet GetInCheckedList(SUserInfo sUserInfo)
         {
-            IDBConnection iDB = ClsDbFactory.CreateDBConnection(DataBaseType.Oracle, DataManager.ConnectionString);
+            IDBConnection iDB = ClsDbFactory.CreateDBConnection(DataBaseType.OracleDataBase, DataManager.ConnectionString);
             try
             {
                 iDB.Open();
@@ -685,7 +685,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
         /// <returns></returns>
         public static DataSet GetInCheckedUserList(int InCheckedID, SUserInfo sUserInfo)
         {
-            IDBConnection iDB = ClsDbFactory.CreateDBConnection(DataBaseType.Oracle, DataManager.ConnectionString);
+            IDBConnection iDB = ClsDbFactory.CreateDBConnection(DataBaseType.OracleDataBase, DataManager.ConnectionString);
             try
             {
                 iDB.Open();

@@ -28,7 +28,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
         {
             // The connection is created outside the try, so the finally block can always reach it.
             // It closes the connection only if Open actually succeeded.
-            IDBConnection conn = ClsDbFactory.CreateDBConnection(DataBaseType.Oracle, DataManager.ConnectionString);
+            IDBConnection conn = ClsDbFactory.CreateDBConnection(DataBaseType.OracleDataBase, DataManager.ConnectionString);
             try
             {
                 conn.Open();
@@ -67,7 +67,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
         /// </summary>
         public static DataSet GetAllInCheckedDetail(int inCheckedID)
         {
-            IDBConnection conn = ClsDbFactory.CreateDBConnection(DataBaseType.Oracle, DataManager.ConnectionString);
+            IDBConnection conn = ClsDbFactory.CreateDBConnection(DataBaseType.OracleDataBase, DataManager.ConnectionString);
             try
             {
                 conn.Open();
@@ -203,7 +203,7 @@ LEFT JOIN tp_pc_procedure inpp
         /// </summary>
         public static DataSet GetGroutingInfoBybarcode(string barcode, SUserInfo sUserInfo)
         {
-            IDBConnection conn = ClsDbFactory.CreateDBConnection(DataBaseType.Oracle, DataManager.ConnectionString);
+            IDBConnection conn = ClsDbFactory.CreateDBConnection(DataBaseType.OracleDataBase, DataManager.ConnectionString);
             try
             {
                 conn.Open();
@@ -259,7 +259,7 @@ LEFT JOIN tp_pc_procedure inpp
         /// </summary>
         public static DataSet GetFinishedProductGroutingInfoBybarcode(string barcode, SUserInfo sUserInfo)
         {
-            IDBConnection conn = ClsDbFactory.CreateDBConnection(DataBaseType.Oracle, DataManager.ConnectionString);
+            IDBConnection conn = ClsDbFactory.CreateDBConnection(DataBaseType.OracleDataBase, DataManager.ConnectionString);
             try
             {
                 conn.Open();
@@ -316,7 +316,7 @@ LEFT JOIN tp_pc_procedure inpp
             IDBConnection conn = null;
             try
             {
-                conn = ClsDbFactory.CreateDBConnection(DataBaseType.Oracle, DataManager.ConnectionString);
+                conn = ClsDbFactory.CreateDBConnection(DataBaseType.OracleDataBase, DataManager.ConnectionString);
                 List<OracleParameter> psList = new List<OracleParameter>();
                 // The base SQL ends in a WHERE clause, so every appended condition must start with
                 // AND.
@@ -423,7 +423,7 @@ LEFT JOIN tp_pc_procedure inpp
             IDBConnection conn = null;
             try
             {
-                conn = ClsDbFactory.CreateDBConnection(DataBaseType.Oracle, DataManager.ConnectionString);
+                conn = ClsDbFactory.CreateDBConnection(DataBaseType.OracleDataBase, DataManager.ConnectionString);
                 List<OracleParameter> psList = new List<OracleParameter>();
                 StringBuilder sbSql = new StringBuilder(GetPM2110SQL());
 

@@ -115,7 +115,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
             IDBConnection dbConn = null;
             try
             {
-                dbConn = ClsDbFactory.CreateDBConnection(DataBaseType.Oracle, DataManager.ConnectionString);
+                dbConn = ClsDbFactory.CreateDBConnection(DataBaseType.OracleDataBase, DataManager.ConnectionString);
 
                 List<OracleParameter> oracleParmers = new List<OracleParameter>();
                 StringBuilder sbuilder = new StringBuilder(GetPM2112SQL());
@@ -333,7 +333,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
             // Returns the area ID configured on a procedure of the caller's account. It returns 0
             // both when the procedure is not found and when its LogoID is null, so 0 cannot tell
             // these cases apart.
-            IDBConnection dbConn = ClsDbFactory.CreateDBConnection(DataBaseType.Oracle, DataManager.ConnectionString);
+            IDBConnection dbConn = ClsDbFactory.CreateDBConnection(DataBaseType.OracleDataBase, DataManager.ConnectionString);
             try
             {
                 dbConn.Open();
@@ -385,7 +385,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
         {
             // Looks up the area (ID, code and name) of the grouting record that carries the
             // barcode.
-            IDBConnection dbConn = ClsDbFactory.CreateDBConnection(DataBaseType.Oracle, DataManager.ConnectionString);
+            IDBConnection dbConn = ClsDbFactory.CreateDBConnection(DataBaseType.OracleDataBase, DataManager.ConnectionString);
             try
             {
                 dbConn.Open();
@@ -447,7 +447,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
             // Status of a valid grade type 3 scrap record for the barcode. Only audit statuses 0
             // and 1 are considered, and -100 means no such record. The method does not restrict by
             // account.
-            IDBConnection dbConn = ClsDbFactory.CreateDBConnection(DataBaseType.Oracle, DataManager.ConnectionString);
+            IDBConnection dbConn = ClsDbFactory.CreateDBConnection(DataBaseType.OracleDataBase, DataManager.ConnectionString);
             try
             {
                 dbConn.Open();
@@ -493,7 +493,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
         {
             // Builds the inspector's progress for one inspection sheet. The result is null when
             // the sheet number is not found; otherwise it holds two tables.
-            IDBConnection dbConn = ClsDbFactory.CreateDBConnection(DataBaseType.Oracle, DataManager.ConnectionString);
+            IDBConnection dbConn = ClsDbFactory.CreateDBConnection(DataBaseType.OracleDataBase, DataManager.ConnectionString);
             try
             {
                 dbConn.Open();

@@ -23,7 +23,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
         /// <param name="sUserInfo"></param>
         public static DataSet GetSemiCheck(SemiCheckEntity entity, SUserInfo sUserInfo)
         {
-            IDBConnection conn = ClsDbFactory.CreateDBConnection(DataBaseType.Oracle, DataManager.ConnectionString);
+            IDBConnection conn = ClsDbFactory.CreateDBConnection(DataBaseType.OracleDataBase, DataManager.ConnectionString);
             try
             {
                 conn.Open();
@@ -264,7 +264,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
 
         public static DataSet GetSemiCheckDefect(int semiCheckID)
         {
-            IDBConnection conn = ClsDbFactory.CreateDBConnection(DataBaseType.Oracle, DataManager.ConnectionString);
+            IDBConnection conn = ClsDbFactory.CreateDBConnection(DataBaseType.OracleDataBase, DataManager.ConnectionString);
             try
             {
                 conn.Open();
@@ -317,7 +317,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
         /// </summary>
         public static DataSet GetSemiCheckDefectStaffByUserID(SUserInfo sUserInfo, int userid)
         {
-            IDBConnection conn = ClsDbFactory.CreateDBConnection(DataBaseType.Oracle, DataManager.ConnectionString);
+            IDBConnection conn = ClsDbFactory.CreateDBConnection(DataBaseType.OracleDataBase, DataManager.ConnectionString);
             try
             {
                 conn.Open();
@@ -356,7 +356,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
 
         public static int GetRecyclingflagByBarcode(string barcode, SUserInfo sUserInfo)
         {
-            IDBConnection conn = ClsDbFactory.CreateDBConnection(DataBaseType.Oracle, DataManager.ConnectionString);
+            IDBConnection conn = ClsDbFactory.CreateDBConnection(DataBaseType.OracleDataBase, DataManager.ConnectionString);
             try
             {
                 conn.Open();
@@ -405,7 +405,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
         /// <param name="user">当前用户对象</param>
         public static DataSet GetGroutingDaily(GroutingDailyEntity groutingDailyEntity, SUserInfo user)
         {
-            IDBConnection conn = ClsDbFactory.CreateDBConnection(DataBaseType.Oracle, DataManager.ConnectionString);
+            IDBConnection conn = ClsDbFactory.CreateDBConnection(DataBaseType.OracleDataBase, DataManager.ConnectionString);
             try
             {
                 conn.Open();
@@ -459,7 +459,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
         /// <returns></returns>
         public static DataSet GetGroutingDailyDetailByMainId(int DailyMainId, SUserInfo user)
         {
-            IDBConnection conn = ClsDbFactory.CreateDBConnection(DataBaseType.Oracle, DataManager.ConnectionString);
+            IDBConnection conn = ClsDbFactory.CreateDBConnection(DataBaseType.OracleDataBase, DataManager.ConnectionString);
             try
             {
                 conn.Open();
@@ -491,7 +491,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
 
         public static string GetGroutingProductByDetailId(int DailyDetailId, SUserInfo user)
         {
-            IDBConnection conn = ClsDbFactory.CreateDBConnection(DataBaseType.Oracle, DataManager.ConnectionString);
+            IDBConnection conn = ClsDbFactory.CreateDBConnection(DataBaseType.OracleDataBase, DataManager.ConnectionString);
             try
             {
                 conn.Open();
@@ -546,7 +546,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
         /// <returns></returns>
         public static int GetCanManyTimes(int GroutingLineID, DateTime GroutingDate)
         {
-            IDBConnection conn = ClsDbFactory.CreateDBConnection(DataBaseType.Oracle, DataManager.ConnectionString);
+            IDBConnection conn = ClsDbFactory.CreateDBConnection(DataBaseType.OracleDataBase, DataManager.ConnectionString);
             try
             {
                 conn.Open();
@@ -587,7 +587,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
 
         public static DataSet GetGDailyDetailLeftBarCode(string GroutingLineIds, DateTime? GroutingDateStart, DateTime? GroutingDateEnd, SUserInfo user)
         {
-            IDBConnection conn = ClsDbFactory.CreateDBConnection(DataBaseType.Oracle, DataManager.ConnectionString);
+            IDBConnection conn = ClsDbFactory.CreateDBConnection(DataBaseType.OracleDataBase, DataManager.ConnectionString);
             try
             {
                 conn.Open();

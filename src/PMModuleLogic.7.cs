@@ -28,7 +28,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
         {
             // Every method here creates its own connection and closes it in finally only if it is
             // still open, so a failed Open leaves nothing to close.
-            IDBConnection dbConn = ClsDbFactory.CreateDBConnection(DataBaseType.Oracle, DataManager.ConnectionString);
+            IDBConnection dbConn = ClsDbFactory.CreateDBConnection(DataBaseType.OracleDataBase, DataManager.ConnectionString);
             try
             {
                 dbConn.Open();
@@ -69,7 +69,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
         public static DataSet GetInProductionAndProductionData(string BarCode, SUserInfo sUserInfo)
         {
             DataSet dataSet = new DataSet();
-            IDBConnection dbConn = ClsDbFactory.CreateDBConnection(DataBaseType.Oracle, DataManager.ConnectionString);
+            IDBConnection dbConn = ClsDbFactory.CreateDBConnection(DataBaseType.OracleDataBase, DataManager.ConnectionString);
             try
             {
                 dbConn.Open();
@@ -168,7 +168,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
         /// <returns></returns>
         public static DataSet GetScrapProduct(ScrapProductEntity selectProEntity, SUserInfo userInfo)
         {
-            IDBConnection dbConn = ClsDbFactory.CreateDBConnection(DataBaseType.Oracle, DataManager.ConnectionString);
+            IDBConnection dbConn = ClsDbFactory.CreateDBConnection(DataBaseType.OracleDataBase, DataManager.ConnectionString);
             try
             {
                 dbConn.Open();
@@ -219,7 +219,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
         /// <returns></returns>
         public static DataSet GetScrapResponsibleByResponProcedureID(int ResponProcedureId)
         {
-            IDBConnection dbConn = ClsDbFactory.CreateDBConnection(DataBaseType.Oracle, DataManager.ConnectionString);
+            IDBConnection dbConn = ClsDbFactory.CreateDBConnection(DataBaseType.OracleDataBase, DataManager.ConnectionString);
             try
             {
                 dbConn.Open();
@@ -251,7 +251,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
         /// <returns></returns>
         public static DataSet GetScrapResponsibleBySPId(int SPId)
         {
-            IDBConnection dbConn = ClsDbFactory.CreateDBConnection(DataBaseType.Oracle, DataManager.ConnectionString);
+            IDBConnection dbConn = ClsDbFactory.CreateDBConnection(DataBaseType.OracleDataBase, DataManager.ConnectionString);
             try
             {
                 dbConn.Open();
@@ -287,7 +287,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
         /// <returns></returns>
         public static DataSet GetResponProcedureBySPId(int SPId)
         {
-            IDBConnection dbConn = ClsDbFactory.CreateDBConnection(DataBaseType.Oracle, DataManager.ConnectionString);
+            IDBConnection dbConn = ClsDbFactory.CreateDBConnection(DataBaseType.OracleDataBase, DataManager.ConnectionString);
             try
             {
                 dbConn.Open();
@@ -321,7 +321,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
         /// </summary>
         public static string ScrapProductChack(string BarCode,SUserInfo sUserInfo)
         {
-            IDBConnection dbConn = ClsDbFactory.CreateDBConnection(DataBaseType.Oracle, DataManager.ConnectionString);
+            IDBConnection dbConn = ClsDbFactory.CreateDBConnection(DataBaseType.OracleDataBase, DataManager.ConnectionString);
             try
             {
                 dbConn.Open();
@@ -449,7 +449,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
         /// <returns></returns>
         public static DataSet GetCelsiusRecord(CelsiusRecordEntity celsiusRecordEntity, Brisalin.LANLEVO.PRD.Service.DataModels.SUserInfo user)
         {
-            IDBConnection dbConn = ClsDbFactory.CreateDBConnection(DataBaseType.Oracle, DataManager.ConnectionString);
+            IDBConnection dbConn = ClsDbFactory.CreateDBConnection(DataBaseType.OracleDataBase, DataManager.ConnectionString);
             try
             {
                 dbConn.Open();
@@ -493,7 +493,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
         /// <returns></returns>
         public static DataSet GetCelsiusRecordView(CelsiusRecordEntity celsiusRecordEntity, Brisalin.LANLEVO.PRD.Service.DataModels.SUserInfo user)
         {
-            IDBConnection dbConn = ClsDbFactory.CreateDBConnection(DataBaseType.Oracle, DataManager.ConnectionString);
+            IDBConnection dbConn = ClsDbFactory.CreateDBConnection(DataBaseType.OracleDataBase, DataManager.ConnectionString);
             try
             {
                 dbConn.Open();
@@ -532,7 +532,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
         /// <returns></returns>
         public static DataSet GetGroutingCountByUser(GroutingCountByUserEntity gcEntity,SUserInfo userInfo)
         {
-            IDBConnection dbConn = ClsDbFactory.CreateDBConnection(DataBaseType.Oracle, DataManager.ConnectionString);
+            IDBConnection dbConn = ClsDbFactory.CreateDBConnection(DataBaseType.OracleDataBase, DataManager.ConnectionString);
             try
             {
                 dbConn.Open();
@@ -575,7 +575,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
         /// <returns></returns>
         public static DataSet GetInProductionByBarcode(string barcode)
         {
-            IDBConnection dbConn = ClsDbFactory.CreateDBConnection(DataBaseType.Oracle, DataManager.ConnectionString);
+            IDBConnection dbConn = ClsDbFactory.CreateDBConnection(DataBaseType.OracleDataBase, DataManager.ConnectionString);
             try
             {
                 dbConn.Open();
@@ -606,7 +606,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
         /// <param name="searchEntity"></param>
         /// <returns></returns>
         public static DataTable SearchProductionData(SearchProductionDataEntity searchEntity){
-            IDBConnection dbConn = ClsDbFactory.CreateDBConnection(DataBaseType.Oracle, DataManager.ConnectionString);
+            IDBConnection dbConn = ClsDbFactory.CreateDBConnection(DataBaseType.OracleDataBase, DataManager.ConnectionString);
             string sql = "PRO_PM_SearchProductionData";
             try
             {

@@ -27,7 +27,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
             // Runs the general search procedure and returns its first result table, or null when
             // no table comes back.
             IDBConnection oracleTrConn = ClsDbFactory.CreateDBConnection
-                (DataBaseType.Oracle, DataManager.ConnectionString);
+                (DataBaseType.OracleDataBase, DataManager.ConnectionString);
             string strProName = "PRO_PM_GetProductionData";
 
             try
@@ -88,7 +88,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
         public static DataTable GetProductionDataPDA(SearchProductionDataEntity searchEntity, SUserInfo user)
         {
             IDBConnection oracleTrConn = ClsDbFactory.CreateDBConnection
-                (DataBaseType.Oracle, DataManager.ConnectionString);
+                (DataBaseType.OracleDataBase, DataManager.ConnectionString);
             string strSql = "";
 
             #region sql1
@@ -137,7 +137,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
         {
             // Returns a DataSet whose table holds one row per scrap record for the barcode; an
             // empty table means the barcode is not in the scrap table.
-            IDBConnection oracleTrConn = ClsDbFactory.CreateDBConnection(DataBaseType.Oracle, DataManager.ConnectionString);
+            IDBConnection oracleTrConn = ClsDbFactory.CreateDBConnection(DataBaseType.OracleDataBase, DataManager.ConnectionString);
             try
             {
                 string sql = "Select barcode from TP_PM_InProductionTrash where barcode=:barcode";
@@ -178,7 +178,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
             // converted by DataConvert or null.
             Brisalin.LANLEVO.PRD.WCF.DataModels.ProcedureEntity procedure = new Brisalin.LANLEVO.PRD.WCF.DataModels.ProcedureEntity();
             IDBConnection oracleTrConn = ClsDbFactory.CreateDBConnection
-                (DataBaseType.Oracle, DataManager.ConnectionString);
+                (DataBaseType.OracleDataBase, DataManager.ConnectionString);
             string strProName = "pro_pm_searchProcedurbyID";
 
             try
@@ -226,7 +226,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
             // Returns the procedure's cursor as it is; the caller decides membership from whether
             // rows came back.
             IDBConnection oracleTrConn = ClsDbFactory.CreateDBConnection
-                (DataBaseType.Oracle, DataManager.ConnectionString);
+                (DataBaseType.OracleDataBase, DataManager.ConnectionString);
             string sql = "pro_pm_DecideUserInProcedure";
             try
             {
@@ -262,7 +262,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
         /// </summary>
         public static DataSet CheckBarcode(int procedureID, string barcode, SUserInfo sUserInfo, bool isInn=false)
         {
-            IDBConnection oracleTrConn = ClsDbFactory.CreateDBConnection(DataBaseType.Oracle, DataManager.ConnectionString); 
+            IDBConnection oracleTrConn = ClsDbFactory.CreateDBConnection(DataBaseType.OracleDataBase, DataManager.ConnectionString); 
             try
             {
                 oracleTrConn.Open();

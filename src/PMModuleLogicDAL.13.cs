@@ -30,7 +30,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
             // timestamp, -1 when the row is already audited, otherwise the number of rows updated.
             PMResultEntity pmResult = new PMResultEntity();
 
-            IDBTransaction oracleTrConn = ClsDbFactory.CreateDBTransaction(Basics.DataAccess.DataBaseType.OracleDB, Basics.DataAccess.DataManager.ConnectionString);
+            IDBTransaction oracleTrConn = ClsDbFactory.CreateDBTransaction(Basics.DataAccess.DataBaseType.OracleDataBase, Basics.DataAccess.DataManager.ConnectionString);
 
             try
             {
@@ -138,7 +138,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
             // already settled, otherwise the number of rows updated.
             PMResultEntity pmResult = new PMResultEntity();
 
-            IDBTransaction oracleTrConn = ClsDbFactory.CreateDBTransaction(Basics.DataAccess.DataBaseType.OracleDB, Basics.DataAccess.DataManager.ConnectionString);
+            IDBTransaction oracleTrConn = ClsDbFactory.CreateDBTransaction(Basics.DataAccess.DataBaseType.OracleDataBase, Basics.DataAccess.DataManager.ConnectionString);
 
             try
             {

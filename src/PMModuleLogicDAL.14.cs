@@ -391,7 +391,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
             string errMsg = "";
 
             IDBTransaction oracleTrConn = ClsDbFactory.CreateDBTransaction(
-                           DataBaseType.Oracle,
+                           DataBaseType.OracleDataBase,
                            DataManager.ConnectionString);
 
 

@@ -357,7 +357,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
         {
             int result = 0;
 
-            IDBTransaction oracleTransaction = ClsDbFactory.CreateDBTransaction(DataBaseType.Oracle, DataManager.ConnectionString);
+            IDBTransaction oracleTransaction = ClsDbFactory.CreateDBTransaction(DataBaseType.OracleDataBase, DataManager.ConnectionString);
             try
             {
                 oracleTransaction.Connect();

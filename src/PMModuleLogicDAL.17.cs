@@ -27,7 +27,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
         public static int CheckKilnCarByIntoCar(string kilncarcode, int procedureid, SUserInfo sUserInfo)
         {
             int iReturn = 0;
-            IDBTransaction dbtran = ClsDbFactory.CreateDBTransaction(DataBaseType.Oracle, DataManager.ConnectionString);
+            IDBTransaction dbtran = ClsDbFactory.CreateDBTransaction(DataBaseType.OracleDataBase, DataManager.ConnectionString);
             try
             {
                 // Every query and update below runs on this one connection and transaction, so the
@@ -284,7 +284,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
         public static int CheckKilnCarByIntoCar2(string kilncarcode, int procedureid, SUserInfo sUserInfo)
         {
             int iReturn = 0;
-            IDBTransaction dbtran = ClsDbFactory.CreateDBTransaction(DataBaseType.Oracle, DataManager.ConnectionString);
+            IDBTransaction dbtran = ClsDbFactory.CreateDBTransaction(DataBaseType.OracleDataBase, DataManager.ConnectionString);
             try
             {
                 dbtran.Connect();

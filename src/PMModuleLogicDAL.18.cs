@@ -22,7 +22,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
         public static int SaveInChecked(InProductionEntity[] inProductionEntity, string remarks, SUserInfo sUserInfo)
         {
             int result = 0;
-            IDBTransaction db = ClsDbFactory.CreateDBTransaction(Brisalin.LANLEVO.PRD.Basics.DataAccess.DataBaseType.Oracle, DataManager.ConnectionString);
+            IDBTransaction db = ClsDbFactory.CreateDBTransaction(Brisalin.LANLEVO.PRD.Basics.DataAccess.DataBaseType.OracleDataBase, DataManager.ConnectionString);
 
             try
             {
@@ -377,7 +377,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
         {
             int result = 0;
 
-            IDBTransaction db = ClsDbFactory.CreateDBTransaction(Brisalin.LANLEVO.PRD.Basics.DataAccess.DataBaseType.Oracle, DataManager.ConnectionString);
+            IDBTransaction db = ClsDbFactory.CreateDBTransaction(Brisalin.LANLEVO.PRD.Basics.DataAccess.DataBaseType.OracleDataBase, DataManager.ConnectionString);
 
             try
             {
@@ -653,7 +653,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
         {
 
             int result = 0;
-            IDBTransaction db = ClsDbFactory.CreateDBTransaction(Brisalin.LANLEVO.PRD.Basics.DataAccess.DataBaseType.Oracle, DataManager.ConnectionString);
+            IDBTransaction db = ClsDbFactory.CreateDBTransaction(Brisalin.LANLEVO.PRD.Basics.DataAccess.DataBaseType.OracleDataBase, DataManager.ConnectionString);
 
             try
             {

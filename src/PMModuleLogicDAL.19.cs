@@ -36,7 +36,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
             int execute = 0;
             // Every step below runs in this one transaction, so a restored item never ends up in
             // both the in-process and finished tables.
-            IDBTransaction oracleTrConn = ClsDbFactory.CreateDBTransaction(DataBaseType.Oracle, DataManager.ConnectionString);
+            IDBTransaction oracleTrConn = ClsDbFactory.CreateDBTransaction(DataBaseType.OracleDataBase, DataManager.ConnectionString);
             try
             {
                 // The scanned value is mapped to the stored barcode before any lookup, so every
@@ -452,7 +452,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
             // The result codes are -1 when the item is not in process, -2 when it is already a
             // shared body, and otherwise the total number of rows updated.
             int execute = 0;
-            IDBTransaction oracleTrConn = ClsDbFactory.CreateDBTransaction(DataBaseType.Oracle, DataManager.ConnectionString);
+            IDBTransaction oracleTrConn = ClsDbFactory.CreateDBTransaction(DataBaseType.OracleDataBase, DataManager.ConnectionString);
             try
             {
                 #region 执行动作前需要满足的条件

@@ -344,7 +344,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
             // This method owns its own transaction, separate from any caller transaction, and
             // disconnects it on every path.
             IDBTransaction oracleConn =
-            ClsDbFactory.CreateDBTransaction(DataBaseType.ORACLE, DataManager.ConnectionString);
+            ClsDbFactory.CreateDBTransaction(DataBaseType.OracleDataBase, DataManager.ConnectionString);
             try
             {
                 string sql = "";
@@ -588,7 +588,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
             // The return value is the total number of rows inserted and deleted across all three
             // statements. 0 means nothing matched and everything was rolled back.
             int result = 0;
-            IDBTransaction oracleConn = ClsDbFactory.CreateDBTransaction(DataBaseType.ORACLE, DataManager.ConnectionString);
+            IDBTransaction oracleConn = ClsDbFactory.CreateDBTransaction(DataBaseType.OracleDataBase, DataManager.ConnectionString);
             try
             {
 

@@ -21,7 +21,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
         public static int SaveClearInproductionTrash(string barcodes, SUserInfo user)
         {
             int result = 0;
-            IDBTransaction transaction = ClsDbFactory.CreateDBTransaction(DataBaseType.Oracle, DataManager.ConnectionString);
+            IDBTransaction transaction = ClsDbFactory.CreateDBTransaction(DataBaseType.OracleDataBase, DataManager.ConnectionString);
             try
             {
 
@@ -181,7 +181,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
         public static int SaveClearAllInproductionTrash(SUserInfo user, FPM2110_SE se)
         {
             int result = 0;
-            IDBTransaction transaction = ClsDbFactory.CreateDBTransaction(DataBaseType.Oracle, DataManager.ConnectionString);
+            IDBTransaction transaction = ClsDbFactory.CreateDBTransaction(DataBaseType.OracleDataBase, DataManager.ConnectionString);
             try
             {
                 List<OracleParameter> ParametersList = new List<OracleParameter>();
@@ -403,7 +403,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
         public static int SaveClearInproductionTmp(string barcodes)
         {
             int result = 0;
-            IDBTransaction transaction = ClsDbFactory.CreateDBTransaction(DataBaseType.Oracle, DataManager.ConnectionString);
+            IDBTransaction transaction = ClsDbFactory.CreateDBTransaction(DataBaseType.OracleDataBase, DataManager.ConnectionString);
             try
             {
 
@@ -462,7 +462,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
         public static int SaveClearAllInproductionTmp(SUserInfo user, FPM2112_SE se)
         {
             int result = 0;
-            IDBTransaction transaction = ClsDbFactory.CreateDBTransaction(DataBaseType.Oracle, DataManager.ConnectionString);
+            IDBTransaction transaction = ClsDbFactory.CreateDBTransaction(DataBaseType.OracleDataBase, DataManager.ConnectionString);
             try
             {
                 List<OracleParameter> ParametersList = new List<OracleParameter>();
@@ -587,7 +587,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
             // Moves one barcode back out of the holding table. It returns -1 when the barcode is
             // not held there. Otherwise it returns the total number of affected rows.
             int result = 0;
-            IDBTransaction transaction = ClsDbFactory.CreateDBTransaction(DataBaseType.Oracle, DataManager.ConnectionString);
+            IDBTransaction transaction = ClsDbFactory.CreateDBTransaction(DataBaseType.OracleDataBase, DataManager.ConnectionString);
             try
             {
                 string sql = "select trashflag from Tp_Pm_Inproduction_Tmp where barcode=:barcode";

@@ -39,7 +39,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
             ServiceResultEntity result = new ServiceResultEntity();
             int mRefreshCommandResult = 0;
 
-            IDBTransaction dbTransaction = ClsDbFactory.CreateDBTransaction(DataBaseType.OracleTP, DataManager.ConnectionString);
+            IDBTransaction dbTransaction = ClsDbFactory.CreateDBTransaction(DataBaseType.OracleDataBase, DataManager.ConnectionString);
             try
             {
                 DateTime? deliverTime = null;
@@ -378,7 +378,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
         public static int SaveClearInChecked(int inCheckedID, string barcodes, SUserInfo sUserInfo)
         {
             int mRefreshCommandResult = 0;
-            IDBTransaction mTransaction = ClsDbFactory.CreateDBTransaction(DataBaseType.OracleTP, DataManager.ConnectionString);
+            IDBTransaction mTransaction = ClsDbFactory.CreateDBTransaction(DataBaseType.OracleDataBase, DataManager.ConnectionString);
             try
             {
                 #region 变量声明

@@ -29,7 +29,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
             int iDialyDeatil = 0;
             int result = 0;
             int iGMouldHistory = 0;
-            IDBTransaction oracleTrConn = ClsDbFactory.CreateDBTransaction(DataBaseType.Oracle, DataManager.ConnectionString);
+            IDBTransaction oracleTrConn = ClsDbFactory.CreateDBTransaction(DataBaseType.OracleDataBase, DataManager.ConnectionString);
             try
             {
                 oracleTrConn.Connect();
@@ -465,7 +465,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
         {
             int iDaily = 0;//保存日报
             int iGMouldHistory = 0;//注浆次数要加1的个数
-            IDBTransaction oracleTrConn = ClsDbFactory.CreateDBTransaction(DataBaseType.Oracle, DataManager.ConnectionString);
+            IDBTransaction oracleTrConn = ClsDbFactory.CreateDBTransaction(DataBaseType.OracleDataBase, DataManager.ConnectionString);
             try
             {
                 oracleTrConn.Connect();

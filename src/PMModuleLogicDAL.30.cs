@@ -27,7 +27,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
             {
                 return -1;
             }
-            IDBConnection conn = ClsDbFactory.CreateDBConnection(DataBaseType.Oracle, DataManager.ConnectionString);
+            IDBConnection conn = ClsDbFactory.CreateDBConnection(DataBaseType.OracleDataBase, DataManager.ConnectionString);
             StringBuilder stbSql = new StringBuilder();
 
             try
@@ -85,7 +85,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
         /// <returns></returns>
         public static int BarCodeIsRepeat(string BarCode)
         {
-            IDBConnection conn = ClsDbFactory.CreateDBConnection(DataBaseType.Oracle, DataManager.ConnectionString);
+            IDBConnection conn = ClsDbFactory.CreateDBConnection(DataBaseType.OracleDataBase, DataManager.ConnectionString);
             StringBuilder stbSql = new StringBuilder();
 
             try
@@ -139,7 +139,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
         {
             int result = 0;
             int flag = 0;
-            IDBTransaction conn = ClsDbFactory.CreateDBTransaction(DataBaseType.Oracle, DataManager.ConnectionString);
+            IDBTransaction conn = ClsDbFactory.CreateDBTransaction(DataBaseType.OracleDataBase, DataManager.ConnectionString);
 
             try
             {
@@ -270,7 +270,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
         /// <returns></returns>
         public static string BarCodesIsRepeat(string BarCodes)
         {
-            IDBConnection conn = ClsDbFactory.CreateDBConnection(DataBaseType.Oracle, DataManager.ConnectionString);
+            IDBConnection conn = ClsDbFactory.CreateDBConnection(DataBaseType.OracleDataBase, DataManager.ConnectionString);
             try
             {
                 conn.Open();
@@ -386,7 +386,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
         public static int GetMaxGroutingCountByMouldCode(string MouldCode, DateTime inTime)
         {
             int iMaxCount = 0;
-            IDBConnection conn = ClsDbFactory.CreateDBConnection(DataBaseType.Oracle, DataManager.ConnectionString);
+            IDBConnection conn = ClsDbFactory.CreateDBConnection(DataBaseType.OracleDataBase, DataManager.ConnectionString);
 
             try
             {
@@ -447,7 +447,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
         {
             string sMouldCode = null;
 
-            IDBConnection conn = ClsDbFactory.CreateDBConnection(DataBaseType.Oracle, DataManager.ConnectionString);
+            IDBConnection conn = ClsDbFactory.CreateDBConnection(DataBaseType.OracleDataBase, DataManager.ConnectionString);
 
             try
             {
@@ -506,7 +506,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
         public static string SaveProductionData(ProductionDataEntity productionData, Service.DataModels.SUserInfo sUserInfo)
         {
             string result = null;
-            IDBTransaction conn = ClsDbFactory.CreateDBTransaction(DataBaseType.Oracle, DataManager.ConnectionString);
+            IDBTransaction conn = ClsDbFactory.CreateDBTransaction(DataBaseType.OracleDataBase, DataManager.ConnectionString);
 
             try
             {

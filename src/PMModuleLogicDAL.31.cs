@@ -32,7 +32,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
 
             // Every statement below runs in this one transaction. A failure anywhere therefore
             // undoes the scrap record, the flag changes and the responsible rows together.
-            IDBTransaction dbTran = ClsDbFactory.CreateDBTransaction(DataBaseType.Oracle, DataManager.ConnectionString);
+            IDBTransaction dbTran = ClsDbFactory.CreateDBTransaction(DataBaseType.OracleDataBase, DataManager.ConnectionString);
 
             try
             {

@@ -46,7 +46,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
             int iResResult = 0;
 
             // 创建数据库连接对象
-            IDBTransaction iDBTransaction = ClsDbFactory.CreateDBTransaction(DataBaseType.PRD, DataManager.ConnectionString);
+            IDBTransaction iDBTransaction = ClsDbFactory.CreateDBTransaction(DataBaseType.OracleDataBase, DataManager.ConnectionString);
 
             try
             {

@@ -26,7 +26,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
             // tracks only the follow-up statements of the approval branch.
             int count = 0;
             int num = 0;
-            IDBTransaction trans = ClsDbFactory.CreateDBTransaction(DataBaseType.DataRibbon, DataManager.ConnectionString);
+            IDBTransaction trans = ClsDbFactory.CreateDBTransaction(DataBaseType.OracleDataBase, DataManager.ConnectionString);
             try
             {
                 trans.Connect();
@@ -274,7 +274,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
           {
               int count = 0;
 
-              IDBTransaction trans = ClsDbFactory.CreateDBTransaction(DataBaseType.DataRibbon, DataManager.ConnectionString);
+              IDBTransaction trans = ClsDbFactory.CreateDBTransaction(DataBaseType.OracleDataBase, DataManager.ConnectionString);
               try
               {
                   trans.Connect();
@@ -346,7 +346,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
         {
             int count = 0;
 
-            IDBTransaction trans = ClsDbFactory.CreateDBTransaction(DataBaseType.DataRibbon, DataManager.ConnectionString);
+            IDBTransaction trans = ClsDbFactory.CreateDBTransaction(DataBaseType.OracleDataBase, DataManager.ConnectionString);
             try
             {
                 trans.Connect();
@@ -405,7 +405,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
         {
             int count = 0;
 
-            IDBTransaction trans = ClsDbFactory.CreateDBTransaction(DataBaseType.DataRibbon, DataManager.ConnectionString);
+            IDBTransaction trans = ClsDbFactory.CreateDBTransaction(DataBaseType.OracleDataBase, DataManager.ConnectionString);
             try
             {
                 trans.Connect();
@@ -510,7 +510,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
         public static int DeleteCelsiusRecord(int recordID, SUserInfo user)
         {
  
-            IDBTransaction trans = ClsDbFactory.CreateDBTransaction(DataBaseType.DataRibbon, DataManager.ConnectionString);
+            IDBTransaction trans = ClsDbFactory.CreateDBTransaction(DataBaseType.OracleDataBase, DataManager.ConnectionString);
             try
             {
                 trans.Connect();

@@ -25,7 +25,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
             string resultMsg = "";
             // All reads and writes below share this one transaction, so the restore, the voiding
             // and the car reset commit together or not at all.
-            IDBTransaction oracleTrConn = ClsDbFactory.CreateDBTransaction(DataBaseType.Oracle, DataManager.ConnectionString);
+            IDBTransaction oracleTrConn = ClsDbFactory.CreateDBTransaction(DataBaseType.OracleDataBase, DataManager.ConnectionString);
             try
             {
 
@@ -276,7 +276,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
         public static string AddSemiTest(SemiTestEntity[] semiTestEntitys, SUserInfo sUserInfo)
         {
             string resultMsg = "";
-            IDBTransaction oracleTrConn = ClsDbFactory.CreateDBTransaction(DataBaseType.Oracle, DataManager.ConnectionString);
+            IDBTransaction oracleTrConn = ClsDbFactory.CreateDBTransaction(DataBaseType.OracleDataBase, DataManager.ConnectionString);
             try
             {
                 oracleTrConn.Connect();

@@ -74,7 +74,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
             // Sums the rows touched in all three tables, so a positive result means at least one
             // of them changed.
             int affectedRows = 0;
-            IDBTransaction oracleTrConn = ClsDbFactory.CreateDBTransaction(DataBaseType.Oracle, DataManager.ConnectionString);
+            IDBTransaction oracleTrConn = ClsDbFactory.CreateDBTransaction(DataBaseType.OracleDataBase, DataManager.ConnectionString);
             try
             {
                 oracleTrConn.Connect();
@@ -134,7 +134,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
             // Stays 0 on a match, so the result is 0 when the timestamp is still current and -1
             // when it is not.
             int affectedRows = 0;
-            IDBTransaction oracleTrConn = ClsDbFactory.CreateDBTransaction(DataBaseType.Oracle, DataManager.ConnectionString);
+            IDBTransaction oracleTrConn = ClsDbFactory.CreateDBTransaction(DataBaseType.OracleDataBase, DataManager.ConnectionString);
             try
             {
                 oracleTrConn.Connect();
@@ -194,7 +194,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
         {
 
             int affectedRows = 0;
-            IDBTransaction oracleTrConn = ClsDbFactory.CreateDBTransaction(DataBaseType.Oracle, DataManager.ConnectionString);
+            IDBTransaction oracleTrConn = ClsDbFactory.CreateDBTransaction(DataBaseType.OracleDataBase, DataManager.ConnectionString);
             try
             {
                 oracleTrConn.Connect();
@@ -246,7 +246,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
             // refused (Message explains why), and a positive count means rows were restored.
             ServiceResultEntity serviceResultEntity = new ServiceResultEntity();
             int affectedRows = 0;
-            IDBTransaction oracleTrConn = ClsDbFactory.CreateDBTransaction(DataBaseType.Oracle, DataManager.ConnectionString);
+            IDBTransaction oracleTrConn = ClsDbFactory.CreateDBTransaction(DataBaseType.OracleDataBase, DataManager.ConnectionString);
             try
             {
                 oracleTrConn.Connect();

@@ -259,7 +259,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
             string result = "";
 
             //开事务
-            IDBTransaction oracleTrConn = ClsDbFactory.CreateDBTransaction(DataBaseType.Oracle, DataManager.ConnectionString);
+            IDBTransaction oracleTrConn = ClsDbFactory.CreateDBTransaction(DataBaseType.OracleDataBase, DataManager.ConnectionString);
 
             try
             {

@@ -35,7 +35,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
             DataRow resultRow = resultTable.NewRow();
             string errorMsg = "";
             // Every write in this call shares this one transaction.
-            IDBTransaction oracleTrConn = ClsDbFactory.CreateDBTransaction(DataBaseType.Oracle, DataManager.ConnectionString);
+            IDBTransaction oracleTrConn = ClsDbFactory.CreateDBTransaction(DataBaseType.OracleDataBase, DataManager.ConnectionString);
             oracleTrConn.IgnoreCase = false;
             try
             {

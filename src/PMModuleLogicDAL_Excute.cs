@@ -31,7 +31,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
             OracleParameter[] oracleParameter = null;
             List<OracleParameter> parameterList = new List<OracleParameter>();
             int count = 0;
-            IDBTransaction dbaccess = ClsDbFactory.CreateDBTransaction(DataBaseType.Oracle, DataManager.ConnectionString);
+            IDBTransaction dbaccess = ClsDbFactory.CreateDBTransaction(DataBaseType.OracleDataBase, DataManager.ConnectionString);
 
             try
             {
@@ -245,7 +245,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
             string m_strSql = "";
             OracleParameter[] oracleParameters = null;
             int count = 0;
-            IDBTransaction dbaccess = ClsDbFactory.CreateDBTransaction(DataBaseType.Oracle, DataManager.ConnectionString);
+            IDBTransaction dbaccess = ClsDbFactory.CreateDBTransaction(DataBaseType.OracleDataBase, DataManager.ConnectionString);
 
             try
             {
@@ -352,7 +352,7 @@ VALUES
         public static int SetFinishedLogo(string[] barcodes, int logoid, SUserInfo sUserInfo)
         {
             int count = 0;
-            IDBTransaction dbaccess = ClsDbFactory.CreateDBTransaction(DataBaseType.Oracle, DataManager.ConnectionString);
+            IDBTransaction dbaccess = ClsDbFactory.CreateDBTransaction(DataBaseType.OracleDataBase, DataManager.ConnectionString);
 
             try
             {
@@ -444,7 +444,7 @@ VALUES
         public static int SetHandoveredOrder(string[] barcodes, int orderID, SUserInfo sUserInfo)
         {
             int count = 0;
-            IDBTransaction dbaccess = ClsDbFactory.CreateDBTransaction(DataBaseType.Oracle, DataManager.ConnectionString);
+            IDBTransaction dbaccess = ClsDbFactory.CreateDBTransaction(DataBaseType.OracleDataBase, DataManager.ConnectionString);
 
             try
             {

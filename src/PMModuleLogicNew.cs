@@ -19,7 +19,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
         /// <returns>联机详情</returns>
         public static DataSet GetFPM0101SData(string ids, SUserInfo user)
         {
-            IDBConnection db = ClsDbFactory.CreateDBConnection(DataBaseType.Oracle, DataManager.ConnectionString);
+            IDBConnection db = ClsDbFactory.CreateDBConnection(DataBaseType.OracleDataBase, DataManager.ConnectionString);
 
             try
             {
@@ -72,7 +72,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
         /// <returns>联机详情</returns>
         public static DataSet GetFPM0101SData(FPM0101_SE se, SUserInfo user)
         {
-            IDBConnection db = ClsDbFactory.CreateDBConnection(DataBaseType.Oracle, DataManager.ConnectionString);
+            IDBConnection db = ClsDbFactory.CreateDBConnection(DataBaseType.OracleDataBase, DataManager.ConnectionString);
 
             try
             {

@@ -1,0 +1,58 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Brisalin.LANLEVO.PRD.Basics.DataAccess;
+using Brisalin.LANLEVO.PRD.Service.PMModuleLogic;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Http;
+using Microsoft.Extensions.Configuration;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+
+// The service's start: sets the connection string, then answers POST /{class}/{method} by calling
+// the public static method whose parameter names match the JSON body's property names.
+WebApplicationBuilder builder = WebApplication.CreateBuilder(args);
+WebApplication app = builder.Build();
+DataManager.ConnectionString = app.Configuration["ConnectionString"];
+
+Type[] classes = { typeof(PMModuleLogicNew) };
+JsonSerializer serializer = JsonSerializer.CreateDefault();
+
+app.MapPost("/{cls}/{method}", async (string cls, string method, HttpRequest request) =>
+{
+    Type type = classes.FirstOrDefault(t => t.Name == cls);
+    string body = await new StreamReader(request.Body).ReadToEndAsync();
+    JObject input = string.IsNullOrWhiteSpace(body) ? new JObject() : JObject.Parse(body);
+    MethodInfo target = type?.GetMethods(BindingFlags.Public | BindingFlags.Static)
+        .FirstOrDefault(m => m.Name == method
+            && m.GetParameters().Where(p => !p.IsOut).All(p => input.ContainsKey(p.Name))
+            && input.Properties().All(j => m.GetParameters().Any(p => p.Name == j.Name)));
+    if (target == null)
+    {
+        return Results.NotFound(cls + "." + method + "(" + string.Join(", ", input.Properties().Select(p => p.Name)) + ")");
+    }
+    ParameterInfo[] parameters = target.GetParameters();
+    object[] arguments = parameters
+        .Select(p => p.IsOut ? null : input[p.Name].ToObject(p.ParameterType.IsByRef ? p.ParameterType.GetElementType() : p.ParameterType, serializer))
+        .ToArray();
+    try
+    {
+        object result = target.Invoke(null, arguments);
+        JObject answer = new JObject { ["result"] = result == null ? JValue.CreateNull() : JToken.FromObject(result, serializer) };
+        for (int i = 0; i < parameters.Length; i++)
+        {
+            if (parameters[i].ParameterType.IsByRef)
+            {
+                answer[parameters[i].Name] = arguments[i] == null ? JValue.CreateNull() : JToken.FromObject(arguments[i], serializer);
+            }
+        }
+        return Results.Content(answer.ToString(), "application/json");
+    }
+    catch (TargetInvocationException ex)
+    {
+        return Results.Text(ex.InnerException.Message, "text/plain", null, 500);
+    }
+});
+
+app.Run();

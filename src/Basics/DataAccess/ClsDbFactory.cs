@@ -1,0 +1,23 @@
+namespace Brisalin.LANLEVO.PRD.Basics.DataAccess
+{
+    /// <summary>
+    /// 数据库访问对象工厂
+    /// </summary>
+    public static class ClsDbFactory
+    {
+        public static IDBConnection CreateDBConnection(DataBaseType dataBaseType, string connectionString)
+        {
+            return new OracleDBAccess(connectionString);
+        }
+
+        public static IDBTransaction CreateDBTransaction(DataBaseType dataBaseType, string connectionString)
+        {
+            return new OracleDBAccess(connectionString);
+        }
+
+        public static IDBTransaction CreateDBTransaction()
+        {
+            return CreateDBTransaction(DataBaseType.OracleDataBase, DataManager.ConnectionString);
+        }
+    }
+}

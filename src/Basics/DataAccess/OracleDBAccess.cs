@@ -1,0 +1,112 @@
+using System.Data;
+using Oracle.DataAccess.Client;
+
+namespace Brisalin.LANLEVO.PRD.Basics.DataAccess
+{
+    /// <summary>
+    /// Oracle数据库访问：Open/Close为无事务连接，Connect/Disconnect为事务连接
+    /// </summary>
+    internal class OracleDBAccess : IDBConnection, IDBTransaction
+    {
+        private readonly OracleConnection connection;
+        private OracleTransaction transaction;
+
+        public OracleDBAccess(string connectionString)
+        {
+            connection = new OracleConnection(connectionString);
+        }
+
+        public ConnectionState ConnState => connection.State;
+
+        public bool IgnoreCase { get; set; }
+
+        public void Open()
+        {
+            connection.Open();
+        }
+
+        public void Close()
+        {
+            connection.Close();
+        }
+
+        public void Connect()
+        {
+            connection.Open();
+            transaction = connection.BeginTransaction();
+        }
+
+        public void Disconnect()
+        {
+            // 未提交的事务随连接关闭而回滚
+            transaction?.Dispose();
+            transaction = null;
+            connection.Close();
+        }
+
+        public void Commit()
+        {
+            transaction.Commit();
+            transaction = null;
+        }
+
+        public void Rollback()
+        {
+            transaction?.Rollback();
+            transaction = null;
+        }
+
+        public int ExecuteNonQuery(string sql, params OracleParameter[] parameters)
+        {
+            return CreateCommand(sql, parameters).ExecuteNonQuery();
+        }
+
+        public DataSet GetSqlResultToDs(string sql, params OracleParameter[] parameters)
+        {
+            DataSet ds = new DataSet();
+            new OracleDataAdapter(CreateCommand(sql, parameters)).Fill(ds);
+            return ds;
+        }
+
+        public DataTable GetSqlResultToDt(string sql, params OracleParameter[] parameters)
+        {
+            return GetSqlResultToDs(sql, parameters).Tables[0];
+        }
+
+        public string GetSqlResultToStr(string sql, params OracleParameter[] parameters)
+        {
+            object result = GetSqlResultToObj(sql, parameters);
+            return result == null ? null : result.ToString();
+        }
+
+        public object GetSqlResultToObj(string sql, params OracleParameter[] parameters)
+        {
+            return CreateCommand(sql, parameters).ExecuteScalar();
+        }
+
+        public DataSet ExecStoredProcedure(string procedureName, params OracleParameter[] parameters)
+        {
+            OracleCommand command = CreateCommand(procedureName, parameters);
+            command.CommandType = CommandType.StoredProcedure;
+            DataSet ds = new DataSet();
+            new OracleDataAdapter(command).Fill(ds);
+            return ds;
+        }
+
+        private OracleCommand CreateCommand(string sql, OracleParameter[] parameters)
+        {
+            OracleCommand command = new OracleCommand(sql, connection) { Transaction = transaction };
+            if (parameters != null)
+            {
+                foreach (OracleParameter p in parameters)
+                {
+                    if (p != null)
+                    {
+                        command.Parameters.Add(p);
+                    }
+                }
+            }
+            return command;
+        }
+    }
+}

@@ -1,0 +1,91 @@
+// Stand-in for the Oracle client (Oracle.DataAccess.Client): turns the Oracle SQL that the project
+// sends into SQL that PostgreSQL 15 with orafce runs, rule by rule. String literals are left as
+// they are.
+using System.Collections.Generic;
+using System.Text;
+using System.Text.RegularExpressions;
+
+namespace Oracle.DataAccess.Client
+{
+    internal static class OracleSql
+    {
+        private static readonly Regex Literal = new Regex(@"'(?:[^']|'')*'", RegexOptions.Compiled);
+        private static readonly Regex Masked = new Regex("\u0001(\\d+)\u0001", RegexOptions.Compiled);
+
+        private static readonly (Regex, string)[] Rules =
+        {
+            // SEQ_X.NEXTVAL / SEQ_X.CURRVAL
+            (new Regex(@"\b(\w+)\s*\.\s*NEXTVAL\b", RegexOptions.IgnoreCase), "nextval('$1')"),
+            (new Regex(@"\b(\w+)\s*\.\s*CURRVAL\b", RegexOptions.IgnoreCase), "currval('$1')"),
+            // SYSDATE and SYSTIMESTAMP are written without parentheses in Oracle.
+            (new Regex(@"\bSYSDATE\b(?!\s*\()", RegexOptions.IgnoreCase), "sysdate()"),
+            (new Regex(@"\bSYSTIMESTAMP\b(?!\s*\()", RegexOptions.IgnoreCase), "LOCALTIMESTAMP"),
+            (new Regex(@"\bMINUS\b", RegexOptions.IgnoreCase), "EXCEPT"),
+            // LISTAGG(x, sep) WITHIN GROUP (ORDER BY y)
+            (new Regex(@"\bLISTAGG\s*\(((?:[^()]|\((?:[^()]|\([^()]*\))*\))*?),\s*(\S+?)\s*\)\s*WITHIN\s+GROUP\s*\(\s*(ORDER\s+BY[^()]*)\)", RegexOptions.IgnoreCase),
+                "string_agg(($1)::text, $2 $3)"),
+        };
+
+        private static readonly Regex ReturningInto = new Regex(@"\bRETURNING\s+(.+?)\s+INTO\s+(:\w+(?:\s*,\s*:\w+)*)\s*$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
+
+        private static readonly HashSet<string> NotAnAlias = new HashSet<string>(System.StringComparer.OrdinalIgnoreCase)
+        {
+            "WHERE", "GROUP", "ORDER", "UNION", "EXCEPT", "MINUS", "INTERSECT", "JOIN", "LEFT", "RIGHT", "INNER",
+            "FULL", "CROSS", "ON", "CONNECT", "START", "HAVING", "LIMIT", "FETCH", "OFFSET"
+        };
+
+        public static string Translate(string sql, out List<string> into)
+        {
+            List<string> literals = new List<string>();
+            string text = Literal.Replace(sql, m =>
+            {
+                literals.Add(m.Value);
+                return "\u0001" + (literals.Count - 1) + "\u0001";
+            });
+            foreach ((Regex rule, string replacement) in Rules)
+            {
+                text = rule.Replace(text, replacement);
+            }
+            into = new List<string>();
+            Match returning = ReturningInto.Match(text);
+            if (returning.Success)
+            {
+                foreach (string name in returning.Groups[2].Value.Split(','))
+                {
+                    into.Add(name.Trim().TrimStart(':'));
+                }
+                text = text.Substring(0, returning.Index) + "RETURNING " + returning.Groups[1].Value;
+            }
+            text = AliasSubqueries(text);
+            return Masked.Replace(text, m => literals[int.Parse(m.Groups[1].Value)]);
+        }
+
+        /// <summary>Oracle allows a subquery in FROM without an alias; PostgreSQL 15 does not.</summary>
+        private static string AliasSubqueries(string text)
+        {
+            StringBuilder sb = new StringBuilder(text);
+            Regex from = new Regex(@"\b(FROM|JOIN)\s*\(\s*SELECT\b", RegexOptions.IgnoreCase);
+            int n = 0;
+            for (Match m = from.Match(sb.ToString()); m.Success; m = from.Match(sb.ToString(), m.Index + m.Length))
+            {
+                int open = sb.ToString().IndexOf('(', m.Index);
+                int depth = 0, close = -1;
+                for (int i = open; i < sb.Length; i++)
+                {
+                    if (sb[i] == '(') depth++;
+                    else if (sb[i] == ')' && --depth == 0) { close = i; break; }
+                }
+                if (close < 0)
+                {
+                    break;
+                }
+                Match next = Regex.Match(sb.ToString(close + 1, sb.Length - close - 1), @"^\s*(\w+)");
+                if (!next.Success || NotAnAlias.Contains(next.Groups[1].Value))
+                {
+                    sb.Insert(close + 1, " subquery_" + (++n));
+                }
+            }
+            return sb.ToString();
+        }
+    }
+}
