@@ -14,7 +14,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
     /// <summary>
     /// 生产管理模块业务处理
     /// </summary>
-    public class PMModuleLogic
+    public partial class PMModuleLogic
     {
        
         #region PM2110 ：废品品问诊

@@ -16,7 +16,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
     /// <summary>
     /// 车间生产模块逻辑层数据库类
     /// </summary>
-    public class PMModuleLogicDAL
+    public partial class PMModuleLogicDAL
     {
         /// <summary>
         /// Runs inside the caller's transaction, so the insert commits or rolls back with the rest

@@ -13,7 +13,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
     /// <summary>
     /// 生产管理模块数据访问逻辑类
     /// </summary>
-    public class PMModuleLogicDAL
+    public partial class PMModuleLogicDAL
     {
         #region 干修生产打卡
         /// <summary>

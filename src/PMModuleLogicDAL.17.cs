@@ -17,7 +17,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
     /// Both methods run every step in one transaction, so any failure leaves the database as it
     /// was.
     /// </summary>
-    public class PMModuleLogicDAL
+    public partial class PMModuleLogicDAL
     {
         /// <summary>
         /// Returns -99 if no valid car has this code, -98 if the car has no goods, -97 if none of

@@ -25,7 +25,7 @@ using Brisalin.LANLEVO.PRD.Library.Barcode;
 
 namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
 {
-    public class PMModuleLogicDAL
+    public partial class PMModuleLogicDAL
     {
         /// <summary>
         /// Undoes a body hand-over for one barcode inside a single transaction. It returns 0 or

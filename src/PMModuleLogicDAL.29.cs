@@ -13,7 +13,7 @@ using Oracle.DataAccess.Client;
 namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
 {
 
-    public class PMModuleLogicDAL
+    public partial class PMModuleLogicDAL
     {
         /// <summary>
         /// 注浆日报插入

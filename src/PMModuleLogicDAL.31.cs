@@ -10,7 +10,7 @@ using Oracle.DataAccess.Client;
 
 namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
 {
-    public class PMModuleLogicDAL
+    public partial class PMModuleLogicDAL
     {
         #region 新加代码
         /// <summary>

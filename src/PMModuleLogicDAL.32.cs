@@ -18,7 +18,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
     /// <summary>
     ///  生产管理数据处理类
     /// </summary>
-    public class PMModuleLogicDAL
+    public partial class PMModuleLogicDAL
     {
         #region 不良品录入
 

@@ -13,7 +13,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
     /// own transaction and commits or rolls back before returning, so calls never share a
     /// transaction.
     /// </summary>
-    public class PMModuleLogicDAL
+    public partial class PMModuleLogicDAL
     {
         /// <summary>
         /// 个人审核报废品信息。从ServerDAL 移表过来

@@ -15,7 +15,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
     /// commits or rolls it back before returning. The private helper works inside a transaction the
     /// caller owns.
     /// </summary>
-    public class PMModuleLogicDAL
+    public partial class PMModuleLogicDAL
     {
         #region 半检管理
 

@@ -17,7 +17,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
     /// Data access for the kiln car workflow. Every method runs inside the caller's transaction,
     /// and returns an error message string instead of throwing on expected failures.
     /// </summary>
-    public class PMModuleLogicDAL
+    public partial class PMModuleLogicDAL
     {
         /// <summary>
         /// 窑车信息修改

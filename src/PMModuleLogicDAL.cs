@@ -16,7 +16,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
     /// Data access for production scanning. It checks barcodes, writes production and shift data,
     /// and maintains the work-in-progress ledger within one Oracle transaction per call.
     /// </summary>
-    public class PMModuleLogicDAL
+    public partial class PMModuleLogicDAL
     {
         #region 数据交接
         /// <summary>
