@@ -2,6 +2,7 @@
 // project binds with. The work is handed on to Npgsql; see OracleCommand.cs.
 using System;
 using System.Data;
+using System.Data.Common;
 using System.Globalization;
 
 namespace Oracle.DataAccess.Client
@@ -19,7 +20,7 @@ namespace Oracle.DataAccess.Client
         Varchar2
     }
 
-    public class OracleParameter
+    public class OracleParameter : DbParameter
     {
         public OracleParameter(string parameterName, object obj)
         {
@@ -51,15 +52,28 @@ namespace Oracle.DataAccess.Client
             Direction = direction;
         }
 
-        public string ParameterName { get; set; }
+        public override string ParameterName { get; set; }
 
         public OracleDbType OracleDbType { get; set; } = OracleDbType.Varchar2;
 
-        public int Size { get; set; }
+        public override int Size { get; set; }
 
-        public ParameterDirection Direction { get; set; } = ParameterDirection.Input;
+        public override ParameterDirection Direction { get; set; } = ParameterDirection.Input;
 
-        public object Value { get; set; }
+        public override object Value { get; set; }
+
+        public override DbType DbType { get; set; } = DbType.String;
+
+        public override bool IsNullable { get; set; } = true;
+
+        public override string SourceColumn { get; set; }
+
+        public override bool SourceColumnNullMapping { get; set; }
+
+        public override void ResetDbType()
+        {
+            DbType = DbType.String;
+        }
 
         /// <summary>The name as PostgreSQL placeholders use it: without the leading colon.</summary>
         internal string BareName => ParameterName.TrimStart(':');

@@ -1,6 +1,7 @@
 // Stand-in for the Oracle client (Oracle.DataAccess.Client): turns the Oracle SQL that the project
 // sends into SQL that PostgreSQL 15 with orafce runs, rule by rule. String literals are left as
 // they are.
+using System;
 using System.Collections.Generic;
 using System.Text;
 using System.Text.RegularExpressions;
@@ -27,6 +28,15 @@ namespace Oracle.DataAccess.Client
         };
 
         private static readonly Regex ReturningInto = new Regex(@"\bRETURNING\s+(.+?)\s+INTO\s+(:\w+(?:\s*,\s*:\w+)*)\s*$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
+
+        private static readonly Regex RowNum = new Regex(@"\b(WHERE|AND)\s+ROWNUM\s*(<=|=|<)\s*(\d+)\s*(AND\b)?", RegexOptions.IgnoreCase);
+
+        // SELECT cols FROM (source) START WITH start CONNECT BY [NOCYCLE] child = PRIOR parent
+        private static readonly Regex ConnectBy = new Regex(
+            @"SELECT\s+(?<cols>.+?)\s+FROM\s*\((?<src>(?:[^()]|\((?:[^()]|\([^()]*\))*\))*)\)\s*START\s+WITH\s+(?<start>.+?)\s+CONNECT\s+BY\s+(?:NOCYCLE\s+)?(?<child>\w+)\s*=\s*PRIOR\s+(?<parent>\w+)",
+            RegexOptions.IgnoreCase | RegexOptions.Singleline);
+
+        private static readonly Regex ConnectByPath = new Regex(@"\bSYS_CONNECT_BY_PATH\s*\(\s*(\w+)\s*,\s*([^)]+?)\s*\)", RegexOptions.IgnoreCase);
 
         private static readonly HashSet<string> NotAnAlias = new HashSet<string>(System.StringComparer.OrdinalIgnoreCase)
         {
@@ -56,15 +66,57 @@ namespace Oracle.DataAccess.Client
                 }
                 text = text.Substring(0, returning.Index) + "RETURNING " + returning.Groups[1].Value;
             }
+            text = ConnectBy.Replace(text, HierarchicalQuery);
+            text = LimitRowNum(text);
             text = AliasSubqueries(text);
             return Masked.Replace(text, m => literals[int.Parse(m.Groups[1].Value)]);
+        }
+
+        /// <summary>
+        /// A hierarchical query as a recursive one: each row joins the rows whose child column equals
+        /// its parent column, a node is not visited twice on one path (NOCYCLE), and
+        /// SYS_CONNECT_BY_PATH is the path of the rows from the start.
+        /// </summary>
+        private static string HierarchicalQuery(Match m)
+        {
+            Match path = ConnectByPath.Match(m.Groups["cols"].Value);
+            string pathColumn = path.Success ? path.Groups[1].Value : m.Groups["child"].Value;
+            string separator = path.Success ? path.Groups[2].Value : "'/'";
+            string child = m.Groups["child"].Value, parent = m.Groups["parent"].Value, source = m.Groups["src"].Value;
+            return "WITH RECURSIVE connect_by AS (SELECT connect_by_source.*, " + separator + " || connect_by_source." + pathColumn
+                + " AS connect_by_path, ARRAY[connect_by_source." + child + "] AS connect_by_seen FROM (" + source + ") connect_by_source WHERE " + m.Groups["start"].Value
+                + " UNION ALL SELECT connect_by_source.*, connect_by.connect_by_path || " + separator + " || connect_by_source." + pathColumn
+                + ", connect_by.connect_by_seen || connect_by_source." + child + " FROM (" + source + ") connect_by_source JOIN connect_by ON connect_by_source." + child
+                + " = connect_by." + parent + " WHERE NOT connect_by_source." + child + " = ANY (connect_by.connect_by_seen)) SELECT "
+                + ConnectByPath.Replace(m.Groups["cols"].Value, "connect_by_path") + " FROM connect_by";
+        }
+
+        /// <summary>
+        /// "WHERE/AND ROWNUM &lt;= n" becomes a LIMIT at the end of the same query level.
+        /// </summary>
+        private static string LimitRowNum(string text)
+        {
+            for (Match m = RowNum.Match(text); m.Success; m = RowNum.Match(text))
+            {
+                int limit = int.Parse(m.Groups[3].Value) - (m.Groups[2].Value == "<" ? 1 : 0);
+                bool where = m.Groups[1].Value.Equals("WHERE", StringComparison.OrdinalIgnoreCase);
+                string keep = where && m.Groups[4].Success ? "WHERE " : (!where && m.Groups[4].Success ? "AND " : " ");
+                int end = m.Index + m.Length, depth = 0;
+                while (end < text.Length && !(text[end] == ')' && depth == 0))
+                {
+                    depth += text[end] == '(' ? 1 : text[end] == ')' ? -1 : 0;
+                    end++;
+                }
+                text = text.Substring(0, m.Index) + keep + text.Substring(m.Index + m.Length, end - m.Index - m.Length) + " LIMIT " + limit + text.Substring(end);
+            }
+            return text;
         }
 
         /// <summary>Oracle allows a subquery in FROM without an alias; PostgreSQL 15 does not.</summary>
         private static string AliasSubqueries(string text)
         {
             StringBuilder sb = new StringBuilder(text);
-            Regex from = new Regex(@"\b(FROM|JOIN)\s*\(\s*SELECT\b", RegexOptions.IgnoreCase);
+            Regex from = new Regex(@"\b(FROM|JOIN)\s*\(\s*(SELECT|WITH)\b", RegexOptions.IgnoreCase);
             int n = 0;
             for (Match m = from.Match(sb.ToString()); m.Success; m = from.Match(sb.ToString(), m.Index + m.Length))
             {

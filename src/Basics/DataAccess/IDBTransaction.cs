@@ -26,16 +26,16 @@ namespace Brisalin.LANLEVO.PRD.Basics.DataAccess
 
         void Rollback();
 
-        int ExecuteNonQuery(string sql, params OracleParameter[] parameters);
+        int ExecuteNonQuery(string sql, params IDataParameter[] parameters);
 
-        DataSet GetSqlResultToDs(string sql, params OracleParameter[] parameters);
+        DataSet GetSqlResultToDs(string sql, params IDataParameter[] parameters);
 
-        DataTable GetSqlResultToDt(string sql, params OracleParameter[] parameters);
+        DataTable GetSqlResultToDt(string sql, params IDataParameter[] parameters);
 
-        string GetSqlResultToStr(string sql, params OracleParameter[] parameters);
+        string GetSqlResultToStr(string sql, params IDataParameter[] parameters);
 
-        object GetSqlResultToObj(string sql, params OracleParameter[] parameters);
+        object GetSqlResultToObj(string sql, params IDataParameter[] parameters);
 
-        DataSet ExecStoredProcedure(string procedureName, params OracleParameter[] parameters);
+        DataSet ExecStoredProcedure(string procedureName, params IDataParameter[] parameters);
     }
 }

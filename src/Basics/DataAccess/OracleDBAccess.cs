@@ -56,35 +56,35 @@ namespace Brisalin.LANLEVO.PRD.Basics.DataAccess
             transaction = null;
         }
 
-        public int ExecuteNonQuery(string sql, params OracleParameter[] parameters)
+        public int ExecuteNonQuery(string sql, params IDataParameter[] parameters)
         {
             return CreateCommand(sql, parameters).ExecuteNonQuery();
         }
 
-        public DataSet GetSqlResultToDs(string sql, params OracleParameter[] parameters)
+        public DataSet GetSqlResultToDs(string sql, params IDataParameter[] parameters)
         {
             DataSet ds = new DataSet();
             new OracleDataAdapter(CreateCommand(sql, parameters)).Fill(ds);
             return ds;
         }
 
-        public DataTable GetSqlResultToDt(string sql, params OracleParameter[] parameters)
+        public DataTable GetSqlResultToDt(string sql, params IDataParameter[] parameters)
         {
             return GetSqlResultToDs(sql, parameters).Tables[0];
         }
 
-        public string GetSqlResultToStr(string sql, params OracleParameter[] parameters)
+        public string GetSqlResultToStr(string sql, params IDataParameter[] parameters)
         {
             object result = GetSqlResultToObj(sql, parameters);
             return result == null ? null : result.ToString();
         }
 
-        public object GetSqlResultToObj(string sql, params OracleParameter[] parameters)
+        public object GetSqlResultToObj(string sql, params IDataParameter[] parameters)
         {
             return CreateCommand(sql, parameters).ExecuteScalar();
         }
 
-        public DataSet ExecStoredProcedure(string procedureName, params OracleParameter[] parameters)
+        public DataSet ExecStoredProcedure(string procedureName, params IDataParameter[] parameters)
         {
             OracleCommand command = CreateCommand(procedureName, parameters);
             command.CommandType = CommandType.StoredProcedure;
@@ -93,7 +93,7 @@ namespace Brisalin.LANLEVO.PRD.Basics.DataAccess
             return ds;
         }
 
-        private OracleCommand CreateCommand(string sql, OracleParameter[] parameters)
+        private OracleCommand CreateCommand(string sql, IDataParameter[] parameters)
         {
             OracleCommand command = new OracleCommand(sql, connection) { Transaction = transaction };
             if (parameters != null)
