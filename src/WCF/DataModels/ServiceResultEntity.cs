@@ -1,5 +1,5 @@
 using System.Data;
-using Brisalin.LANLEVO.PRD.Basics.BaseResources.Constant;
+using static Brisalin.LANLEVO.PRD.Basics.BaseResources.Constant;
 
 namespace Brisalin.LANLEVO.PRD.WCF.DataModels
 {
