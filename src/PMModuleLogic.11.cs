@@ -5,8 +5,6 @@ using Brisalin.LANLEVO.PRD.Basics.DataAccess;
 using Oracle.DataAccess.Client;
 using Brisalin.LANLEVO.PRD.Basics.BaseResources.Constant;
 using Brisalin.LANLEVO.PRD.Basics.BaseResources;
-using Brisalin.LANLEVO.PRD.Basics.DataAccess.Subsection;
-using Brisalin.LANLEVO.PRD.Service.ComLogic;
 using Brisalin.LANLEVO.PRD.WCF.DataModels;
 
 

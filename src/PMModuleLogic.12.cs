@@ -7,7 +7,6 @@ using Oracle.DataAccess.Client;
 using Brisalin.LANLEVO.PRD.Service.DataModels;
 using Brisalin.LANLEVO.PRD.Basics.BaseResources;
 using Brisalin.LANLEVO.PRD.Basics.Library;
-using Brisalin.LANLEVO.PRD.Basics.CommonModuleLogic;
 
 namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
 {

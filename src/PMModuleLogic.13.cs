@@ -6,8 +6,6 @@ using Brisalin.LANLEVO.PRD.Basics.DataAccess;
 using Brisalin.LANLEVO.PRD.Basics.BaseResources;
 using Brisalin.LANLEVO.PRD.WCF.DataModels;
 using Brisalin.LANLEVO.PRD.Service.DataModels;
-using Brisalin.LANLEVO.PRD.Service.CommonModuleLogic.BusinessLogic;
-using Brisalin.LANLEVO.PRD.Basics.BaseResources.Common.ExceptionHelper;
 using Oracle.DataAccess.Client;
 using Brisalin.LANLEVO.PRD.Basics.BaseResources.Constant;
 

@@ -6,7 +6,6 @@ using System.Data;
 using Brisalin.LANLEVO.PRD.WCF.DataModels;
 using System.Data.Common;
 using Oracle.DataAccess.Client;
-using Brisalin.LANLEVO.PRD.WCF.DataModels.PMModule;
 
 namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
 {

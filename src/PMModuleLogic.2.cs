@@ -7,7 +7,6 @@ using System.Drawing;
 using Oracle.DataAccess.Client;
 using Brisalin.LANLEVO.PRD.Service.DataModels;
 using Brisalin.LANLEVO.PRD.WCF.DataModels;
-using Brisalin.LANLEVO.PRD.WCF.DataModels.PMModule;
 
 namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
 {

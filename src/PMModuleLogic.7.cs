@@ -2,17 +2,12 @@ using System;
 using System.Linq;
 using System.Text;
 using Brisalin.LANLEVO.PRD.Basics.DataAccess;
-using Brisalin.LANLEVO.PRD.WCF.DataModels.PMModule;
 using System.Data;
 using Oracle.DataAccess.Client;
-using Brisalin.LANLEVO.PRD.Service.Print;
 using Brisalin.LANLEVO.PRD.Service.DataModels;
 using Brisalin.LANLEVO.PRD.Service.CommonModuleLogic;
 using Brisalin.LANLEVO.PRD.WCF.DataModels;
-using Brisalin.LANLEVO.PRD.WCF.DataModels.BaseData.PCModule;
 using System.Data.Common;
-using Brisalin.LANLEVO.PRD.Service.DataModels.WorkMonitor2;
-using Brisalin.LANLEVO.PRD.Service.DataModels.WIPModule;
 
 
 namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic

@@ -1,4 +1,3 @@
-using Brisalin.LANLEVO.PRD.WCF.DataModels.PMModule;
 using Brisalin.LANLEVO.PRD.WCF.DataModels;
 using System;
 using System.Linq;

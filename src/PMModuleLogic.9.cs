@@ -2,18 +2,10 @@ using System;
 using System.Data;
 using System.Linq;
 using Brisalin.LANLEVO.PRD.Basics.BaseResources.Constant;
-using Brisalin.LANLEVO.PRD.Basics.BaseResources.Resources;
-using Brisalin.LANLEVO.PRD.Basics.CommonModuleLogic;
 using Brisalin.LANLEVO.PRD.Basics.DataAccess;
 using Brisalin.LANLEVO.PRD.Basics.Library;
 using Brisalin.LANLEVO.PRD.Service.DataModels;
-using Brisalin.LANLEVO.PRD.Service.WCFDataModels;
 using Oracle.DataAccess.Client;
-using Brisalin.LANLEVO.PRD.Service.Contracts.PMContracts;
-using Brisalin.LANLEVO.PRD.Basics.ComLog;
-using Brisalin.LANLEVO.PRD.Service.DataModels.BasicInfo;
-using Brisalin.LANLEVO.PRD.Service.DataModels.Interface;
-using Brisalin.LANLEVO.PRD.Basics.ThreeLayerManager;
 
 namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
 {

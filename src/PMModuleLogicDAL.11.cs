@@ -7,7 +7,6 @@ using Brisalin.LANLEVO.PRD.Service.CommonModuleLogic;
 using Brisalin.LANLEVO.PRD.Service.DataModels;
 using WCFDataModels = Brisalin.LANLEVO.PRD.WCF.DataModels;
 using Brisalin.LANLEVO.PRD.WCF.DataModels;
-using Brisalin.LANLEVO.PRD.WCF.DataModels.PM;
 using Brisalin.LANLEVO.PRD.Basics.DataAccess;
 
 

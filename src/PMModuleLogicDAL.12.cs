@@ -5,7 +5,6 @@ using Brisalin.LANLEVO.PRD.Service.DataModels;
 using Oracle.DataAccess.Client;
 using Brisalin.LANLEVO.PRD.Basics.BaseResources;
 using Brisalin.LANLEVO.PRD.WCF.DataModels;
-using Brisalin.LANLEVO.PRD.WCF.DataModels.WCFConstant;
 using Brisalin.LANLEVO.PRD.Service.CommonModuleLogic;
 
 namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic

@@ -3,11 +3,7 @@ using System.Data;
 using Brisalin.LANLEVO.PRD.Basics.DataAccess;
 using Oracle.DataAccess.Client;
 using Brisalin.LANLEVO.PRD.Basics.Library;
-using Brisalin.LANLEVO.PRD.Basics.WCFDataModels;
 using Brisalin.LANLEVO.PRD.Service.DataModels;
-using Brisalin.LANLEVO.PRD.Basics.Language;
-using Brisalin.LANLEVO.PRD.PMModuleLogic;
-using Brisalin.LANLEVO.PRD.CommonModuleLogic;
 
 
 namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic

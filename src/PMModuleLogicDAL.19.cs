@@ -11,10 +11,7 @@ using System.Data;
 using Oracle.DataAccess.Client;
 using Brisalin.LANLEVO.PRD.WCF.DataModels;
 using Brisalin.LANLEVO.PRD.Service.DataModels;
-using Brisalin.LANLEVO.PRD.Basics.Utilitys;
 using Brisalin.LANLEVO.PRD.Basics.BaseResources;
-using Brisalin.LANLEVO.PRD.WCF.CommonModuleLogic;
-using Brisalin.LANLEVO.PRD.Service.PMModuleLogic.Manager;
 using Brisalin.LANLEVO.PRD.Service.CommonModuleLogic;
 
 namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic

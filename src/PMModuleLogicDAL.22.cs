@@ -7,21 +7,13 @@ using System.Data;
 
 using Oracle.DataAccess.Client;
 
-using Brisalin.LANLEVO.PRD.Application.BasicBusinesses.CommonModule.Logic;
-using Brisalin.LANLEVO.PRD.Application.BasicBusinesses.PMModule.DataModels;
-using Brisalin.LANLEVO.PRD.Basics.Exceptions;
 using Brisalin.LANLEVO.PRD.Basics.BaseResources;
-using Brisalin.LANLEVO.PRD.Basics.BaseResources.Enums;
-using Brisalin.LANLEVO.PRD.Basics.BaseResources.Lang;
 using Brisalin.LANLEVO.PRD.Basics.BaseResources.Constant;
-using Brisalin.LANLEVO.PRD.Basics.Utils;
 using Brisalin.LANLEVO.PRD.WCF.DataModels;
 using Brisalin.LANLEVO.PRD.Service.DataModels;
 
-using Brisalin.LANLEVO.PRD.Library.ReportHelper;
 using Brisalin.LANLEVO.PRD.Basics.DataAccess;
 
-using Brisalin.LANLEVO.PRD.Library.Barcode;
 
 namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
 {

@@ -4,12 +4,9 @@ using Oracle.DataAccess.Client;
 using System.Data;
 using Brisalin.LANLEVO.PRD.Basics.DataAccess;
 using Brisalin.LANLEVO.PRD.Basics.BaseResources;
-using Brisalin.LANLEVO.PRD.Service.ErrorRecording;
-using Brisalin.LANLEVO.PRD.Service.Library;
 using Brisalin.LANLEVO.PRD.Service.CommonModuleLogic;
 using Brisalin.LANLEVO.PRD.WCF.DataModels;
 using System.Drawing.Printing;
-using Brisalin.LANLEVO.PRD.Service.EnumExtend;
 
 namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
 {

@@ -4,12 +4,9 @@ using System.Linq;
 using Oracle.DataAccess.Client;
 using Brisalin.LANLEVO.PRD.Basics;
 using Brisalin.LANLEVO.PRD.Basics.DataAccess;
-using Brisalin.LANLEVO.PRD.Basics.Logic;
-using Master = Brisalin.LANLEVO.PRD.Basics.MasterClient;
 using Brisalin.LANLEVO.PRD.WCF.DataModels;
 using Brisalin.LANLEVO.PRD.Service.DataModels;
 using Brisalin.LANLEVO.PRD.Service.CommonModuleLogic;
-using Brisalin.LANLEVO.PRD.Basics.DataInit;
 using Brisalin.LANLEVO.PRD.Basics.BaseResources;
 
 namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic

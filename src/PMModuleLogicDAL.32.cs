@@ -8,8 +8,6 @@ using Oracle.DataAccess.Client;
 
 using Brisalin.LANLEVO.PRD.Basics.DataAccess;
 using Brisalin.LANLEVO.PRD.WCF.DataModels;
-using Brisalin.LANLEVO.PRD.Basics.Enums;
-using Brisalin.LANLEVO.PRD.Basics.FunLibrary;
 using Brisalin.LANLEVO.PRD.Service.DataModels;
 using Brisalin.LANLEVO.PRD.Service.CommonModuleLogic;
 

@@ -1,14 +1,8 @@
 using BaseResources = Brisalin.LANLEVO.PRD.Basics.BaseResources;
-using Brisalin.LANLEVO.PRD.Basics.CommonHelper;
 using Brisalin.LANLEVO.PRD.Basics.DataAccess;
 using Brisalin.LANLEVO.PRD.Service.DataModels;
 using Brisalin.LANLEVO.PRD.WCF.DataModels;
-using Brisalin.LANLEVO.PRD.Service.AuthenticationManagerMainLogic;
-using Brisalin.LANLEVO.PRD.Service.BasicDataMainLogic;
-using Brisalin.LANLEVO.PRD.Service.ProductionManagementLogic;
-using Brisalin.LANLEVO.PRD.Service.ReportAnalysisMainLogic;
 using System;
-using Brisalin.LANLEVO.PRD.Service.CommonPrdMainLogic;
 using Oracle.DataAccess.Client;
 using System.Data;
 

@@ -7,7 +7,6 @@ using Brisalin.LANLEVO.PRD.Basics.DataAccess;
 using Brisalin.LANLEVO.PRD.WCF.DataModels;
 using Brisalin.LANLEVO.PRD.Service.CommonModuleLogic;
 using Brisalin.LANLEVO.PRD.Service.DataModels;
-using Brisalin.LANLEVO.PRD.Service.DataModels.FormatEntity;
 using Brisalin.LANLEVO.PRD.Basics.BaseResources;
 
 

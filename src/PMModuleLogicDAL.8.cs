@@ -3,15 +3,10 @@ using System.Collections.Generic;
 using System.Data;
 using Brisalin.LANLEVO.PRD.Service.DataModels;
 using Brisalin.LANLEVO.PRD.WCF.DataModels;
-using Brisalin.LANLEVO.PRD.WCF.DataModels.WhiteWareCostItem;
 using Brisalin.LANLEVO.PRD.Basics.Library;
-using Brisalin.LANLEVO.PRD.Basics.ComModuleLogic;
 using Brisalin.LANLEVO.PRD.Basics.BaseResources;
 using Oracle.DataAccess.Client;
-using Brisalin.LANLEVO.PRD.WCF.DataModels.Attendance;
-using Brisalin.LANLEVO.PRD.Service.DataModels.LIMSPACKING;
 using Brisalin.LANLEVO.PRD.Basics.DataAccess;
-using Brisalin.LANLEVO.PRD.Basics.BaseResources.Enum;
 
 
 namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
