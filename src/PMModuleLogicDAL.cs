@@ -94,11 +94,11 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
                         //pda单点交接
                         if (procedure.NodeType == ProcedureNodeType.PROCEDURE_EXIT)
                         {
-                            result = CheckBarcodeDeliverMudSinglePoint(procedureID, barcodeTable.Rows[0]["barcode"].ToString(), sUserInfo, ref groutingDailyDetailId);
+                            result = PMModuleLogic.CheckBarcodeDeliverMudSinglePoint(procedureID, barcodeTable.Rows[0]["barcode"].ToString(), sUserInfo, ref groutingDailyDetailId);
                         }
                         else
                         {
-                            result = CheckBarcodeSinglePoint(procedureID, barcodeTable.Rows[0]["barcode"].ToString(), sUserInfo);
+                            result = PMModuleLogic.CheckBarcodeSinglePoint(procedureID, barcodeTable.Rows[0]["barcode"].ToString(), sUserInfo);
                         }
                         if (result != null)
                         {
@@ -132,11 +132,11 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
                         //pda单点交接
                         if (procedure.NodeType == ProcedureNodeType.PROCEDURE_EXIT)
                         {
-                            result = CheckBarcodeDeliverMudSinglePoint(procedureID, barcodeTable.Rows[0]["barcode"].ToString(), sUserInfo, ref groutingDailyDetailId);
+                            result = PMModuleLogic.CheckBarcodeDeliverMudSinglePoint(procedureID, barcodeTable.Rows[0]["barcode"].ToString(), sUserInfo, ref groutingDailyDetailId);
                         }
                         else
                         {
-                            result = CheckBarcodeSinglePoint(procedureID, barcodeTable.Rows[0]["barcode"].ToString(), sUserInfo);
+                            result = PMModuleLogic.CheckBarcodeSinglePoint(procedureID, barcodeTable.Rows[0]["barcode"].ToString(), sUserInfo);
                         }
                         if (result != null)
                         {
