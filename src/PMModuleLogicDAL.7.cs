@@ -409,7 +409,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
             OutSpecialRepairflag = SpecialRepairflag1;
             if (ret != 1)
             {
-                return String.Format(BaseResources.Messages.MSG_CMN_W001, "条码", "保存");
+                return String.Format(Basics.BaseResources.Messages.MSG_CMN_W001, "条码", "保存");
             }
 
             // A null return means success. Any non-null string is a message for the caller to
@@ -567,7 +567,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
             // method returns the common save warning instead of null.
             if (ret == 0)
             {
-                return String.Format(BaseResources.Messages.MSG_CMN_W001, "条码", "保存");
+                return String.Format(Basics.BaseResources.Messages.MSG_CMN_W001, "条码", "保存");
             }
 
             return null;
