@@ -16,7 +16,7 @@ WebApplicationBuilder builder = WebApplication.CreateBuilder(args);
 WebApplication app = builder.Build();
 DataManager.ConnectionString = app.Configuration["ConnectionString"];
 
-Type[] classes = { typeof(PMModuleLogicNew) };
+Type[] classes = { typeof(PMModuleLogic), typeof(PMModuleLogicDAL), typeof(PMModuleLogicNew) };
 JsonSerializer serializer = JsonSerializer.CreateDefault();
 
 app.MapPost("/{cls}/{method}", async (string cls, string method, HttpRequest request) =>

@@ -7,7 +7,7 @@ using Oracle.DataAccess.Client;
 using Brisalin.LANLEVO.PRD.Service.DataModels;
 using Brisalin.LANLEVO.PRD.WCF.DataModels;
 using Brisalin.LANLEVO.PRD.Basics.BaseResources;
-using Brisalin.LANLEVO.PRD.Basics.BaseResources.Constant;
+using static Brisalin.LANLEVO.PRD.Basics.BaseResources.Constant;
 namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
 {
     /// <summary>
