@@ -14,4 +14,6 @@ psql_pg "-tAc \"SELECT 1 FROM pg_roles WHERE rolname='backend'\"" | grep -q 1 \
 psql_pg "-c \"DROP DATABASE IF EXISTS $db WITH (FORCE)\""
 psql_pg "-c \"CREATE DATABASE $db OWNER backend\""
 psql_pg "-d $db -c \"CREATE EXTENSION orafce\""
-PGPASSWORD=backend psql -v ON_ERROR_STOP=1 -q -h 127.0.0.1 -U backend -d "$db" -f db/schema.sql
+for f in stubs/oracle-compat.sql db/schema.sql; do
+    PGPASSWORD=backend psql -v ON_ERROR_STOP=1 -q -h 127.0.0.1 -U backend -d "$db" -f "$f"
+done

@@ -92,7 +92,7 @@ namespace Oracle.DataAccess.Client
             NpgsqlCommand cmd = new NpgsqlCommand(sql, Connection.Inner, Transaction?.Inner);
             foreach (OracleParameter p in Parameters)
             {
-                cmd.Parameters.Add(new NpgsqlParameter(p.BareName, NpgsqlDbType.Unknown) { Value = p.ServerValue });
+                cmd.Parameters.Add(ToServer(p, new NpgsqlParameter { ParameterName = p.BareName }));
             }
             if (Transaction == null)
             {
@@ -143,6 +143,7 @@ namespace Oracle.DataAccess.Client
                 NpgsqlCommand cmd = new NpgsqlCommand(sql, Connection.Inner, tx.Inner);
                 foreach (OracleParameter p in inputs.Concat(outputs.Where(x => x.Direction == ParameterDirection.InputOutput)))
                 {
+                    // untyped, so that each takes the type the procedure declares
                     cmd.Parameters.Add(new NpgsqlParameter { NpgsqlDbType = NpgsqlDbType.Unknown, Value = p.ServerValue });
                 }
                 object[] values = new object[outputs.Count];
@@ -195,6 +196,26 @@ namespace Oracle.DataAccess.Client
             {
                 own?.Dispose();
             }
+        }
+
+        /// <summary>
+        /// A number goes as a number; anything else as untyped text that PostgreSQL converts to
+        /// the type the statement needs, as Oracle converts implicitly.
+        /// </summary>
+        private static NpgsqlParameter ToServer(OracleParameter p, NpgsqlParameter target)
+        {
+            object v = p.Value is OracleValue ov ? ov.Value : p.Value;
+            if (v is int || v is long || v is short || v is decimal || v is double || v is float)
+            {
+                target.NpgsqlDbType = NpgsqlDbType.Numeric;
+                target.Value = Convert.ToDecimal(v);
+            }
+            else
+            {
+                target.NpgsqlDbType = NpgsqlDbType.Unknown;
+                target.Value = p.ServerValue;
+            }
+            return target;
         }
 
         /// <summary>Oracle hands back unquoted column names in upper case.</summary>

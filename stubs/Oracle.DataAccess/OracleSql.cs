@@ -22,6 +22,8 @@ namespace Oracle.DataAccess.Client
             (new Regex(@"\bSYSDATE\b(?!\s*\()", RegexOptions.IgnoreCase), "sysdate()"),
             (new Regex(@"\bSYSTIMESTAMP\b(?!\s*\()", RegexOptions.IgnoreCase), "LOCALTIMESTAMP"),
             (new Regex(@"\bMINUS\b", RegexOptions.IgnoreCase), "EXCEPT"),
+            // DELETE table ... (FROM is optional in Oracle)
+            (new Regex(@"^\s*DELETE\s+(?!FROM\b)", RegexOptions.IgnoreCase), "DELETE FROM "),
             // LISTAGG(x, sep) WITHIN GROUP (ORDER BY y)
             (new Regex(@"\bLISTAGG\s*\(((?:[^()]|\((?:[^()]|\([^()]*\))*\))*?),\s*(\S+?)\s*\)\s*WITHIN\s+GROUP\s*\(\s*(ORDER\s+BY[^()]*)\)", RegexOptions.IgnoreCase),
                 "string_agg(($1)::text, $2 $3)"),
@@ -37,6 +39,8 @@ namespace Oracle.DataAccess.Client
             RegexOptions.IgnoreCase | RegexOptions.Singleline);
 
         private static readonly Regex ConnectByPath = new Regex(@"\bSYS_CONNECT_BY_PATH\s*\(\s*(\w+)\s*,\s*([^)]+?)\s*\)", RegexOptions.IgnoreCase);
+
+        private static readonly Regex UpdateAlias = new Regex(@"^\s*UPDATE\s+\w+\s+(?!SET\b)(\w+)\s+SET\b", RegexOptions.IgnoreCase);
 
         private static readonly HashSet<string> NotAnAlias = new HashSet<string>(System.StringComparer.OrdinalIgnoreCase)
         {
@@ -66,10 +70,27 @@ namespace Oracle.DataAccess.Client
                 }
                 text = text.Substring(0, returning.Index) + "RETURNING " + returning.Groups[1].Value;
             }
+            text = UpdateSetTargets(text);
             text = ConnectBy.Replace(text, HierarchicalQuery);
             text = LimitRowNum(text);
             text = AliasSubqueries(text);
             return Masked.Replace(text, m => literals[int.Parse(m.Groups[1].Value)]);
+        }
+
+        /// <summary>
+        /// "UPDATE table t SET t.col = ...": PostgreSQL takes the SET targets without the alias.
+        /// </summary>
+        private static string UpdateSetTargets(string text)
+        {
+            Match m = UpdateAlias.Match(text);
+            if (!m.Success)
+            {
+                return text;
+            }
+            Regex target = new Regex(@"(\bSET\s+|,\s*)" + m.Groups[1].Value + @"\s*\.\s*(\w+\s*=)", RegexOptions.IgnoreCase);
+            Match where = Regex.Match(text, @"\bWHERE\b", RegexOptions.IgnoreCase);
+            int end = where.Success ? where.Index : text.Length;
+            return target.Replace(text.Substring(0, end), "$1$2") + text.Substring(end);
         }
 
         /// <summary>
