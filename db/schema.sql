@@ -1653,3 +1653,61 @@ $$;
 
 CREATE TRIGGER TRG_PM_UsedBarCode_Insert BEFORE INSERT ON TP_PM_UsedBarCode
     FOR EACH ROW EXECUTE FUNCTION TRG_PM_UsedBarCode_Insert();
+
+-- Job: temperature and humidity records
+-- 温湿度记录（本人所记）：In_RecordID 取一条记录；In_InsertTime 取同一统一时间录入的整表记录；
+-- In_PurviewType 给出时只取该权限类型下用户可见的温湿度计（PurviewID 为 -1 表示全部）。
+CREATE OR REPLACE PROCEDURE PRO_PM_GetCelsiusRecord(
+    In_RecordID NUMERIC, In_PurviewType NUMERIC, In_AccountID NUMERIC, In_ThermometerID NUMERIC,
+    In_ThermometerCode VARCHAR, In_RecorderID NUMERIC, In_RecordDateS DATE, In_RecordDateE DATE,
+    In_Remarks VARCHAR, In_ManagerName VARCHAR, In_InsertTime DATE, INOUT Out_Result REFCURSOR)
+LANGUAGE plpgsql
+AS $$
+BEGIN
+    OPEN Out_Result FOR
+    SELECT cr.RecordID, cr.ThermometerID, t.ThermometerCode, t.ManagerName, cr.RecordDate,
+           cr.Celsius, cr.Humidity, cr.Remarks, cr.RecorderID, u.UserName AS RecorderName
+      FROM TP_PM_CelsiusRecord cr
+     INNER JOIN TP_MST_Thermometer t ON t.ThermometerID = cr.ThermometerID
+      LEFT JOIN TP_MST_User u ON u.UserID = cr.RecorderID
+     WHERE cr.AccountID = In_AccountID
+       AND cr.ValueFlag = '1'
+       AND cr.RecorderID = In_RecorderID
+       AND (In_RecordID IS NULL OR cr.RecordID = In_RecordID)
+       AND (In_ThermometerID IS NULL OR cr.ThermometerID = In_ThermometerID)
+       AND (In_ThermometerCode IS NULL OR t.ThermometerCode LIKE '%' || In_ThermometerCode || '%')
+       AND (In_RecordDateS IS NULL OR cr.RecordDate >= In_RecordDateS)
+       AND (In_RecordDateE IS NULL OR cr.RecordDate < trunc(In_RecordDateE) + 1)
+       AND (In_Remarks IS NULL OR cr.Remarks LIKE '%' || In_Remarks || '%')
+       AND (In_ManagerName IS NULL OR t.ManagerName LIKE '%' || In_ManagerName || '%')
+       AND (In_InsertTime IS NULL OR cr.RecordDate = In_InsertTime)
+       AND (In_PurviewType IS NULL OR EXISTS (SELECT 1 FROM TP_MST_UserPurview up
+             WHERE up.UserID = In_RecorderID AND up.PurviewType = In_PurviewType
+               AND (up.PurviewID = -1 OR up.PurviewID = cr.ThermometerID)))
+     ORDER BY cr.RecordDate DESC, t.ThermometerCode;
+END;
+$$;
+
+-- 温湿度记录查看（帐套内全部记录人）：只查最近 In_Days 天的记录（In_Days 为空则不限天数）。
+CREATE OR REPLACE PROCEDURE PRO_PM_GetCelsiusRecordView(
+    In_AccountID NUMERIC, In_LookerID NUMERIC, In_ThermometerCode VARCHAR, In_RecordDateS DATE,
+    In_RecordDateE DATE, In_Remarks VARCHAR, In_Days VARCHAR, INOUT Out_Result REFCURSOR)
+LANGUAGE plpgsql
+AS $$
+BEGIN
+    OPEN Out_Result FOR
+    SELECT cr.RecordID, t.ThermometerCode, t.ManagerName, cr.RecordDate, cr.Celsius, cr.Humidity,
+           cr.Remarks, u.UserName AS RecorderName
+      FROM TP_PM_CelsiusRecord cr
+     INNER JOIN TP_MST_Thermometer t ON t.ThermometerID = cr.ThermometerID
+      LEFT JOIN TP_MST_User u ON u.UserID = cr.RecorderID
+     WHERE cr.AccountID = In_AccountID
+       AND cr.ValueFlag = '1'
+       AND (In_Days IS NULL OR cr.RecordDate >= trunc(sysdate()) - to_number(In_Days))
+       AND (In_ThermometerCode IS NULL OR t.ThermometerCode LIKE '%' || In_ThermometerCode || '%')
+       AND (In_RecordDateS IS NULL OR cr.RecordDate >= In_RecordDateS)
+       AND (In_RecordDateE IS NULL OR cr.RecordDate < trunc(In_RecordDateE) + 1)
+       AND (In_Remarks IS NULL OR cr.Remarks LIKE '%' || In_Remarks || '%')
+     ORDER BY t.ThermometerCode, cr.RecordDate DESC;
+END;
+$$;
