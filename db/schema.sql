@@ -1182,7 +1182,7 @@ CREATE TABLE TP_PM_ProgressRAP (
     Auditor NUMERIC,
     AuditStatus NUMERIC,
     CreateUserID NUMERIC,
-    OPTimeStamp DATE DEFAULT sysdate(),
+    OPTimeStamp TIMESTAMP DEFAULT sysdate(),
     RAPAmount NUMERIC,
     RAPDate DATE,
     RAPType NUMERIC,
@@ -1711,3 +1711,47 @@ BEGIN
      ORDER BY t.ThermometerCode, cr.RecordDate DESC;
 END;
 $$;
+
+-- Job: piece-rate (RAP) records
+-- 管理员查询个人工资报表（员工进度奖惩）：条件为空则不作筛选；in_sIDList 为逗号分隔的 RAPID 列表。
+CREATE OR REPLACE PROCEDURE PRO_PM_StaffProgressRAP(
+    in_accountID NUMERIC, in_staffID NUMERIC, in_rapType NUMERIC, in_startRAPDate DATE,
+    in_endRAPDate DATE, in_startRAPAmount NUMERIC, in_endRAPAmount NUMERIC, in_auditStatus NUMERIC,
+    in_settlementFlag CHAR, in_valueFlag CHAR, in_sIDList VARCHAR, INOUT out_result REFCURSOR)
+LANGUAGE plpgsql
+AS $$
+BEGIN
+    OPEN out_result FOR
+    SELECT r.RAPID, r.StaffID, s.StaffCode, s.StaffName, r.RAPType, r.Reason, r.RAPDate, r.RAPAmount,
+           r.Remarks, r.AuditStatus, r.Auditor, au.UserName AS AuditorName, r.AuditlDate, r.AccountDate,
+           r.SettlementFlag, r.ValueFlag, r.OPTimeStamp
+      FROM TP_PM_ProgressRAP r
+      LEFT JOIN TP_HR_Staff s ON s.StaffID = r.StaffID
+      LEFT JOIN TP_MST_User au ON au.UserID = r.Auditor
+     WHERE r.AccountID = in_accountID
+       AND (in_staffID IS NULL OR r.StaffID = in_staffID)
+       AND (in_rapType IS NULL OR r.RAPType = in_rapType)
+       AND (in_startRAPDate IS NULL OR r.RAPDate >= trunc(in_startRAPDate))
+       AND (in_endRAPDate IS NULL OR r.RAPDate < trunc(in_endRAPDate) + 1)
+       AND (in_startRAPAmount IS NULL OR r.RAPAmount >= in_startRAPAmount)
+       AND (in_endRAPAmount IS NULL OR r.RAPAmount <= in_endRAPAmount)
+       AND (in_auditStatus IS NULL OR r.AuditStatus = in_auditStatus)
+       AND (in_settlementFlag IS NULL OR r.SettlementFlag = in_settlementFlag)
+       AND (in_valueFlag IS NULL OR r.ValueFlag = in_valueFlag)
+       AND (in_sIDList IS NULL OR r.RAPID = ANY (string_to_array(in_sIDList, ',')::NUMERIC[]))
+     ORDER BY r.RAPDate, r.RAPID;
+END;
+$$;
+
+-- 每次修改时更新时间戳，保存、审核时按读取时的 OPTimeStamp 识别他人已改过的记录
+CREATE FUNCTION TRG_PM_ProgressRAP_Update() RETURNS TRIGGER
+LANGUAGE plpgsql
+AS $$
+BEGIN
+    NEW.OPTimeStamp := localtimestamp;
+    RETURN NEW;
+END;
+$$;
+
+CREATE TRIGGER TRG_PM_ProgressRAP_Update BEFORE UPDATE ON TP_PM_ProgressRAP
+    FOR EACH ROW EXECUTE FUNCTION TRG_PM_ProgressRAP_Update();
