@@ -1182,7 +1182,7 @@ CREATE TABLE TP_PM_ProgressRAP (
     Auditor NUMERIC,
     AuditStatus NUMERIC,
     CreateUserID NUMERIC,
-    OPTimeStamp DATE DEFAULT sysdate(),
+    OPTimeStamp TIMESTAMP DEFAULT sysdate(),
     RAPAmount NUMERIC,
     RAPDate DATE,
     RAPType NUMERIC,
@@ -1653,3 +1653,105 @@ $$;
 
 CREATE TRIGGER TRG_PM_UsedBarCode_Insert BEFORE INSERT ON TP_PM_UsedBarCode
     FOR EACH ROW EXECUTE FUNCTION TRG_PM_UsedBarCode_Insert();
+
+-- Job: temperature and humidity records
+-- 温湿度记录（本人所记）：In_RecordID 取一条记录；In_InsertTime 取同一统一时间录入的整表记录；
+-- In_PurviewType 给出时只取该权限类型下用户可见的温湿度计（PurviewID 为 -1 表示全部）。
+CREATE OR REPLACE PROCEDURE PRO_PM_GetCelsiusRecord(
+    In_RecordID NUMERIC, In_PurviewType NUMERIC, In_AccountID NUMERIC, In_ThermometerID NUMERIC,
+    In_ThermometerCode VARCHAR, In_RecorderID NUMERIC, In_RecordDateS DATE, In_RecordDateE DATE,
+    In_Remarks VARCHAR, In_ManagerName VARCHAR, In_InsertTime DATE, INOUT Out_Result REFCURSOR)
+LANGUAGE plpgsql
+AS $$
+BEGIN
+    OPEN Out_Result FOR
+    SELECT cr.RecordID, cr.ThermometerID, t.ThermometerCode, t.ManagerName, cr.RecordDate,
+           cr.Celsius, cr.Humidity, cr.Remarks, cr.RecorderID, u.UserName AS RecorderName
+      FROM TP_PM_CelsiusRecord cr
+     INNER JOIN TP_MST_Thermometer t ON t.ThermometerID = cr.ThermometerID
+      LEFT JOIN TP_MST_User u ON u.UserID = cr.RecorderID
+     WHERE cr.AccountID = In_AccountID
+       AND cr.ValueFlag = '1'
+       AND cr.RecorderID = In_RecorderID
+       AND (In_RecordID IS NULL OR cr.RecordID = In_RecordID)
+       AND (In_ThermometerID IS NULL OR cr.ThermometerID = In_ThermometerID)
+       AND (In_ThermometerCode IS NULL OR t.ThermometerCode LIKE '%' || In_ThermometerCode || '%')
+       AND (In_RecordDateS IS NULL OR cr.RecordDate >= In_RecordDateS)
+       AND (In_RecordDateE IS NULL OR cr.RecordDate < trunc(In_RecordDateE) + 1)
+       AND (In_Remarks IS NULL OR cr.Remarks LIKE '%' || In_Remarks || '%')
+       AND (In_ManagerName IS NULL OR t.ManagerName LIKE '%' || In_ManagerName || '%')
+       AND (In_InsertTime IS NULL OR cr.RecordDate = In_InsertTime)
+       AND (In_PurviewType IS NULL OR EXISTS (SELECT 1 FROM TP_MST_UserPurview up
+             WHERE up.UserID = In_RecorderID AND up.PurviewType = In_PurviewType
+               AND (up.PurviewID = -1 OR up.PurviewID = cr.ThermometerID)))
+     ORDER BY cr.RecordDate DESC, t.ThermometerCode;
+END;
+$$;
+
+-- 温湿度记录查看（帐套内全部记录人）：只查最近 In_Days 天的记录（In_Days 为空则不限天数）。
+CREATE OR REPLACE PROCEDURE PRO_PM_GetCelsiusRecordView(
+    In_AccountID NUMERIC, In_LookerID NUMERIC, In_ThermometerCode VARCHAR, In_RecordDateS DATE,
+    In_RecordDateE DATE, In_Remarks VARCHAR, In_Days VARCHAR, INOUT Out_Result REFCURSOR)
+LANGUAGE plpgsql
+AS $$
+BEGIN
+    OPEN Out_Result FOR
+    SELECT cr.RecordID, t.ThermometerCode, t.ManagerName, cr.RecordDate, cr.Celsius, cr.Humidity,
+           cr.Remarks, u.UserName AS RecorderName
+      FROM TP_PM_CelsiusRecord cr
+     INNER JOIN TP_MST_Thermometer t ON t.ThermometerID = cr.ThermometerID
+      LEFT JOIN TP_MST_User u ON u.UserID = cr.RecorderID
+     WHERE cr.AccountID = In_AccountID
+       AND cr.ValueFlag = '1'
+       AND (In_Days IS NULL OR cr.RecordDate >= trunc(sysdate()) - to_number(In_Days))
+       AND (In_ThermometerCode IS NULL OR t.ThermometerCode LIKE '%' || In_ThermometerCode || '%')
+       AND (In_RecordDateS IS NULL OR cr.RecordDate >= In_RecordDateS)
+       AND (In_RecordDateE IS NULL OR cr.RecordDate < trunc(In_RecordDateE) + 1)
+       AND (In_Remarks IS NULL OR cr.Remarks LIKE '%' || In_Remarks || '%')
+     ORDER BY t.ThermometerCode, cr.RecordDate DESC;
+END;
+$$;
+
+-- Job: piece-rate (RAP) records
+-- 管理员查询个人工资报表（员工进度奖惩）：条件为空则不作筛选；in_sIDList 为逗号分隔的 RAPID 列表。
+CREATE OR REPLACE PROCEDURE PRO_PM_StaffProgressRAP(
+    in_accountID NUMERIC, in_staffID NUMERIC, in_rapType NUMERIC, in_startRAPDate DATE,
+    in_endRAPDate DATE, in_startRAPAmount NUMERIC, in_endRAPAmount NUMERIC, in_auditStatus NUMERIC,
+    in_settlementFlag CHAR, in_valueFlag CHAR, in_sIDList VARCHAR, INOUT out_result REFCURSOR)
+LANGUAGE plpgsql
+AS $$
+BEGIN
+    OPEN out_result FOR
+    SELECT r.RAPID, r.StaffID, s.StaffCode, s.StaffName, r.RAPType, r.Reason, r.RAPDate, r.RAPAmount,
+           r.Remarks, r.AuditStatus, r.Auditor, au.UserName AS AuditorName, r.AuditlDate, r.AccountDate,
+           r.SettlementFlag, r.ValueFlag, r.OPTimeStamp
+      FROM TP_PM_ProgressRAP r
+      LEFT JOIN TP_HR_Staff s ON s.StaffID = r.StaffID
+      LEFT JOIN TP_MST_User au ON au.UserID = r.Auditor
+     WHERE r.AccountID = in_accountID
+       AND (in_staffID IS NULL OR r.StaffID = in_staffID)
+       AND (in_rapType IS NULL OR r.RAPType = in_rapType)
+       AND (in_startRAPDate IS NULL OR r.RAPDate >= trunc(in_startRAPDate))
+       AND (in_endRAPDate IS NULL OR r.RAPDate < trunc(in_endRAPDate) + 1)
+       AND (in_startRAPAmount IS NULL OR r.RAPAmount >= in_startRAPAmount)
+       AND (in_endRAPAmount IS NULL OR r.RAPAmount <= in_endRAPAmount)
+       AND (in_auditStatus IS NULL OR r.AuditStatus = in_auditStatus)
+       AND (in_settlementFlag IS NULL OR r.SettlementFlag = in_settlementFlag)
+       AND (in_valueFlag IS NULL OR r.ValueFlag = in_valueFlag)
+       AND (in_sIDList IS NULL OR r.RAPID = ANY (string_to_array(in_sIDList, ',')::NUMERIC[]))
+     ORDER BY r.RAPDate, r.RAPID;
+END;
+$$;
+
+-- 每次修改时更新时间戳，保存、审核时按读取时的 OPTimeStamp 识别他人已改过的记录
+CREATE FUNCTION TRG_PM_ProgressRAP_Update() RETURNS TRIGGER
+LANGUAGE plpgsql
+AS $$
+BEGIN
+    NEW.OPTimeStamp := localtimestamp;
+    RETURN NEW;
+END;
+$$;
+
+CREATE TRIGGER TRG_PM_ProgressRAP_Update BEFORE UPDATE ON TP_PM_ProgressRAP
+    FOR EACH ROW EXECUTE FUNCTION TRG_PM_ProgressRAP_Update();
