@@ -1653,3 +1653,136 @@ $$;
 
 CREATE TRIGGER TRG_PM_UsedBarCode_Insert BEFORE INSERT ON TP_PM_UsedBarCode
     FOR EACH ROW EXECUTE FUNCTION TRG_PM_UsedBarCode_Insert();
+
+-- Job: production scanning at a step, desktop and PDA
+-- 工序信息（按工序ID，含生产线编码、名称），列名与 ProcedureEntity 属性一致
+CREATE OR REPLACE PROCEDURE pro_pm_searchProcedurbyID(in_procedureID NUMERIC, INOUT out_result refcursor)
+LANGUAGE plpgsql
+AS $$
+BEGIN
+    OPEN out_result FOR
+        SELECT p.ProcedureID, p.ProcedureCode, p.ProcedureName, p.ProcedureModel, p.ModelType, p.NodeType,
+               p.CollectType, p.DeliverType, p.PieceType, p.IsSpecialRework, p.OrganizationID, p.ProductionLineID,
+               l.ProductionLineCode AS ProductionlineCode, l.ProductionLineName AS ProductionlineName
+          FROM TP_PC_Procedure p
+          LEFT JOIN TP_PC_ProductionLine l ON l.ProductionLineID = p.ProductionLineID
+         WHERE p.ProcedureID = in_procedureID;
+END;
+$$;
+
+-- 用户是否为工序的生产工号：是则返回一行
+CREATE OR REPLACE PROCEDURE pro_pm_DecideUserInProcedure(in_procedureID NUMERIC, in_userID NUMERIC,
+    INOUT out_result refcursor)
+LANGUAGE plpgsql
+AS $$
+BEGIN
+    OPEN out_result FOR
+        SELECT pu.ProcedureID, u.UserID, u.UserCode, u.UserName
+          FROM TP_PC_ProcedureUser pu
+         INNER JOIN TP_MST_User u ON u.UserID = pu.UserID
+         WHERE pu.ProcedureID = in_procedureID AND pu.UserID = in_userID;
+END;
+$$;
+
+-- 条码能否经过工序。out_errMsg 为空时可经过；out_errMsg_Status：空 = 由上一工序直接到达，
+-- '1' = 跳过了中间工序到达（调用方记漏扫），'0' = 不可经过（out_errMsg 为原因，换行写作 \n\r）
+CREATE OR REPLACE PROCEDURE PRO_PM_CheckBarcode(in_procedureid NUMERIC, in_barcode VARCHAR,
+    INOUT out_errMsg VARCHAR, INOUT out_goodsID NUMERIC, INOUT out_goodsCode VARCHAR, INOUT out_goodsName VARCHAR,
+    INOUT out_groutingUserCode VARCHAR, INOUT out_errMsg_Status VARCHAR)
+LANGUAGE plpgsql
+AS $$
+DECLARE
+    v_proc TP_PC_Procedure%ROWTYPE;
+    v_in TP_PM_InProduction%ROWTYPE;
+    v_flowCode VARCHAR;
+    v_flowName VARCHAR;
+BEGIN
+    out_errMsg := NULL;
+    out_errMsg_Status := NULL;
+    SELECT * INTO v_proc FROM TP_PC_Procedure WHERE ProcedureID = in_procedureid AND ValueFlag = '1';
+    IF NOT FOUND THEN
+        out_errMsg := '工序不存在或已停用';
+        out_errMsg_Status := '0';
+        RETURN;
+    END IF;
+
+    SELECT * INTO v_in FROM TP_PM_InProduction WHERE BarCode = in_barcode;
+    IF FOUND THEN
+        out_goodsID := v_in.GoodsID;
+        out_goodsCode := v_in.GoodsCode;
+        out_goodsName := v_in.GoodsName;
+        out_groutingUserCode := v_in.GroutingUserCode;
+    ELSE
+        -- 开始工序：注浆后尚未开始生产的条码取注浆日报明细
+        SELECT d.GoodsID, d.GoodsCode, d.GoodsName, d.UserCode
+          INTO out_goodsID, out_goodsCode, out_goodsName, out_groutingUserCode
+          FROM TP_PM_GroutingDailyDetail d
+         WHERE d.BarCode = in_barcode AND d.ValueFlag = '1'
+         LIMIT 1;
+        IF NOT FOUND THEN
+            out_errMsg := '条码[' || in_barcode || ']不存在';
+            out_errMsg_Status := '0';
+            RETURN;
+        END IF;
+        IF v_proc.NodeType <> 1 THEN
+            IF EXISTS (SELECT 1 FROM TP_PM_FinishedProduct WHERE BarCode = in_barcode) THEN
+                out_errMsg := '条码[' || in_barcode || ']不可以经过该工序\n\r原因：产品已完成生产';
+            ELSE
+                out_errMsg := '条码[' || in_barcode || ']不可以经过该工序\n\r原因：产品不在生产中';
+            END IF;
+            out_errMsg_Status := '0';
+            RETURN;
+        END IF;
+    END IF;
+
+    IF NOT EXISTS (SELECT 1 FROM TP_PC_ProcedureGoods WHERE GoodsID = out_goodsID AND ProcedureID = in_procedureid) THEN
+        out_errMsg := '条码[' || in_barcode || ']不可以经过该工序\n\r原因：条码对应的产品编码[' || out_goodsCode
+            || ']没有在该工序中配置';
+        out_errMsg_Status := '0';
+        RETURN;
+    END IF;
+
+    IF v_in.BarCode IS NULL THEN
+        RETURN;
+    END IF;
+
+    -- 返修品只能到返修工序
+    IF v_in.ReworkProcedureID IS NOT NULL AND v_in.ReworkProcedureID <> 0 THEN
+        IF v_in.ReworkProcedureID <> in_procedureid THEN
+            SELECT ProcedureCode, ProcedureName INTO v_flowCode, v_flowName
+              FROM TP_PC_Procedure WHERE ProcedureID = v_in.ReworkProcedureID;
+            out_errMsg := '条码[' || in_barcode || ']不可以经过该工序\n\r原因：产品需到返修工序[' || v_flowCode || ' '
+                || v_flowName || ']';
+            out_errMsg_Status := '0';
+        END IF;
+        RETURN;
+    END IF;
+
+    -- 上一工序之后直接可到：正常经过
+    IF EXISTS (SELECT 1 FROM TP_PC_ProcedureFlow
+                WHERE ProcedureID = v_in.FlowProcedureID AND ArriveProcedureID = in_procedureid AND FlowFlag = 2) THEN
+        RETURN;
+    END IF;
+
+    -- 经过其它工序才可到：可经过，由调用方记漏扫
+    IF EXISTS (WITH RECURSIVE reach(ProcedureID, path) AS (
+                   SELECT f.ArriveProcedureID, ARRAY[v_in.FlowProcedureID, f.ArriveProcedureID]
+                     FROM TP_PC_ProcedureFlow f
+                    WHERE f.ProcedureID = v_in.FlowProcedureID AND f.FlowFlag = 2
+                   UNION ALL
+                   SELECT f.ArriveProcedureID, r.path || f.ArriveProcedureID
+                     FROM reach r
+                    INNER JOIN TP_PC_ProcedureFlow f ON f.ProcedureID = r.ProcedureID AND f.FlowFlag = 2
+                    WHERE f.ArriveProcedureID <> ALL (r.path))
+               SELECT 1 FROM reach WHERE ProcedureID = in_procedureid) THEN
+        out_errMsg_Status := '1';
+        RETURN;
+    END IF;
+
+    SELECT ProcedureCode, ProcedureName INTO v_flowCode, v_flowName
+      FROM TP_PC_Procedure WHERE ProcedureID = v_in.FlowProcedureID;
+    out_errMsg := '条码[' || in_barcode || ']不可以经过该工序\n\r原因：产品当前所在工序[' || coalesce(v_flowCode, '') || ' '
+        || coalesce(v_flowName, '') || ']之后不能到达该工序';
+    out_errMsg_Status := '0';
+END;
+$$;
