@@ -4,14 +4,17 @@ using System.Linq;
 using Brisalin.LANLEVO.PRD.Service.PMModuleLogic;
 using Brisalin.LANLEVO.PRD.WCF.DataModels;
 using Xunit;
+using Logic = Brisalin.LANLEVO.PRD.Service.PMModuleLogic.PMModuleLogic;
 
 namespace PMModuleLogic.Tests
 {
+    /// <summary>
+    /// 工序扫描：一条生产线 P01(开始)→P02→P03(必经)→P04(结束)，P05 为不在流程里的特殊返修工序
+    /// </summary>
     public class ProductionScanningTests
     {
         public ProductionScanningTests()
         {
-            AppDomain.CurrentDomain.FirstChanceException += (o, e) => Console.Error.WriteLine("FCE " + e.Exception.GetType().Name + ": " + e.Exception.Message + "\n" + new System.Diagnostics.StackTrace(1, true).ToString().Split('\n').Where(l => l.Contains("/src/")).Take(1).Aggregate("", (a, b) => a + b + "\n"));
             TestDb.Exec(@"TRUNCATE TP_MST_Account, TP_MST_User, TP_HR_Staff, TP_MST_UserStaff, TP_MST_Goods, TP_MST_Organization, TP_PC_ProductionLine,
   TP_PC_Procedure, TP_PC_ProcedureFlow, TP_PC_ProcedureGoods, TP_PC_ProcedureUser, TP_PM_GroutingDaily,
   TP_PM_GroutingDailyDetail, TP_PM_UsedBarCode, TP_PM_InProduction, TP_PM_ProductionData, TP_PM_ProductionDataIn,
@@ -30,9 +33,10 @@ INSERT INTO TP_PC_Procedure (ProcedureID, AccountID, BarCodeFlag, CodeCheckFlag,
   (1, 1, 1, '0', 1, 1, 1, '0', 0, 0, '1', 1, 5, '1', 'P01', '交坯', 1, 1, '1'),
   (2, 1, 1, '0', 1, 1, 2, '0', 0, 0, '1', 2, 5, '1', 'P02', '修坯', 1, 1, '1'),
   (3, 1, 1, '0', 1, 1, 3, '0', 0, 0, '1', 2, 5, '1', 'P03', '施釉', 1, 1, '1'),
-  (4, 1, 1, '0', 1, 1, 4, '0', 0, 0, '1', 3, 5, '1', 'P04', '成品', 1, 1, '1');
+  (4, 1, 1, '0', 1, 1, 4, '0', 0, 0, '1', 3, 5, '1', 'P04', '成品', 1, 1, '1'),
+  (5, 1, 1, '0', 1, 1, 5, '1', 0, 0, '0', 2, 5, '1', 'P05', '返修', 1, 1, '1');
 INSERT INTO TP_PC_ProcedureFlow (ProcedureID, ArriveProcedureID, FlowFlag) VALUES (1, 2, 2), (2, 3, 2), (3, 4, 2);
-INSERT INTO TP_PC_ProcedureGoods (GoodsID, ProcedureID) VALUES (1, 1), (1, 2), (1, 3), (1, 4), (2, 1);
+INSERT INTO TP_PC_ProcedureGoods (GoodsID, ProcedureID) VALUES (1, 1), (1, 2), (1, 3), (1, 4), (1, 5), (2, 1);
 INSERT INTO TP_PC_ProcedureUser (ProcedureID, UserID) VALUES (1, 2), (2, 2), (3, 2), (4, 2), (1, 3);
 INSERT INTO TP_PM_GroutingDaily (GroutingDailyID, AccountID, GroutingDate, GroutingLineID, GroutingLineCode, ValueFlag, UserID, UserCode)
   VALUES (1, 1, oracle.trunc(oracle.sysdate()), 1, 'GL1', '1', 2, 'W001');
@@ -41,7 +45,8 @@ INSERT INTO TP_PM_GroutingDailyDetail (GroutingDailyDetailID, GroutingDailyID, G
   VALUES (1, 1, 1, 'GL1', oracle.trunc(oracle.sysdate()), 2, 'W001', '一号成型线', 1, '0', 11, 1, 'MD1', 1, 'G1', '坐便器', 'GM1', 3, '1', 1, '1', 'B001', '0', '0', '0'),
          (2, 1, 1, 'GL1', oracle.trunc(oracle.sysdate()), 2, 'W001', '一号成型线', 1, '0', 12, 1, 'MD2', 1, 'G1', '坐便器', 'GM2', 3, '1', 1, '1', 'B002', '0', '0', '0'),
          (3, 1, 1, 'GL1', oracle.trunc(oracle.sysdate()), 2, 'W001', '一号成型线', 1, '0', 13, 1, 'MD3', 2, 'G2', '洗面盆', 'GM3', 3, '1', 1, '1', 'B003', '0', '0', '0');
-INSERT INTO TP_PM_UsedBarCode (AccountID, BarCode, BarCodeStatus, GroutingDailyDetailID) VALUES (1, 'B001', 1, 1), (1, 'B002', 1, 2), (1, 'B003', 1, 3)");
+INSERT INTO TP_PM_UsedBarCode (AccountID, BarCode, BarCodeStatus, GroutingDailyDetailID) VALUES (1, 'B001', 1, 1), (1, 'B002', 1, 2), (1, 'B003', 1, 3);
+INSERT INTO TP_MST_GoodsLevel VALUES (4, 1, '优等品', 4, '1'), (5, 1, '半成品', 5, '1')");
         }
 
         private static DataTable Scan(params string[] barcodes)
@@ -62,10 +67,54 @@ INSERT INTO TP_PM_UsedBarCode (AccountID, BarCode, BarCodeStatus, GroutingDailyD
         }
 
         [Fact]
-        public void BarcodesMoveThroughTheLine()
+        public void GroutedBarcodesMoveThroughTheLineToFinished()
         {
             Assert.Equal("", AddWorkPiece(1, "B001", "B002"));
             Assert.Equal("", AddWorkPiece(2, "B001", "B002"));
+            Assert.Equal("2,2", TestDb.Query("SELECT FlowProcedureID FROM TP_PM_InProduction ORDER BY BarCode").Rows
+                .Cast<DataRow>().Select(r => r[0].ToString()).Aggregate((a, b) => a + "," + b));
+            Assert.Equal(2, Logic.GetCompleteProcedureID("B001"));
+            Assert.Equal("", AddWorkPiece(3, "B001"));
+            Assert.Equal("", AddWorkPiece(4, "B001"));
+            Assert.Equal(-2, Logic.GetCompleteProcedureID("B001"));
+            Assert.Equal("5", TestDb.Query("SELECT count(*) FROM TP_PM_ProductionData WHERE BarCode = 'B001' OR ProcedureID = 1").Rows[0][0].ToString());
+        }
+
+        [Fact]
+        public void SkippedMustStepIsRecordedAsMissingScan()
+        {
+            AddWorkPiece(1, "B001");
+            AddWorkPiece(2, "B001");
+            DataRow r = Logic.CheckBarcode(4, "B001", TestDb.User, false).Tables[0].Rows[0];
+            Assert.Equal("", r["errorInfo"]);
+            int missID = Convert.ToInt32(r["errorFlag"]);
+            Assert.Equal("3", TestDb.Query("SELECT MissProcedureID FROM TP_PM_BarCodeMissing WHERE MissID = " + missID).Rows[0][0].ToString());
+            Assert.Equal(1, PMModuleLogicDAL.UpdateGroutingUserCodeByMissingID("W001,W002", missID, TestDb.User));
+            Assert.Equal(-1, PMModuleLogicDAL.UpdateGroutingUserCodeByMissingID("X999", missID, TestDb.User));
+            Assert.Equal("W001,W002", TestDb.Query("SELECT MissUserCode FROM TP_PM_BarCodeMissing").Rows[0][0]);
+        }
+
+        [Fact]
+        public void BarcodeNotAllowedAtTheStepIsRefused()
+        {
+            AddWorkPiece(1, "B001");
+            Assert.Equal("条码[B009]不存在", AddWorkPiece(2, "B009"));
+            Assert.Equal("条码[B003]不可以经过该工序\n\r原因：产品不在生产中", AddWorkPiece(2, "B003"));
+            Assert.Equal("条码[B001]不可以经过该工序\n\r原因：产品当前所在工序[P01 交坯]之后不能到达该工序", AddWorkPiece(5, "B001"));
+            TestDb.Exec("DELETE FROM TP_PC_ProcedureGoods WHERE ProcedureID = 2");
+            DataRow r = Logic.CheckBarcodePDA(2, "B001", TestDb.User).Tables[0].Rows[0];
+            Assert.Equal("条码[B001]不可以经过该工序\n\r原因：条码对应的产品编码[G1]没有在该工序中配置", r["ErrorMsg"]);
+            Assert.Equal(1, TestDb.Query("SELECT 1 FROM TP_PM_InProduction WHERE FlowProcedureID = 1").Rows.Count);
+        }
+
+        [Fact]
+        public void OnlyProductionUsersOfTheStepAreAccepted()
+        {
+            Assert.Equal(2, Logic.CheckProcedureUser(2, "W001", TestDb.User).UserID);
+            Assert.Equal("生产工号[W002]不是本工序的生产工号。", Logic.CheckProcedureUser(2, "W002", TestDb.User).ErrMsg);
+            Assert.Single(Logic.DecideUserInProcedure(2, 2).Tables[0].Rows);
+            Assert.Empty(Logic.DecideUserInProcedure(2, 3).Tables[0].Rows);
+            Assert.Equal("L1", Logic.GetProcedureDataEntityByID(2, TestDb.User).ProductionlineCode);
         }
     }
 }
