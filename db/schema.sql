@@ -1718,9 +1718,6 @@ CREATE OR REPLACE PROCEDURE PRO_PM_StaffProgressRAP(
     in_accountID NUMERIC, in_staffID NUMERIC, in_rapType NUMERIC, in_startRAPDate DATE,
     in_endRAPDate DATE, in_startRAPAmount NUMERIC, in_endRAPAmount NUMERIC, in_auditStatus NUMERIC,
     in_settlementFlag CHAR, in_valueFlag CHAR, in_sIDList VARCHAR, INOUT out_result REFCURSOR)
--- Job: production scanning at a step, desktop and PDA
--- 工序信息（按工序ID，含生产线编码、名称），列名与 ProcedureEntity 属性一致
-CREATE OR REPLACE PROCEDURE pro_pm_searchProcedurbyID(in_procedureID NUMERIC, INOUT out_result refcursor)
 LANGUAGE plpgsql
 AS $$
 BEGIN
@@ -1758,6 +1755,14 @@ $$;
 
 CREATE TRIGGER TRG_PM_ProgressRAP_Update BEFORE UPDATE ON TP_PM_ProgressRAP
     FOR EACH ROW EXECUTE FUNCTION TRG_PM_ProgressRAP_Update();
+
+-- Job: production scanning at a step, desktop and PDA
+-- 工序信息（按工序ID，含生产线编码、名称），列名与 ProcedureEntity 属性一致
+CREATE OR REPLACE PROCEDURE pro_pm_searchProcedurbyID(in_procedureID NUMERIC, INOUT out_result refcursor)
+LANGUAGE plpgsql
+AS $$
+BEGIN
+    OPEN out_result FOR
         SELECT p.ProcedureID, p.ProcedureCode, p.ProcedureName, p.ProcedureModel, p.ModelType, p.NodeType,
                p.CollectType, p.DeliverType, p.PieceType, p.IsSpecialRework, p.OrganizationID, p.ProductionLineID,
                l.ProductionLineCode AS ProductionlineCode, l.ProductionLineName AS ProductionlineName
