@@ -1653,3 +1653,209 @@ $$;
 
 CREATE TRIGGER TRG_PM_UsedBarCode_Insert BEFORE INSERT ON TP_PM_UsedBarCode
     FOR EACH ROW EXECUTE FUNCTION TRG_PM_UsedBarCode_Insert();
+
+-- Job: grouting daily reports and barcodes
+
+-- 注浆日报查询：帐套内有效的日报（表头），条件为空时不过滤；模具、产品、注浆、报损条件按明细匹配；
+-- 给出权限类别时只取用户有该类权限（PurviewID 为成型线 ID，-1 为全部）的成型线。
+CREATE OR REPLACE PROCEDURE PRO_PM_GetGroutingDaily(in_GroutingDailyID NUMERIC, in_AccountID NUMERIC,
+    in_GroutingLineCode VARCHAR, in_GroutingLineName VARCHAR, in_GroutingDateStart DATE, in_GroutingDateEnd DATE,
+    in_GroutingMouldCode VARCHAR, in_GoodsCode VARCHAR, in_GoodsName VARCHAR, in_GroutingFlag NUMERIC,
+    in_ScrapFlag NUMERIC, in_GMouldTypeID NUMERIC, in_Remarks VARCHAR, in_UserID NUMERIC, in_PurviewType NUMERIC,
+    INOUT rs_result REFCURSOR)
+LANGUAGE plpgsql
+SET search_path = public, oracle, pg_catalog
+AS $$
+BEGIN
+    OPEN rs_result FOR
+    SELECT GD.GroutingDailyID, GD.GroutingLineID, GD.GroutingLineCode, GD.GroutingLineName, GD.GroutingDate,
+           GD.UserID, GD.UserCode, GD.MouldQuantity, GD.GMouldTypeID, GMT.GMouldTypeName, GD.CanManyTimes,
+           GD.Remarks, GD.CreateTime, GD.OPTimeStamp,
+           (SELECT count(*) FROM TP_PM_GroutingDailyDetail D
+             WHERE D.GroutingDailyID = GD.GroutingDailyID AND D.GroutingFlag = '1') AS GroutingQuantity
+      FROM TP_PM_GroutingDaily GD
+      LEFT JOIN TP_MST_GMouldType GMT ON GMT.GMouldTypeID = GD.GMouldTypeID
+     WHERE GD.AccountID = in_AccountID
+       AND GD.ValueFlag = '1'
+       AND (in_GroutingDailyID IS NULL OR GD.GroutingDailyID = in_GroutingDailyID)
+       AND (in_GroutingLineCode IS NULL OR INSTR(GD.GroutingLineCode, in_GroutingLineCode) > 0)
+       AND (in_GroutingLineName IS NULL OR INSTR(GD.GroutingLineName, in_GroutingLineName) > 0)
+       AND (in_GroutingDateStart IS NULL OR GD.GroutingDate >= in_GroutingDateStart)
+       AND (in_GroutingDateEnd IS NULL OR GD.GroutingDate <= in_GroutingDateEnd)
+       AND (in_GMouldTypeID IS NULL OR GD.GMouldTypeID = in_GMouldTypeID)
+       AND (in_Remarks IS NULL OR INSTR(GD.Remarks, in_Remarks) > 0)
+       AND (in_PurviewType IS NULL OR EXISTS (
+               SELECT 1 FROM TP_MST_UserPurview UP
+                WHERE UP.UserID = in_UserID AND UP.PurviewType = in_PurviewType
+                  AND (UP.PurviewID = GD.GroutingLineID OR UP.PurviewID = -1)))
+       AND (COALESCE(in_GroutingMouldCode, in_GoodsCode, in_GoodsName) IS NULL
+            AND in_GroutingFlag IS NULL AND in_ScrapFlag IS NULL
+            OR EXISTS (
+               SELECT 1 FROM TP_PM_GroutingDailyDetail GDD
+                WHERE GDD.GroutingDailyID = GD.GroutingDailyID
+                  AND GDD.ValueFlag = '1'
+                  AND (in_GroutingMouldCode IS NULL OR INSTR(GDD.GroutingMouldCode, in_GroutingMouldCode) > 0)
+                  AND (in_GoodsCode IS NULL OR INSTR(GDD.GoodsCode, in_GoodsCode) > 0)
+                  AND (in_GoodsName IS NULL OR INSTR(GDD.GoodsName, in_GoodsName) > 0)
+                  AND (in_GroutingFlag IS NULL OR GDD.GroutingFlag = in_GroutingFlag)
+                  AND (in_ScrapFlag IS NULL OR GDD.ScrapFlag = in_ScrapFlag)))
+     ORDER BY GD.GroutingDate, GD.GroutingLineCode, GD.GroutingDailyID;
+END;
+$$;
+
+-- 日报明细（按模位编码），带模具状态、未注浆原因名称；BarCode 为已绑定的条码，更新时回传 OPTimeStamp
+CREATE OR REPLACE PROCEDURE PRO_PM_GetGDailyDetailByMainId(in_AccountID NUMERIC, in_GroutingDailyID NUMERIC,
+    INOUT rs_result REFCURSOR)
+LANGUAGE plpgsql
+SET search_path = public, oracle, pg_catalog
+AS $$
+BEGIN
+    OPEN rs_result FOR
+    SELECT GDD.GroutingDailyDetailID, GDD.GroutingDailyID, GDD.GroutingLineID, GDD.GroutingLineCode,
+           GDD.GroutingLineName, GDD.GroutingLineDetailID, GDD.GroutingDate, GDD.UserID, GDD.UserCode,
+           GDD.GroutingMouldCode, GDD.MouldCode, GDD.GoodsID, GDD.GoodsCode, GDD.GoodsName, GDD.GMouldStatus,
+           GMS.GMouldStatusName, GDD.GroutingCount, GDD.GroutingFlag, GDD.NoGroutingRreason,
+           DD.DictionaryValue AS NoGroutingRreasonName, GDD.ScrapFlag, GDD.BarCode, GDD.Remarks,
+           GDD.CreateTime, GDD.OPTimeStamp
+      FROM TP_PM_GroutingDailyDetail GDD
+      LEFT JOIN TP_SYS_GMouldStatus GMS ON GMS.GMouldStatusID = GDD.GMouldStatus
+      LEFT JOIN TP_MST_DataDictionary DD ON DD.DictionaryID = GDD.NoGroutingRreason
+     WHERE GDD.AccountID = in_AccountID
+       AND GDD.GroutingDailyID = in_GroutingDailyID
+       AND GDD.ValueFlag = '1'
+     ORDER BY GDD.GroutingMouldCode, GDD.GroutingDailyDetailID;
+END;
+$$;
+
+-- 待绑条码的明细：所列成型线（逗号分隔的 ID）、注浆日期范围（日期文本，空为不限）内已注浆、
+-- 还没有注浆产品（条码）的有效明细；ScrapFlag 为 1 的是已标为报损的
+CREATE OR REPLACE PROCEDURE PRO_PM_GetGDailyDetailLBarCode(in_GroutingLineIDs VARCHAR, in_GroutingDateStart VARCHAR,
+    in_GroutingDateEnd VARCHAR, in_AccountID NUMERIC, INOUT rs_result REFCURSOR)
+LANGUAGE plpgsql
+SET search_path = public, oracle, pg_catalog
+AS $$
+BEGIN
+    OPEN rs_result FOR
+    SELECT GDD.GroutingDailyID, GDD.GroutingDailyDetailID, GDD.GroutingLineID, GDD.GroutingLineCode,
+           GDD.GroutingLineName, GDD.GroutingLineDetailID, GDD.GroutingDate, GDD.GroutingMouldCode, GDD.MouldCode,
+           GDD.UserID, GDD.UserCode, GDD.GroutingCount, GDD.GoodsID, GDD.GoodsCode, GDD.GoodsName, GDD.ScrapFlag,
+           GDD.Remarks
+      FROM TP_PM_GroutingDailyDetail GDD
+     WHERE GDD.AccountID = in_AccountID
+       AND GDD.ValueFlag = '1'
+       AND GDD.GroutingFlag = '1'
+       AND INSTR(',' || in_GroutingLineIDs || ',', ',' || GDD.GroutingLineID || ',') > 0
+       AND (in_GroutingDateStart IS NULL OR GDD.GroutingDate >= to_date(in_GroutingDateStart, 'yyyy-MM-dd hh24:mi:ss'))
+       AND (in_GroutingDateEnd IS NULL OR GDD.GroutingDate <= to_date(in_GroutingDateEnd, 'yyyy-MM-dd hh24:mi:ss'))
+       AND NOT EXISTS (SELECT 1 FROM TP_PM_GroutingProduct GP
+                        WHERE GP.GroutingDailyDetailID = GDD.GroutingDailyDetailID)
+     ORDER BY GDD.GroutingLineCode, GDD.GroutingDate, GDD.GroutingMouldCode;
+END;
+$$;
+
+-- 半成品登记用的条码：成型线、模位、成型工号（部分匹配）及注浆日期范围内未报损的注浆产品
+CREATE OR REPLACE PROCEDURE PRO_PM_GetBarCode(in_GroutingLineCode VARCHAR, in_GroutingLineDetailCode VARCHAR,
+    in_GroutingUserCode VARCHAR, in_GroutingDateS DATE, in_GroutingDateE DATE, in_AccountID NUMERIC,
+    INOUT out_Result REFCURSOR)
+LANGUAGE plpgsql
+SET search_path = public, oracle, pg_catalog
+AS $$
+BEGIN
+    OPEN out_Result FOR
+    SELECT GP.BarCode, GP.GroutingLineCode, GP.GroutingLineName, GP.GroutingMouldCode, GP.GroutingUserCode,
+           GP.GroutingDate, GP.GroutingNum, GP.GoodsCode, GP.GoodsName, GP.GroutingDailyDetailID
+      FROM TP_PM_GroutingProduct GP
+     INNER JOIN TP_PM_GroutingDailyDetail GDD ON GDD.GroutingDailyDetailID = GP.GroutingDailyDetailID
+     WHERE GP.AccountID = in_AccountID
+       AND GDD.ValueFlag = '1'
+       AND GDD.ScrapFlag = '0'
+       AND (in_GroutingLineCode IS NULL OR INSTR(GP.GroutingLineCode, in_GroutingLineCode) > 0)
+       AND (in_GroutingLineDetailCode IS NULL OR INSTR(GP.GroutingMouldCode, in_GroutingLineDetailCode) > 0)
+       AND (in_GroutingUserCode IS NULL OR INSTR(GP.GroutingUserCode, in_GroutingUserCode) > 0)
+       AND (in_GroutingDateS IS NULL OR GP.GroutingDate >= in_GroutingDateS)
+       AND (in_GroutingDateE IS NULL OR GP.GroutingDate <= in_GroutingDateE)
+     ORDER BY GP.GroutingLineCode, GP.GroutingDate, GP.GroutingMouldCode;
+END;
+$$;
+
+-- 条码是否已用：返回已用条码里该条码的行数（0 为未用）
+CREATE OR REPLACE PROCEDURE PRO_PM_BarCodeIsRepeat(in_BarCode VARCHAR, INOUT out_isRepeat NUMERIC)
+LANGUAGE plpgsql
+SET search_path = public, oracle, pg_catalog
+AS $$
+BEGIN
+    SELECT count(*) INTO out_isRepeat FROM TP_PM_UsedBarCode WHERE BarCode = in_BarCode;
+END;
+$$;
+
+-- 更换条码：帐套内已绑定（注浆产品）的旧条码换成新条码，注浆产品、日报明细、在产与生产数据随之改，
+-- 旧条码在已用条码里记为被替换（2），新条码记为在产（1）。返回改的注浆产品行数；
+-- 旧条码不是本帐套的注浆产品时为 0，新条码已用时为 -1。
+CREATE OR REPLACE PROCEDURE PRO_PM_UpdateBarCode(in_BarCode VARCHAR, in_BarCodeUpdate VARCHAR, in_AccountID NUMERIC,
+    in_CreateUserID NUMERIC, INOUT out_isRepeat NUMERIC)
+LANGUAGE plpgsql
+SET search_path = public, oracle, pg_catalog
+AS $$
+DECLARE
+    v_DetailID NUMERIC;
+BEGIN
+    IF EXISTS (SELECT 1 FROM TP_PM_UsedBarCode WHERE BarCode = in_BarCodeUpdate) THEN
+        out_isRepeat := -1;
+        RETURN;
+    END IF;
+    SELECT max(GroutingDailyDetailID) INTO v_DetailID
+      FROM TP_PM_GroutingProduct WHERE BarCode = in_BarCode AND AccountID = in_AccountID;
+    IF v_DetailID IS NULL THEN
+        out_isRepeat := 0;
+        RETURN;
+    END IF;
+    UPDATE TP_PM_GroutingProduct SET BarCode = in_BarCodeUpdate, UpdateTime = sysdate(), UpdateUserID = in_CreateUserID
+     WHERE BarCode = in_BarCode AND AccountID = in_AccountID;
+    GET DIAGNOSTICS out_isRepeat = ROW_COUNT;
+    UPDATE TP_PM_GroutingDailyDetail SET BarCode = in_BarCodeUpdate, UpdateTime = sysdate(), UpdateUserID = in_CreateUserID
+     WHERE BarCode = in_BarCode AND AccountID = in_AccountID;
+    UPDATE TP_PM_InProduction SET BarCode = in_BarCodeUpdate WHERE BarCode = in_BarCode AND AccountID = in_AccountID;
+    UPDATE TP_PM_ProductionData SET BarCode = in_BarCodeUpdate WHERE BarCode = in_BarCode AND AccountID = in_AccountID;
+    UPDATE TP_PM_UsedBarCode SET BarCodeStatus = 2 WHERE BarCode = in_BarCode;
+    INSERT INTO TP_PM_UsedBarCode (BarCode, AccountID, CreateUserID, BarCodeStatus, GroutingDailyDetailID)
+    VALUES (in_BarCodeUpdate, in_AccountID, in_CreateUserID, 1, v_DetailID);
+END;
+$$;
+
+-- 成型工号任务量：按工号、产品合计日报明细的模数、注浆数、未注浆数、报损数与已绑条码数。
+-- 单个 ID 与 ID 列表（逗号分隔）给出时都要满足；产品类别按编码逐级（前缀）匹配，其余编码部分匹配。
+CREATE OR REPLACE PROCEDURE PRO_RPT_GetGroutingCountByUser(in_AccountID NUMERIC, in_GroutingDateS DATE,
+    in_GroutingDateE DATE, in_GroutingLineCode VARCHAR, in_UserID NUMERIC, in_UserIDs VARCHAR, in_UserCode VARCHAR,
+    in_GoodsID NUMERIC, in_GoodsIDs VARCHAR, in_GoodsTypeCode VARCHAR, in_GoodsCode VARCHAR,
+    INOUT out_Result REFCURSOR)
+LANGUAGE plpgsql
+SET search_path = public, oracle, pg_catalog
+AS $$
+BEGIN
+    OPEN out_Result FOR
+    SELECT GDD.UserID, GDD.UserCode, U.UserName, GDD.GoodsID, GDD.GoodsCode, GDD.GoodsName,
+           count(*) AS MouldQuantity,
+           count(*) FILTER (WHERE GDD.GroutingFlag = '1') AS GroutingQuantity,
+           count(*) FILTER (WHERE GDD.GroutingFlag = '0') AS NoGroutingQuantity,
+           count(*) FILTER (WHERE GDD.GroutingFlag = '1' AND GDD.ScrapFlag = '1') AS ScrapQuantity,
+           count(GDD.BarCode) AS BarCodeQuantity
+      FROM TP_PM_GroutingDailyDetail GDD
+      LEFT JOIN TP_MST_User U ON U.UserID = GDD.UserID
+      LEFT JOIN TP_MST_Goods G ON G.GoodsID = GDD.GoodsID
+      LEFT JOIN TP_MST_GoodsType GT ON GT.GoodsTypeID = G.GoodsTypeID
+     WHERE GDD.AccountID = in_AccountID
+       AND GDD.ValueFlag = '1'
+       AND (in_GroutingDateS IS NULL OR GDD.GroutingDate >= in_GroutingDateS)
+       AND (in_GroutingDateE IS NULL OR GDD.GroutingDate <= in_GroutingDateE)
+       AND (in_GroutingLineCode IS NULL OR INSTR(GDD.GroutingLineCode, in_GroutingLineCode) > 0)
+       AND (in_UserID IS NULL OR GDD.UserID = in_UserID)
+       AND (in_UserIDs IS NULL OR INSTR(',' || in_UserIDs || ',', ',' || GDD.UserID || ',') > 0)
+       AND (in_UserCode IS NULL OR INSTR(GDD.UserCode, in_UserCode) > 0)
+       AND (in_GoodsID IS NULL OR GDD.GoodsID = in_GoodsID)
+       AND (in_GoodsIDs IS NULL OR INSTR(',' || in_GoodsIDs || ',', ',' || GDD.GoodsID || ',') > 0)
+       AND (in_GoodsTypeCode IS NULL OR GT.GoodsTypeCode LIKE in_GoodsTypeCode || '%')
+       AND (in_GoodsCode IS NULL OR INSTR(GDD.GoodsCode, in_GoodsCode) > 0)
+     GROUP BY GDD.UserID, GDD.UserCode, U.UserName, GDD.GoodsID, GDD.GoodsCode, GDD.GoodsName
+     ORDER BY GDD.UserCode, GDD.GoodsCode;
+END;
+$$;

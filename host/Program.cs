@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -15,6 +16,8 @@ using Newtonsoft.Json.Linq;
 WebApplicationBuilder builder = WebApplication.CreateBuilder(args);
 WebApplication app = builder.Build();
 DataManager.ConnectionString = app.Configuration["ConnectionString"];
+// The plant's servers run in Chinese: dates the code turns into text (DateTime.ToString()) read as yyyy/M/d H:mm:ss.
+CultureInfo.DefaultThreadCurrentCulture = CultureInfo.GetCultureInfo("zh-CN");
 
 Type[] classes = { typeof(PMModuleLogic), typeof(PMModuleLogicDAL), typeof(PMModuleLogicNew) };
 JsonSerializer serializer = JsonSerializer.CreateDefault();

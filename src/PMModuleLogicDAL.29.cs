@@ -437,7 +437,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
    from tp_pc_classesdetail classes
   inner join TP_HR_Staff staff on classes.staffid = staff.staffid
    inner join TP_MST_User muser  on classes.userid = muser.userid
- where ValueFlag = 1 and classes.classessettingid = (select max(ClassesSettingID) from TP_PC_ClassesSetting where ValueFlag = 1 and AccountDate=:accountDate and UserID = :userID)";
+ where classes.ValueFlag = 1 and classes.classessettingid = (select max(ClassesSettingID) from TP_PC_ClassesSetting where ValueFlag = 1 and AccountDate=:accountDate and UserID = :userID)";
 
              parms = new OracleParameter[]{
            new OracleParameter(":classessettingid",OracleDbType.Int32,ClassesSettingID,ParameterDirection.Input),
