@@ -368,11 +368,6 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
                 }
                 throw ex;
             }
-            finally
-            {
-                if (oracleTrConn.ConnState == ConnectionState.Open)
-                    oracleTrConn.Disconnect();
-            }
 
             return result;
         }

@@ -28,3 +28,11 @@ $$;
 
 -- TO_CHAR of a text is the text.
 CREATE FUNCTION to_char(a text) RETURNS text IMMUTABLE LANGUAGE sql AS 'SELECT a';
+
+-- NVL of two character values of different types (VARCHAR column, text expression).
+CREATE FUNCTION nvl(a text, b text) RETURNS text IMMUTABLE LANGUAGE sql AS 'SELECT coalesce(a, b)';
+
+-- || treats a NULL part as empty, and an empty result is NULL, as in Oracle.
+CREATE FUNCTION oracle_concat(a text, b text) RETURNS text IMMUTABLE LANGUAGE sql
+    AS 'SELECT nullif(pg_catalog.textcat(coalesce(a, ''''), coalesce(b, '''')), '''')';
+CREATE OPERATOR || (LEFTARG = text, RIGHTARG = text, FUNCTION = oracle_concat);

@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Globalization;
 using Brisalin.LANLEVO.PRD.Basics.DataAccess;
 using Brisalin.LANLEVO.PRD.Service.DataModels;
 using Xunit;
@@ -19,6 +20,8 @@ namespace PMModuleLogic.Tests
         {
             DataManager.ConnectionString = "Host=127.0.0.1;Port=5432;Username=backend;Password=backend;Database="
                 + (Environment.GetEnvironmentVariable("BACKEND_DB") ?? "backend");
+            // As the start: dates the code turns into text are read in the plant's culture.
+            CultureInfo.DefaultThreadCurrentCulture = CultureInfo.GetCultureInfo("zh-CN");
         }
 
         /// <summary>Runs the statements, ';'-separated, in one transaction.</summary>
