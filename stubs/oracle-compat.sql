@@ -3,13 +3,14 @@
 SET search_path = public, oracle, pg_catalog;
 
 -- A character column compared with a number is compared as a number (Oracle converts the text).
+-- VARCHAR takes the TEXT ones: its own would make a VARCHAR compared with a quoted literal ambiguous.
 DO $$
 DECLARE
     t text;
     n text;
     op record;
 BEGIN
-    FOREACH t IN ARRAY ARRAY['bpchar', 'varchar', 'text'] LOOP
+    FOREACH t IN ARRAY ARRAY['bpchar', 'text'] LOOP
         FOREACH n IN ARRAY ARRAY['integer', 'numeric'] LOOP
             FOR op IN SELECT * FROM (VALUES ('=', 'eq', '<>'), ('<>', 'ne', '='), ('<', 'lt', '>='), ('>', 'gt', '<='),
                                             ('<=', 'le', '>'), ('>=', 'ge', '<')) AS o(sym, name, neg) LOOP
@@ -28,19 +29,15 @@ $$;
 -- TO_CHAR of a text is the text.
 CREATE FUNCTION to_char(a text) RETURNS text IMMUTABLE LANGUAGE sql AS 'SELECT a';
 
--- A VARCHAR compared with VARCHAR, CHAR or an untyped value: the number operators above would
--- otherwise make "varchar = 'text'" ambiguous, since PostgreSQL has no operators of its own on VARCHAR.
-DO $$
-DECLARE
-    t record;
-    op record;
-BEGIN
-    FOR t IN SELECT * FROM (VALUES ('varchar', 'varchar'), ('varchar', 'bpchar'), ('bpchar', 'varchar')) AS a(l, r) LOOP
-        FOR op IN SELECT * FROM (VALUES ('=', 'eq'), ('<>', 'ne'), ('<', 'lt'), ('>', 'gt'), ('<=', 'le'), ('>=', 'ge')) AS o(sym, name) LOOP
-            EXECUTE format('CREATE FUNCTION oracle_%s_%s_%s(a %s, b %s) RETURNS boolean IMMUTABLE LANGUAGE sql AS ''SELECT a::text %s b::text''',
-                           op.name, t.l, t.r, t.l, t.r, op.sym);
-            EXECUTE format('CREATE OPERATOR %s (LEFTARG = %s, RIGHTARG = %s, FUNCTION = oracle_%s_%s_%s)', op.sym, t.l, t.r, op.name, t.l, t.r);
-        END LOOP;
-    END LOOP;
-END;
-$$;
+-- NVL of two character values of different types (VARCHAR column, text expression).
+CREATE FUNCTION nvl(a text, b text) RETURNS text IMMUTABLE LANGUAGE sql AS 'SELECT coalesce(a, b)';
+
+-- || treats a NULL part as empty, and an empty result is NULL, as in Oracle.
+CREATE FUNCTION oracle_concat(a text, b text) RETURNS text IMMUTABLE LANGUAGE sql
+    AS 'SELECT nullif(pg_catalog.textcat(coalesce(a, ''''), coalesce(b, '''')), '''')';
+CREATE OPERATOR || (LEFTARG = text, RIGHTARG = text, FUNCTION = oracle_concat);
+
+-- DECODE of a number column against an integer literal, with character results (orafce's DECODE
+-- wants the column and the literal of one type).
+CREATE FUNCTION decode(a numeric, b integer, c text, d text) RETURNS text IMMUTABLE LANGUAGE sql
+    AS 'SELECT CASE WHEN a = b THEN c ELSE d END';
