@@ -1277,7 +1277,7 @@ CREATE TABLE TP_PM_ScrapProduct (
     KilnName VARCHAR(100),
     LogoID NUMERIC,
     MouldCode VARCHAR(50),
-    OPTimeStamp DATE DEFAULT sysdate(),
+    OPTimeStamp TIMESTAMP DEFAULT LOCALTIMESTAMP,
     ProcedureCode VARCHAR(50),
     ProcedureID NUMERIC,
     ProcedureName VARCHAR(100),
@@ -1653,3 +1653,73 @@ $$;
 
 CREATE TRIGGER TRG_PM_UsedBarCode_Insert BEFORE INSERT ON TP_PM_UsedBarCode
     FOR EACH ROW EXECUTE FUNCTION TRG_PM_UsedBarCode_Insert();
+
+-- Job: scrap and substandard products
+
+-- 报损记录每次修改都换新的时间戳，审核（AuditScrapProduct）以它发现读取后被他人改过的记录。
+CREATE FUNCTION TRG_PM_ScrapProduct_Update() RETURNS TRIGGER
+LANGUAGE plpgsql
+AS $$
+BEGIN
+    NEW.OPTimeStamp := LOCALTIMESTAMP;
+    RETURN NEW;
+END;
+$$;
+
+CREATE TRIGGER TRG_PM_ScrapProduct_Update BEFORE UPDATE ON TP_PM_ScrapProduct
+    FOR EACH ROW EXECUTE FUNCTION TRG_PM_ScrapProduct_Update();
+
+-- 报损产品查询：本帐套有效的报损记录，文字条件为包含匹配（未给出的条件不限），报损日期含起止两天；
+-- 附责任工序（编码、名称、工号）、责任工号（多人时以逗号分隔）、产品等级名称及审核人名称。
+-- OPTimeStamp 原样返回，审核（AuditScrapProduct）以它校验记录未被他人修改。
+CREATE OR REPLACE PROCEDURE PRO_PM_GetScrapProduct(in_ProductionLineCode VARCHAR, in_ProductionLineName VARCHAR,
+    in_ResponProcedureCode VARCHAR, in_ResponProcedureName VARCHAR, in_ScrapProductID NUMERIC, in_BarCode VARCHAR,
+    in_ResponUserCode VARCHAR, in_GoodsCode VARCHAR, in_GoodsName VARCHAR, in_Rreason VARCHAR, in_Remarks VARCHAR,
+    in_ScrapDateStart DATE, in_ScrapDateEnd DATE, in_AccountID NUMERIC, in_AuditStatus NUMERIC,
+    in_GroutingUserCode VARCHAR, INOUT out_result REFCURSOR)
+LANGUAGE plpgsql
+SET search_path = public, oracle, pg_catalog
+AS $$
+BEGIN
+    OPEN out_result FOR
+    SELECT sp.*,
+           rp.ResponProcedureID,
+           rp.ProcedureCode AS ResponProcedureCode,
+           rp.ProcedureName AS ResponProcedureName,
+           rp.UserCode AS ResponProcedureUserCode,
+           (SELECT string_agg(DISTINCT sr.UserCode, ',')
+              FROM TP_PM_ScrapResponsible sr
+             WHERE sr.ScrapProductID = sp.ScrapProductID) AS ResponUserCode,
+           gl.GoodsLevelName,
+           au.UserName AS AuditorName
+      FROM TP_PM_ScrapProduct sp
+      LEFT JOIN TP_PM_ResponProcedure rp
+        ON rp.ScrapProductID = sp.ScrapProductID
+       AND rp.ValueFlag = '1'
+      LEFT JOIN TP_MST_GoodsLevel gl
+        ON gl.GoodsLevelID = sp.GoodsLevelID
+      LEFT JOIN TP_MST_User au
+        ON au.UserID = sp.Auditor
+     WHERE sp.AccountID = in_AccountID
+       AND sp.ValueFlag = '1'
+       AND (in_ScrapProductID IS NULL OR sp.ScrapProductID = in_ScrapProductID)
+       AND (in_BarCode IS NULL OR INSTR(sp.BarCode, in_BarCode) > 0)
+       AND (in_ProductionLineCode IS NULL OR INSTR(sp.ProductionLineCode, in_ProductionLineCode) > 0)
+       AND (in_ProductionLineName IS NULL OR INSTR(sp.ProductionLineName, in_ProductionLineName) > 0)
+       AND (in_ResponProcedureCode IS NULL OR INSTR(rp.ProcedureCode, in_ResponProcedureCode) > 0)
+       AND (in_ResponProcedureName IS NULL OR INSTR(rp.ProcedureName, in_ResponProcedureName) > 0)
+       AND (in_ResponUserCode IS NULL OR EXISTS (SELECT 1
+                                                   FROM TP_PM_ScrapResponsible sr
+                                                  WHERE sr.ScrapProductID = sp.ScrapProductID
+                                                    AND INSTR(sr.UserCode, in_ResponUserCode) > 0))
+       AND (in_GoodsCode IS NULL OR INSTR(sp.GoodsCode, in_GoodsCode) > 0)
+       AND (in_GoodsName IS NULL OR INSTR(sp.GoodsName, in_GoodsName) > 0)
+       AND (in_Rreason IS NULL OR INSTR(sp.Rreason, in_Rreason) > 0)
+       AND (in_Remarks IS NULL OR INSTR(sp.Remarks, in_Remarks) > 0)
+       AND (in_GroutingUserCode IS NULL OR INSTR(sp.GroutingUserCode, in_GroutingUserCode) > 0)
+       AND (in_ScrapDateStart IS NULL OR sp.ScrapDate >= TRUNC(in_ScrapDateStart))
+       AND (in_ScrapDateEnd IS NULL OR sp.ScrapDate < TRUNC(in_ScrapDateEnd) + 1)
+       AND (in_AuditStatus IS NULL OR sp.AuditStatus = in_AuditStatus)
+     ORDER BY sp.ScrapDate DESC, sp.ScrapProductID DESC;
+END;
+$$;

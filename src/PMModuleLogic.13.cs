@@ -630,6 +630,7 @@ and (TP_PM_ProductionDataIn.modeltype <> 5 or (exists (select 1 from tp_pm_grout
             IDBConnection conn = ClsDbFactory.CreateDBConnection(DataBaseType.OracleDataBase, DataManager.ConnectionString);
             try
             {
+                conn.Open();
                 ServiceResultEntity result = new ServiceResultEntity();
                 // Both sides are cut to whole days, so the time of day never affects the outcome.
                 orgTime = orgTime.Date;

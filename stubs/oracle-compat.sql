@@ -3,13 +3,14 @@
 SET search_path = public, oracle, pg_catalog;
 
 -- A character column compared with a number is compared as a number (Oracle converts the text).
+-- VARCHAR takes the text operators: operators of its own would leave VARCHAR = untyped parameter ambiguous.
 DO $$
 DECLARE
     t text;
     n text;
     op record;
 BEGIN
-    FOREACH t IN ARRAY ARRAY['bpchar', 'varchar', 'text'] LOOP
+    FOREACH t IN ARRAY ARRAY['bpchar', 'text'] LOOP
         FOREACH n IN ARRAY ARRAY['integer', 'numeric'] LOOP
             FOR op IN SELECT * FROM (VALUES ('=', 'eq', '<>'), ('<>', 'ne', '='), ('<', 'lt', '>='), ('>', 'gt', '<='),
                                             ('<=', 'le', '>'), ('>=', 'ge', '<')) AS o(sym, name, neg) LOOP

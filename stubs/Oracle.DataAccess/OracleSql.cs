@@ -40,6 +40,8 @@ namespace Oracle.DataAccess.Client
 
         private static readonly Regex ConnectByPath = new Regex(@"\bSYS_CONNECT_BY_PATH\s*\(\s*(\w+)\s*,\s*([^)]+?)\s*\)", RegexOptions.IgnoreCase);
 
+        private static readonly Regex ForUpdateOuterJoin = new Regex(@"^(?=.*\b(?:LEFT|RIGHT|FULL)\s+(?:OUTER\s+)?JOIN\b).*?\bFROM\s+(\w+)(?:\s+(\w+))?.*\bFOR\s+UPDATE(?=\s*$)", RegexOptions.IgnoreCase | RegexOptions.Singleline);
+
         private static readonly Regex UpdateAlias = new Regex(@"^\s*UPDATE\s+\w+\s+(?!SET\b)(\w+)\s+SET\b", RegexOptions.IgnoreCase);
 
         private static readonly HashSet<string> NotAnAlias = new HashSet<string>(System.StringComparer.OrdinalIgnoreCase)
@@ -74,11 +76,13 @@ namespace Oracle.DataAccess.Client
             text = ConnectBy.Replace(text, HierarchicalQuery);
             text = LimitRowNum(text);
             text = AliasSubqueries(text);
+            text = LockOuterJoin(text);
             return Masked.Replace(text, m => literals[int.Parse(m.Groups[1].Value)]);
         }
 
         /// <summary>
-        /// "UPDATE table t SET t.col = ...": PostgreSQL takes the SET targets without the alias.
+        /// "UPDATE table t SET t.col = ..." or "SET (t.a, t.b) = (SELECT ...)": PostgreSQL takes the SET
+        /// targets without the alias.
         /// </summary>
         private static string UpdateSetTargets(string text)
         {
@@ -87,6 +91,8 @@ namespace Oracle.DataAccess.Client
             {
                 return text;
             }
+            text = new Regex(@"\bSET\s*\([^()]*\)", RegexOptions.IgnoreCase).Replace(text,
+                list => Regex.Replace(list.Value, @"\b" + m.Groups[1].Value + @"\s*\.\s*", "", RegexOptions.IgnoreCase), 1);
             Regex target = new Regex(@"(\bSET\s+|,\s*)" + m.Groups[1].Value + @"\s*\.\s*(\w+\s*=)", RegexOptions.IgnoreCase);
             Match where = Regex.Match(text, @"\bWHERE\b", RegexOptions.IgnoreCase);
             int end = where.Success ? where.Index : text.Length;
@@ -131,6 +137,21 @@ namespace Oracle.DataAccess.Client
                 text = text.Substring(0, m.Index) + keep + text.Substring(m.Index + m.Length, end - m.Index - m.Length) + " LIMIT " + limit + text.Substring(end);
             }
             return text;
+        }
+
+        /// <summary>
+        /// "... LEFT JOIN ... FOR UPDATE": PostgreSQL does not lock the nullable side of an outer join,
+        /// so the rows of the first table in FROM are locked.
+        /// </summary>
+        private static string LockOuterJoin(string text)
+        {
+            Match m = ForUpdateOuterJoin.Match(text);
+            if (!m.Success)
+            {
+                return text;
+            }
+            string table = m.Groups[2].Success && !NotAnAlias.Contains(m.Groups[2].Value) ? m.Groups[2].Value : m.Groups[1].Value;
+            return text.Substring(0, m.Index + m.Length) + " OF " + table + text.Substring(m.Index + m.Length);
         }
 
         /// <summary>Oracle allows a subquery in FROM without an alias; PostgreSQL 15 does not.</summary>
