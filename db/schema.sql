@@ -1653,3 +1653,70 @@ $$;
 
 CREATE TRIGGER TRG_PM_UsedBarCode_Insert BEFORE INSERT ON TP_PM_UsedBarCode
     FOR EACH ROW EXECUTE FUNCTION TRG_PM_UsedBarCode_Insert();
+
+-- Job: finished products, orders, handover and logos
+
+-- 成品查询：本帐套有效的产成品，按条码、生产线、产品、成型线、模具类型（ID 逗号分隔，整项匹配）、
+-- 帐务日期与完成时间（都含两端；日期以文本传入）筛选，带出等级、商标、交接工号与订单号。
+CREATE OR REPLACE PROCEDURE PRO_PM_GetFinishdProductData(in_barCode VARCHAR, in_productionLineId VARCHAR,
+    in_goodsId VARCHAR, in_groutingLineId VARCHAR, in_gMouldTypeId VARCHAR, in_accountDateStart VARCHAR,
+    in_accountDateEnd VARCHAR, in_createTimeStart VARCHAR, in_createTimeEnd VARCHAR, in_accountID NUMERIC,
+    INOUT out_result REFCURSOR)
+LANGUAGE plpgsql
+SET search_path = public, oracle, pg_catalog
+AS $$
+BEGIN
+    OPEN out_result FOR
+    SELECT f.BarCode, f.ProductionLineID, f.ProductionLineCode, f.ProductionLineName, f.GoodsID, f.GoodsCode,
+           f.GoodsName, f.GoodsLevelID, gl.GoodsLevelName, f.GoodsLevelTypeID, f.GroutingLineID, f.GroutingLineCode,
+           f.GroutingLineName, f.GMouldTypeID, mt.GMouldTypeName, f.GroutingDate, f.GroutingMouldCode,
+           f.GroutingUserCode, f.KilnCode, f.KilnName, f.KilnCarCode, f.KilnCarName, f.LogoID, l.LogoName,
+           f.AccountDate, f.CreateTime, f.FHUserCode, f.FHTime, o.OrderNo
+      FROM TP_PM_FinishedProduct f
+      LEFT JOIN TP_MST_GoodsLevel gl ON gl.GoodsLevelID = f.GoodsLevelID
+      LEFT JOIN TP_MST_GMouldType mt ON mt.GMouldTypeID = f.GMouldTypeID
+      LEFT JOIN TP_MST_Logo l ON l.LogoID = f.LogoID
+      LEFT JOIN TP_PM_Order o ON o.OrderID = f.FHOrderID
+     WHERE f.AccountID = in_accountID
+       AND f.ValueFlag = '1'
+       AND (in_barCode IS NULL OR f.BarCode = in_barCode)
+       AND (in_productionLineId IS NULL OR instr(',' || in_productionLineId || ',', ',' || f.ProductionLineID || ',') > 0)
+       AND (in_goodsId IS NULL OR instr(',' || in_goodsId || ',', ',' || f.GoodsID || ',') > 0)
+       AND (in_groutingLineId IS NULL OR instr(',' || in_groutingLineId || ',', ',' || f.GroutingLineID || ',') > 0)
+       AND (in_gMouldTypeId IS NULL OR instr(',' || in_gMouldTypeId || ',', ',' || f.GMouldTypeID || ',') > 0)
+       AND (in_accountDateStart IS NULL OR f.AccountDate >= CAST(in_accountDateStart AS TIMESTAMP))
+       AND (in_accountDateEnd IS NULL OR f.AccountDate <= CAST(in_accountDateEnd AS TIMESTAMP))
+       AND (in_createTimeStart IS NULL OR f.CreateTime >= CAST(in_createTimeStart AS TIMESTAMP))
+       AND (in_createTimeEnd IS NULL OR f.CreateTime <= CAST(in_createTimeEnd AS TIMESTAMP))
+     ORDER BY f.CreateTime, f.BarCode;
+END;
+$$;
+
+-- Job: inspection intake
+
+-- 盘点单一览：本帐套有效的盘点单中，当前用户建立的或列为盘点人的；按单号、名称、备注（包含）与
+-- 帐务日期（含两端）筛选，带出建单人。
+CREATE OR REPLACE PROCEDURE PRO_PM_GetInChecked(in_inCheckedNo VARCHAR, in_inCheckedName VARCHAR, in_remarks VARCHAR,
+    in_begindate DATE, in_enddate DATE, INOUT out_result REFCURSOR, in_accountID NUMERIC, in_userID NUMERIC)
+LANGUAGE plpgsql
+SET search_path = public, oracle, pg_catalog
+AS $$
+BEGIN
+    OPEN out_result FOR
+    SELECT ic.InCheckedID, ic.InCheckedNo, ic.InCheckName AS InCheckedName, ic.AccountDate, ic.Remarks,
+           ic.CreateUserID, u.UserCode AS CreateUserCode, u.UserName AS CreateUserName
+      FROM TP_PM_InChecked ic
+      LEFT JOIN TP_MST_User u ON u.UserID = ic.CreateUserID
+     WHERE ic.AccountID = in_accountID
+       AND ic.ValueFlag = '1'
+       AND (ic.CreateUserID = in_userID
+            OR EXISTS (SELECT 1 FROM TP_PM_InCheckedUser icu
+                        WHERE icu.InCheckedID = ic.InCheckedID AND icu.UserID = in_userID))
+       AND (in_inCheckedNo IS NULL OR instr(ic.InCheckedNo, in_inCheckedNo) > 0)
+       AND (in_inCheckedName IS NULL OR instr(ic.InCheckName, in_inCheckedName) > 0)
+       AND (in_remarks IS NULL OR instr(ic.Remarks, in_remarks) > 0)
+       AND (in_begindate IS NULL OR ic.AccountDate >= in_begindate)
+       AND (in_enddate IS NULL OR ic.AccountDate <= in_enddate)
+     ORDER BY ic.InCheckedID DESC;
+END;
+$$;

@@ -78,9 +78,9 @@ namespace Brisalin.LANLEVO.PRD.Basics.BaseResources
             EmptyBasket = In,
 
             /// <summary>
-            /// 出窑
+            /// 下料（卸窑车）
             /// </summary>
-            InspectionWarehouse = Out
+            InspectionWarehouse = Unloading
         }
     }
 }
