@@ -548,7 +548,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
                                           ,COUNT(icd.incheckedid) TCount
                                       FROM tp_pm_incheckeddetail icd
                                      WHERE icd.incheckedid = :incheckedid
-                                       AND icd.valueflag = '1') checked";
+                                       AND icd.valueflag = '1' GROUP BY icd.incheckedid) checked";
 
                     // :userid appears twice in the statement but is supplied once.
                     oraParam = new OracleParameter[] 

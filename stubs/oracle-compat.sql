@@ -45,3 +45,8 @@ $$;
 -- NVL of two character values of different types (varchar and text): Oracle converts the second
 -- to the first's type.
 CREATE FUNCTION nvl(a text, b text) RETURNS text IMMUTABLE LANGUAGE sql AS 'SELECT coalesce(a, b)';
+
+-- DECODE of a number column against an integer literal, with character results (orafce's DECODE
+-- wants the column and the literal of one type).
+CREATE FUNCTION decode(a numeric, b integer, c text, d text) RETURNS text IMMUTABLE LANGUAGE sql
+    AS 'SELECT CASE WHEN a = b THEN c ELSE d END';

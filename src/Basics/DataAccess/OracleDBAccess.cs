@@ -75,7 +75,12 @@ namespace Brisalin.LANLEVO.PRD.Basics.DataAccess
 
         public DataTable GetSqlResultToDt(string sql, params IDataParameter[] parameters)
         {
-            return GetSqlResultToDs(sql, parameters).Tables[0];
+            // 返回不属于任何DataSet的无名表，调用方可把它加入自己的DataSet
+            DataSet ds = GetSqlResultToDs(sql, parameters);
+            DataTable dt = ds.Tables[0];
+            ds.Tables.Remove(dt);
+            dt.TableName = string.Empty;
+            return dt;
         }
 
         public string GetSqlResultToStr(string sql, params IDataParameter[] parameters)
