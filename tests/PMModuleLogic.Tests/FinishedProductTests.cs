@@ -14,6 +14,7 @@ namespace PMModuleLogic.Tests
                 TP_PM_FinishedProduct, TP_PM_FHUndo, TP_PM_InProduction, TP_PM_ProductionData, TP_PM_ProductionDataIn,
                 TP_PM_LogoChangedRecord, TSAP_LANDETRA_FinishedProduct, TP_MST_SystemSetting, TP_PC_Procedure;
 INSERT INTO TP_PC_Procedure (ProcedureID, AccountID, LogoID) VALUES (10, 1, 2), (20, 1, NULL);
+ALTER SEQUENCE SEQ_PM_Order_OrderID RESTART;
 INSERT INTO TP_MST_Account VALUES (1, 'W');
 INSERT INTO TP_MST_GoodsType (GoodsTypeID, GoodsTypeCode) VALUES (1, '01');
 INSERT INTO TP_MST_Goods (GoodsID, GoodsCode, GoodsTypeID, MaterialCode) VALUES (1, 'T100', 1, 'M100');
