@@ -32,6 +32,11 @@ namespace Brisalin.LANLEVO.PRD.Basics.DataAccess
 
         public void Connect()
         {
+            // 首次执行时已自动连接的，沿用当前事务
+            if (connection.State == ConnectionState.Open)
+            {
+                return;
+            }
             connection.Open();
             transaction = connection.BeginTransaction();
         }
@@ -70,7 +75,12 @@ namespace Brisalin.LANLEVO.PRD.Basics.DataAccess
 
         public DataTable GetSqlResultToDt(string sql, params IDataParameter[] parameters)
         {
-            return GetSqlResultToDs(sql, parameters).Tables[0];
+            // 返回不属于任何DataSet的无名表，调用方可把它加入自己的DataSet
+            DataSet ds = GetSqlResultToDs(sql, parameters);
+            DataTable dt = ds.Tables[0];
+            ds.Tables.Remove(dt);
+            dt.TableName = string.Empty;
+            return dt;
         }
 
         public string GetSqlResultToStr(string sql, params IDataParameter[] parameters)
@@ -95,6 +105,11 @@ namespace Brisalin.LANLEVO.PRD.Basics.DataAccess
 
         private OracleCommand CreateCommand(string sql, IDataParameter[] parameters)
         {
+            // 事务连接未调用Connect时，首次执行自动连接
+            if (connection.State != ConnectionState.Open)
+            {
+                Connect();
+            }
             OracleCommand command = new OracleCommand(sql, connection) { Transaction = transaction };
             if (parameters != null)
             {
