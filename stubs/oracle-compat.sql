@@ -25,5 +25,19 @@ BEGIN
 END;
 $$;
 
+-- VARCHAR compared with VARCHAR (or a literal or untyped parameter) as text: without these the
+-- operators above make "varchar_column = 'x'" ambiguous.
+DO $$
+DECLARE
+    op record;
+BEGIN
+    FOR op IN SELECT * FROM (VALUES ('=', 'eq'), ('<>', 'ne'), ('<', 'lt'), ('>', 'gt'), ('<=', 'le'), ('>=', 'ge')) AS o(sym, name) LOOP
+        EXECUTE format('CREATE FUNCTION oracle_%s_varchar_varchar(a varchar, b varchar) RETURNS boolean IMMUTABLE LANGUAGE sql AS ''SELECT a::text %s b::text''',
+                       op.name, op.sym);
+        EXECUTE format('CREATE OPERATOR %s (LEFTARG = varchar, RIGHTARG = varchar, FUNCTION = oracle_%s_varchar_varchar)', op.sym, op.name);
+    END LOOP;
+END;
+$$;
+
 -- TO_CHAR of a text is the text.
 CREATE FUNCTION to_char(a text) RETURNS text IMMUTABLE LANGUAGE sql AS 'SELECT a';

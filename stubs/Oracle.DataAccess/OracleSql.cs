@@ -22,6 +22,8 @@ namespace Oracle.DataAccess.Client
             (new Regex(@"\bSYSDATE\b(?!\s*\()", RegexOptions.IgnoreCase), "sysdate()"),
             (new Regex(@"\bSYSTIMESTAMP\b(?!\s*\()", RegexOptions.IgnoreCase), "LOCALTIMESTAMP"),
             (new Regex(@"\bMINUS\b", RegexOptions.IgnoreCase), "EXCEPT"),
+            // Oracle takes a full-width comma between list items like a comma.
+            (new Regex("\uFF0C"), ","),
             // DELETE table ... (FROM is optional in Oracle)
             (new Regex(@"^\s*DELETE\s+(?!FROM\b)", RegexOptions.IgnoreCase), "DELETE FROM "),
             // LISTAGG(x, sep) WITHIN GROUP (ORDER BY y)

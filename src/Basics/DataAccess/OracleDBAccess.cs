@@ -70,7 +70,9 @@ namespace Brisalin.LANLEVO.PRD.Basics.DataAccess
 
         public DataTable GetSqlResultToDt(string sql, params IDataParameter[] parameters)
         {
-            return GetSqlResultToDs(sql, parameters).Tables[0];
+            DataTable table = GetSqlResultToDs(sql, parameters).Tables[0];
+            table.DataSet.Tables.Remove(table);
+            return table;
         }
 
         public string GetSqlResultToStr(string sql, params IDataParameter[] parameters)
@@ -95,6 +97,11 @@ namespace Brisalin.LANLEVO.PRD.Basics.DataAccess
 
         private OracleCommand CreateCommand(string sql, IDataParameter[] parameters)
         {
+            // 未Open的连接在第一次使用时打开（调用方在finally中按ConnState关闭）
+            if (connection.State != ConnectionState.Open)
+            {
+                connection.Open();
+            }
             OracleCommand command = new OracleCommand(sql, connection) { Transaction = transaction };
             if (parameters != null)
             {
