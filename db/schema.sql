@@ -1653,3 +1653,122 @@ $$;
 
 CREATE TRIGGER TRG_PM_UsedBarCode_Insert BEFORE INSERT ON TP_PM_UsedBarCode
     FOR EACH ROW EXECUTE FUNCTION TRG_PM_UsedBarCode_Insert();
+
+-- Job: semi-finished tests
+-- 半检单的操作时间戳：每次修改（审核、作废）都更新，ValidateOPTimeStamp 据此拒绝过期的时间戳
+CREATE FUNCTION TRG_PM_SemiTest_Update() RETURNS TRIGGER
+LANGUAGE plpgsql
+SET search_path = public, oracle, pg_catalog
+AS $$
+BEGIN
+    NEW.OPTimeStamp := sysdate();
+    RETURN NEW;
+END;
+$$;
+
+CREATE TRIGGER TRG_PM_SemiTest_Update BEFORE UPDATE ON TP_PM_SemiTest
+    FOR EACH ROW EXECUTE FUNCTION TRG_PM_SemiTest_Update();
+
+-- 半检单列表：帐套内有效的半检单，按检验日期（含两端）、检验员（ID列表或单个ID，实体的ID未设时为0）、
+-- 备注（包含）、半检类型筛选（为空的条件不筛选），带检验员、审核人和明细的检验数、不合格数合计
+CREATE OR REPLACE PROCEDURE PRO_PM_SearchSemiTestList(in_begindate DATE, in_enddate DATE, in_accountID NUMERIC,
+    in_testuserIDS VARCHAR, in_currentUserID NUMERIC, in_remarks VARCHAR, INOUT out_result refcursor,
+    in_semitesttype NUMERIC, in_testuserid NUMERIC)
+LANGUAGE plpgsql
+SET search_path = public, oracle, pg_catalog
+AS $$
+BEGIN
+    OPEN out_result FOR
+    SELECT st.SemiTestID, st.SemiTestType, st.TestDate, st.TestUserID, tu.UserCode AS TestUserCode,
+           tu.UserName AS TestUserName, st.Remarks, st.AuditStatus, st.Auditor, au.UserName AS AuditorName,
+           st.AuditlDate, st.OPTimeStamp,
+           (SELECT SUM(d.TestNum) FROM TP_PM_SemiTestDetail d WHERE d.SemiTestID = st.SemiTestID AND d.ValueFlag = '1') AS TestNum,
+           (SELECT SUM(d.ScrapNum) FROM TP_PM_SemiTestDetail d WHERE d.SemiTestID = st.SemiTestID AND d.ValueFlag = '1') AS ScrapNum
+      FROM TP_PM_SemiTest st
+      LEFT JOIN TP_MST_User tu ON tu.UserID = st.TestUserID
+      LEFT JOIN TP_MST_User au ON au.UserID = st.Auditor
+     WHERE st.AccountID = in_accountID
+       AND st.ValueFlag = '1'
+       AND (in_begindate IS NULL OR st.TestDate >= in_begindate)
+       AND (in_enddate IS NULL OR st.TestDate <= in_enddate)
+       AND (in_testuserIDS IS NULL OR instr(',' || in_testuserIDS || ',', ',' || st.TestUserID || ',') > 0)
+       AND (NVL(in_testuserid, 0) = 0 OR st.TestUserID = in_testuserid)
+       AND (in_remarks IS NULL OR instr(st.Remarks, in_remarks) > 0)
+       AND (in_semitesttype IS NULL OR st.SemiTestType = in_semitesttype)
+     ORDER BY st.TestDate DESC, st.SemiTestID DESC;
+END;
+$$;
+
+-- 半检单的有效明细：成型工、产品、检验数、不合格数、原因、反馈
+CREATE OR REPLACE PROCEDURE PRO_PM_SearchSemiTestInfo(in_semitestID NUMERIC, in_accountID NUMERIC, INOUT out_result refcursor)
+LANGUAGE plpgsql
+SET search_path = public, oracle, pg_catalog
+AS $$
+BEGIN
+    OPEN out_result FOR
+    SELECT d.SemiTestDetailID, d.SemiTestID, d.SemiTestDate, d.GroutingUserID, gu.UserCode AS GroutingUserCode,
+           gu.UserName AS GroutingUserName, d.GoodsID, d.GoodsCode, d.GoodsName, gt.GoodsTypeName,
+           d.TestNum, d.ScrapNum, d.ScrapReason, d.Feedback
+      FROM TP_PM_SemiTestDetail d
+      LEFT JOIN TP_MST_User gu ON gu.UserID = d.GroutingUserID
+      LEFT JOIN TP_MST_Goods g ON g.GoodsID = d.GoodsID
+      LEFT JOIN TP_MST_GoodsType gt ON gt.GoodsTypeID = g.GoodsTypeID
+     WHERE d.SemiTestID = in_semitestID
+       AND d.AccountID = in_accountID
+       AND d.ValueFlag = '1'
+     ORDER BY d.SemiTestDetailID;
+END;
+$$;
+
+-- 半检明细的有效缺陷：缺陷、缺陷位置、数量
+CREATE OR REPLACE PROCEDURE PRO_PM_SearchSemiTestDetail(in_semitestDetailID NUMERIC, in_accountID NUMERIC, INOUT out_result refcursor)
+LANGUAGE plpgsql
+SET search_path = public, oracle, pg_catalog
+AS $$
+BEGIN
+    OPEN out_result FOR
+    SELECT sd.SemiTestDefectID, sd.SemiTestDetailID, sd.SemiTestID, sd.DefectID, df.DefectCode, df.DefectName,
+           sd.DefectPositionID, dp.DefectPositionCode, dp.DefectPositionName, sd.DefectNum
+      FROM TP_PM_SemiTestDefect sd
+      LEFT JOIN TP_MST_Defect df ON df.DefectID = sd.DefectID
+      LEFT JOIN TP_MST_DefectPosition dp ON dp.DefectPositionID = sd.DefectPositionID
+     WHERE sd.SemiTestDetailID = in_semitestDetailID
+       AND sd.AccountID = in_accountID
+       AND sd.ValueFlag = '1'
+     ORDER BY sd.SemiTestDefectID;
+END;
+$$;
+
+-- 素烧检验列表：帐套内有效半检单的有效明细，一行一个明细；产品、检验员、成型工、可查看的成型工
+-- （in_userPurviews）都是逗号分隔的ID列表，日期为文字（含两端），为空的条件不筛选
+CREATE OR REPLACE PROCEDURE PRO_PM_GetSemiTestList(in_goodsId VARCHAR, in_testUserID VARCHAR, in_groutingUserID VARCHAR,
+    in_semitesttype NUMERIC, in_remarks VARCHAR, in_userPurviews VARCHAR, in_semiTestDateStart VARCHAR,
+    in_semiTestDateEnd VARCHAR, in_accountID NUMERIC, INOUT out_result refcursor)
+LANGUAGE plpgsql
+SET search_path = public, oracle, pg_catalog
+AS $$
+BEGIN
+    OPEN out_result FOR
+    SELECT st.SemiTestID, d.SemiTestDetailID, st.TestDate, st.SemiTestType, st.TestUserID, tu.UserCode AS TestUserCode,
+           tu.UserName AS TestUserName, d.GroutingUserID, gu.UserCode AS GroutingUserCode, gu.UserName AS GroutingUserName,
+           d.GoodsID, d.GoodsCode, d.GoodsName, gt.GoodsTypeName, d.TestNum, d.ScrapNum, d.ScrapReason, d.Feedback,
+           st.Remarks, st.AuditStatus
+      FROM TP_PM_SemiTest st
+      JOIN TP_PM_SemiTestDetail d ON d.SemiTestID = st.SemiTestID AND d.ValueFlag = '1'
+      LEFT JOIN TP_MST_User tu ON tu.UserID = st.TestUserID
+      LEFT JOIN TP_MST_User gu ON gu.UserID = d.GroutingUserID
+      LEFT JOIN TP_MST_Goods g ON g.GoodsID = d.GoodsID
+      LEFT JOIN TP_MST_GoodsType gt ON gt.GoodsTypeID = g.GoodsTypeID
+     WHERE st.AccountID = in_accountID
+       AND st.ValueFlag = '1'
+       AND (in_goodsId IS NULL OR instr(',' || in_goodsId || ',', ',' || d.GoodsID || ',') > 0)
+       AND (in_testUserID IS NULL OR instr(',' || in_testUserID || ',', ',' || st.TestUserID || ',') > 0)
+       AND (in_groutingUserID IS NULL OR instr(',' || in_groutingUserID || ',', ',' || d.GroutingUserID || ',') > 0)
+       AND (in_userPurviews IS NULL OR instr(',' || in_userPurviews || ',', ',' || d.GroutingUserID || ',') > 0)
+       AND (in_semitesttype IS NULL OR st.SemiTestType = in_semitesttype)
+       AND (in_remarks IS NULL OR instr(st.Remarks, in_remarks) > 0)
+       AND (in_semiTestDateStart IS NULL OR st.TestDate >= in_semiTestDateStart::TIMESTAMP)
+       AND (in_semiTestDateEnd IS NULL OR st.TestDate <= in_semiTestDateEnd::TIMESTAMP)
+     ORDER BY st.TestDate DESC, st.SemiTestID DESC, d.SemiTestDetailID;
+END;
+$$;
