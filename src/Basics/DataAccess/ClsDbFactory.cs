@@ -7,12 +7,12 @@ namespace Brisalin.LANLEVO.PRD.Basics.DataAccess
     {
         public static IDBConnection CreateDBConnection(DataBaseType dataBaseType, string connectionString)
         {
-            return new OracleDBAccess(connectionString);
+            return new OracleDBAccess(connectionString, false);
         }
 
         public static IDBTransaction CreateDBTransaction(DataBaseType dataBaseType, string connectionString)
         {
-            return new OracleDBAccess(connectionString);
+            return new OracleDBAccess(connectionString, true);
         }
 
         public static IDBTransaction CreateDBTransaction()

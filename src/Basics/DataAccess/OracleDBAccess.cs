@@ -9,11 +9,13 @@ namespace Brisalin.LANLEVO.PRD.Basics.DataAccess
     internal class OracleDBAccess : IDBConnection, IDBTransaction
     {
         private readonly OracleConnection connection;
+        private readonly bool transactional;
         private OracleTransaction transaction;
 
-        public OracleDBAccess(string connectionString)
+        public OracleDBAccess(string connectionString, bool transactional)
         {
             connection = new OracleConnection(connectionString);
+            this.transactional = transactional;
         }
 
         public ConnectionState ConnState => connection.State;
@@ -105,10 +107,17 @@ namespace Brisalin.LANLEVO.PRD.Basics.DataAccess
 
         private OracleCommand CreateCommand(string sql, IDataParameter[] parameters)
         {
-            // 事务连接未调用Connect时，首次执行自动连接
+            // 未连接时首次执行自动连接：事务连接开始事务，无事务连接只打开
             if (connection.State != ConnectionState.Open)
             {
-                Connect();
+                if (transactional)
+                {
+                    Connect();
+                }
+                else
+                {
+                    connection.Open();
+                }
             }
             OracleCommand command = new OracleCommand(sql, connection) { Transaction = transaction };
             if (parameters != null)
