@@ -1653,3 +1653,52 @@ $$;
 
 CREATE TRIGGER TRG_PM_UsedBarCode_Insert BEFORE INSERT ON TP_PM_UsedBarCode
     FOR EACH ROW EXECUTE FUNCTION TRG_PM_UsedBarCode_Insert();
+
+-- Job: in-production reports and clearing
+
+-- 在线产品查询：帐套内有效的在产产品，条码按部分匹配，各 ID 列表（逗号分隔）按整个 ID 匹配，
+-- 创建时间的起止（含）可选；空条件不限定
+CREATE OR REPLACE PROCEDURE PRO_PM_GetInProductionData(
+    in_barCode VARCHAR,
+    in_productionLineId VARCHAR,
+    in_completeProcedureId VARCHAR,
+    in_goodsId VARCHAR,
+    in_userId VARCHAR,
+    in_groutingLineId VARCHAR,
+    in_gMouldTypeId VARCHAR,
+    in_accountID NUMERIC,
+    in_createTimeStart VARCHAR,
+    in_createTimeEnd VARCHAR,
+    INOUT out_result refcursor)
+LANGUAGE plpgsql
+AS $$
+BEGIN
+    OPEN out_result FOR
+    SELECT inp.BarCode, inp.GoodsID, inp.GoodsCode, inp.GoodsName, inp.UserID, u.UserCode, u.UserName,
+           inp.ProductionLineID, inp.ProductionLineCode, inp.ProductionLineName,
+           inp.ProcedureID AS CompleteProcedureID, p.ProcedureName AS CompleteProcedureName, inp.ProcedureTime,
+           inp.ModelType, inp.IsPublicBody, inp.IsReFire, inp.IsReworkFlag, inp.InScrapFlag, inp.SpecialRepairFlag,
+           inp.GroutingDailyID, inp.GroutingDailyDetailID, inp.GroutingDate, inp.GroutingLineID, inp.GroutingLineCode,
+           inp.GroutingLineName, inp.GMouldTypeID, gmt.GMouldTypeName, inp.GroutingMouldCode, inp.GroutingUserCode,
+           inp.GoodsLevelID, gl.GoodsLevelName, inp.KilnCode, inp.KilnCarCode, inp.Remarks,
+           inp.CreateTime, inp.CreateUserID, cu.UserName AS CreateUserName
+      FROM TP_PM_InProduction inp
+      LEFT JOIN TP_MST_User u ON u.UserID = inp.UserID
+      LEFT JOIN TP_MST_User cu ON cu.UserID = inp.CreateUserID
+      LEFT JOIN TP_PC_Procedure p ON p.ProcedureID = inp.ProcedureID
+      LEFT JOIN TP_MST_GMouldType gmt ON gmt.GMouldTypeID = inp.GMouldTypeID
+      LEFT JOIN TP_MST_GoodsLevel gl ON gl.GoodsLevelID = inp.GoodsLevelID
+     WHERE inp.AccountID = in_accountID
+       AND inp.ValueFlag = '1'
+       AND (in_barCode IS NULL OR instr(inp.BarCode, in_barCode) > 0)
+       AND (in_productionLineId IS NULL OR instr(',' || in_productionLineId || ',', ',' || inp.ProductionLineID || ',') > 0)
+       AND (in_completeProcedureId IS NULL OR instr(',' || in_completeProcedureId || ',', ',' || inp.ProcedureID || ',') > 0)
+       AND (in_goodsId IS NULL OR instr(',' || in_goodsId || ',', ',' || inp.GoodsID || ',') > 0)
+       AND (in_userId IS NULL OR instr(',' || in_userId || ',', ',' || inp.UserID || ',') > 0)
+       AND (in_groutingLineId IS NULL OR instr(',' || in_groutingLineId || ',', ',' || inp.GroutingLineID || ',') > 0)
+       AND (in_gMouldTypeId IS NULL OR instr(',' || in_gMouldTypeId || ',', ',' || inp.GMouldTypeID || ',') > 0)
+       AND (in_createTimeStart IS NULL OR inp.CreateTime >= CAST(in_createTimeStart AS TIMESTAMP))
+       AND (in_createTimeEnd IS NULL OR inp.CreateTime <= CAST(in_createTimeEnd AS TIMESTAMP))
+     ORDER BY inp.ProcedureTime DESC, inp.BarCode;
+END;
+$$;

@@ -780,9 +780,9 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
 
                 // The deletes reuse the filter parameters without the user code, since only the
                 // subquery's placeholders appear in them.
-                sql = "delete from tp_pm_inproduction p where p.barcode in (" + selectSql.ToString() + ")";
-                result += oracleConn.ExecuteNonQuery(sql, oracleParameterList.ToArray());
                 sql = "delete from tp_pm_productiondatain p where p.barcode in (" + selectSql.ToString() + ")";
+                result += oracleConn.ExecuteNonQuery(sql, oracleParameterList.ToArray());
+                sql = "delete from tp_pm_inproduction p where p.barcode in (" + selectSql.ToString() + ")";
                 result += oracleConn.ExecuteNonQuery(sql, oracleParameterList.ToArray());
 
                 // Nothing archived or deleted leads to a rollback. Any affected row commits all

@@ -324,17 +324,17 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
                 // the three statements, so every statement has to see the same filter parameters.
                 result += transaction.ExecuteNonQuery(sqlInsert, insertParametersList.ToArray());
 
+                // This runs before the trash rows are gone, since it is filtered by the same
+                // subquery over TP_PM_InProductionTrash. After the trash delete it would have no
+                // barcodes to match.
+                string sqlDeleteProductionIn = "delete from tp_pm_productiondatain p where p.barcode in (" + str.ToString() + ")";
+                result += transaction.ExecuteNonQuery(sqlDeleteProductionIn, ParametersList.ToArray());
+
                 // The subquery reads TP_PM_InProductionTrash, and this statement deletes from that
                 // same table. All three statements share one transaction, so the insert above
                 // already holds the same set of barcodes.
                 string sqlDel = "delete from TP_PM_InProductionTrash p where p.barcode in (" + str.ToString() + ")";
                 result += transaction.ExecuteNonQuery(sqlDel, ParametersList.ToArray());
-
-                // This runs after the trash rows are gone, but it is still filtered by the same
-                // subquery over TP_PM_InProductionTrash. Moving it after the trash delete would
-                // therefore leave it with no barcodes to match.
-                string sqlDeleteProductionIn = "delete from tp_pm_productiondatain p where p.barcode in (" + str.ToString() + ")";
-                result += transaction.ExecuteNonQuery(sqlDeleteProductionIn, ParametersList.ToArray());
 
                 // result is the sum of affected rows over every statement. Zero means nothing
                 // matched, so there is nothing to commit.

@@ -27,3 +27,24 @@ $$;
 
 -- TO_CHAR of a text is the text.
 CREATE FUNCTION to_char(a text) RETURNS text IMMUTABLE LANGUAGE sql AS 'SELECT a';
+
+-- A character column compared with an untyped value (a bound parameter or a literal) compares as
+-- text: with the operators above, varchar has no operator of its own and the choice is ambiguous.
+DO $$
+DECLARE
+    op record;
+BEGIN
+    FOR op IN SELECT * FROM (VALUES ('=', 'eq'), ('<>', 'ne'), ('<', 'lt'), ('>', 'gt'), ('<=', 'le'), ('>=', 'ge')) AS o(sym, name) LOOP
+        EXECUTE format('CREATE FUNCTION oracle_%s_varchar(a varchar, b varchar) RETURNS boolean IMMUTABLE LANGUAGE sql AS ''SELECT a::text %s b::text''',
+                       op.name, op.sym);
+        EXECUTE format('CREATE OPERATOR %s (LEFTARG = varchar, RIGHTARG = varchar, FUNCTION = oracle_%s_varchar)', op.sym, op.name);
+    END LOOP;
+END;
+$$;
+
+-- NVL of two character values of different types (varchar and text): Oracle converts the second
+-- to the first's type.
+CREATE FUNCTION nvl(a text, b text) RETURNS text IMMUTABLE LANGUAGE sql AS 'SELECT coalesce(a, b)';
+
+-- TRUNC of a text (a date parameter, bound untyped) is the day of that date.
+CREATE FUNCTION trunc(a text) RETURNS timestamp IMMUTABLE LANGUAGE sql AS 'SELECT oracle.trunc(a::timestamp)';

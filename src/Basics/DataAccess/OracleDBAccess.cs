@@ -32,6 +32,11 @@ namespace Brisalin.LANLEVO.PRD.Basics.DataAccess
 
         public void Connect()
         {
+            // 首次执行时已自动连接的，沿用当前事务
+            if (connection.State == ConnectionState.Open)
+            {
+                return;
+            }
             connection.Open();
             transaction = connection.BeginTransaction();
         }
@@ -70,7 +75,11 @@ namespace Brisalin.LANLEVO.PRD.Basics.DataAccess
 
         public DataTable GetSqlResultToDt(string sql, params IDataParameter[] parameters)
         {
-            return GetSqlResultToDs(sql, parameters).Tables[0];
+            DataTable table = GetSqlResultToDs(sql, parameters).Tables[0];
+            table.DataSet.Tables.Remove(table);
+            // 无名的表加入DataSet时取得不重复的名称（Table1、Table2…）
+            table.TableName = string.Empty;
+            return table;
         }
 
         public string GetSqlResultToStr(string sql, params IDataParameter[] parameters)
@@ -95,6 +104,11 @@ namespace Brisalin.LANLEVO.PRD.Basics.DataAccess
 
         private OracleCommand CreateCommand(string sql, IDataParameter[] parameters)
         {
+            // 事务连接未调用Connect时，首次执行自动连接
+            if (connection.State != ConnectionState.Open)
+            {
+                Connect();
+            }
             OracleCommand command = new OracleCommand(sql, connection) { Transaction = transaction };
             if (parameters != null)
             {
