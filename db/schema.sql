@@ -1702,3 +1702,92 @@ BEGIN
      ORDER BY inp.ProcedureTime DESC, inp.BarCode;
 END;
 $$;
+
+-- Job: production-data queries
+
+-- 生产数据综合查询：帐套内有效的生产数据，文字条件按部分匹配（产品类别编码按前缀，含下级类别），
+-- 工序、组织机构、是否返工、窑车位置按值，扫描时间的起止（含）可选；空条件不限定。
+-- in_userID 与 in_currentUserID 都是当前用户，不作条件
+CREATE OR REPLACE PROCEDURE PRO_PM_GetProductionData(
+    in_procedureID NUMERIC,
+    in_barCode VARCHAR,
+    in_goodsCode VARCHAR,
+    in_goodsName VARCHAR,
+    in_userCode VARCHAR,
+    in_organizationID NUMERIC,
+    in_remarks VARCHAR,
+    in_isReworked VARCHAR,
+    in_begindate DATE,
+    in_enddate DATE,
+    in_accountID NUMERIC,
+    in_userID NUMERIC,
+    in_kilnCode VARCHAR,
+    in_kilnCarCode VARCHAR,
+    in_kilnCarPosition NUMERIC,
+    in_currentUserID NUMERIC,
+    INOUT out_result refcursor,
+    in_goodsTypeCode VARCHAR)
+LANGUAGE plpgsql
+AS $$
+BEGIN
+    OPEN out_result FOR
+    SELECT pd.ProductionDataID, pd.BarCode, pd.ProcedureID, pd.ProcedureCode, pd.ProcedureName,
+           pd.ProductionLineID, pd.ProductionLineName, pd.GoodsID, pd.GoodsCode, pd.GoodsName, gt.GoodsTypeCode,
+           gt.GoodsTypeName, pd.UserID, pd.UserCode, pd.UserName, pd.OrganizationID, o.OrganizationName,
+           pd.IsReworked, pd.ReworkProcedureName, pd.IsPublicBody, pd.IsReFire, pd.GoodsLevelID, gl.GoodsLevelName,
+           pd.KilnCode, pd.KilnName, pd.KilnCarCode, pd.KilnCarName, pd.KilnCarPosition,
+           dd.DictionaryValue AS KilnCarPositionName, pd.Remarks, pd.AccountDate, pd.CreateTime
+      FROM TP_PM_ProductionData pd
+      LEFT JOIN TP_MST_Goods g ON g.GoodsID = pd.GoodsID
+      LEFT JOIN TP_MST_GoodsType gt ON gt.GoodsTypeID = g.GoodsTypeID
+      LEFT JOIN TP_MST_Organization o ON o.OrganizationID = pd.OrganizationID
+      LEFT JOIN TP_MST_GoodsLevel gl ON gl.GoodsLevelID = pd.GoodsLevelID
+      LEFT JOIN TP_MST_DataDictionary dd ON dd.DictionaryID = pd.KilnCarPosition
+     WHERE pd.AccountID = in_accountID
+       AND pd.ValueFlag = '1'
+       AND (in_procedureID IS NULL OR pd.ProcedureID = in_procedureID)
+       AND (in_barCode IS NULL OR instr(pd.BarCode, in_barCode) > 0)
+       AND (in_goodsCode IS NULL OR instr(pd.GoodsCode, in_goodsCode) > 0)
+       AND (in_goodsName IS NULL OR instr(pd.GoodsName, in_goodsName) > 0)
+       AND (in_userCode IS NULL OR instr(pd.UserCode, in_userCode) > 0)
+       AND (in_organizationID IS NULL OR pd.OrganizationID = in_organizationID)
+       AND (in_remarks IS NULL OR instr(pd.Remarks, in_remarks) > 0)
+       AND (in_isReworked IS NULL OR pd.IsReworked = CAST(in_isReworked AS CHAR(1)))
+       AND (in_begindate IS NULL OR pd.CreateTime >= in_begindate)
+       AND (in_enddate IS NULL OR pd.CreateTime <= in_enddate)
+       AND (in_kilnCode IS NULL OR instr(pd.KilnCode, in_kilnCode) > 0)
+       AND (in_kilnCarCode IS NULL OR instr(pd.KilnCarCode, in_kilnCarCode) > 0)
+       AND (in_kilnCarPosition IS NULL OR pd.KilnCarPosition = in_kilnCarPosition)
+       AND (in_goodsTypeCode IS NULL OR instr(gt.GoodsTypeCode, in_goodsTypeCode) = 1)
+     ORDER BY pd.CreateTime DESC, pd.ProductionDataID DESC;
+END;
+$$;
+
+-- 生产数据分页统计：有效的生产数据按工序、产品统计件数（其中返工件数），扫描时间的起止（含）、
+-- 工序、工序模型、组织机构、是否返工可选；空条件不限定
+CREATE OR REPLACE PROCEDURE PRO_PM_SearchProductionData(
+    in_beginDate DATE,
+    in_endDate DATE,
+    in_procedureID NUMERIC,
+    in_modeltype NUMERIC,
+    in_organizationid NUMERIC,
+    in_isreworked VARCHAR,
+    INOUT out_result refcursor)
+LANGUAGE plpgsql
+AS $$
+BEGIN
+    OPEN out_result FOR
+    SELECT pd.ProcedureID, pd.ProcedureCode, pd.ProcedureName, pd.GoodsID, pd.GoodsCode, pd.GoodsName,
+           count(*) AS ProductionNum, count(CASE WHEN pd.IsReworked = '1' THEN 1 END) AS ReworkedNum
+      FROM TP_PM_ProductionData pd
+     WHERE pd.ValueFlag = '1'
+       AND (in_beginDate IS NULL OR pd.CreateTime >= in_beginDate)
+       AND (in_endDate IS NULL OR pd.CreateTime <= in_endDate)
+       AND (in_procedureID IS NULL OR pd.ProcedureID = in_procedureID)
+       AND (in_modeltype IS NULL OR pd.ModelType = in_modeltype)
+       AND (in_organizationid IS NULL OR pd.OrganizationID = in_organizationid)
+       AND (in_isreworked IS NULL OR pd.IsReworked = CAST(in_isreworked AS CHAR(1)))
+     GROUP BY pd.ProcedureID, pd.ProcedureCode, pd.ProcedureName, pd.GoodsID, pd.GoodsCode, pd.GoodsName
+     ORDER BY pd.ProcedureCode, pd.GoodsCode;
+END;
+$$;
