@@ -2350,3 +2350,141 @@ BEGIN
      ORDER BY st.TestDate DESC, st.SemiTestID DESC, d.SemiTestDetailID;
 END;
 $$;
+
+-- Job: in-production reports and clearing
+
+-- 在线产品查询：帐套内有效的在产产品，条码按部分匹配，各 ID 列表（逗号分隔）按整个 ID 匹配，
+-- 创建时间的起止（含）可选；空条件不限定
+CREATE OR REPLACE PROCEDURE PRO_PM_GetInProductionData(
+    in_barCode VARCHAR,
+    in_productionLineId VARCHAR,
+    in_completeProcedureId VARCHAR,
+    in_goodsId VARCHAR,
+    in_userId VARCHAR,
+    in_groutingLineId VARCHAR,
+    in_gMouldTypeId VARCHAR,
+    in_accountID NUMERIC,
+    in_createTimeStart VARCHAR,
+    in_createTimeEnd VARCHAR,
+    INOUT out_result refcursor)
+LANGUAGE plpgsql
+AS $$
+BEGIN
+    OPEN out_result FOR
+    SELECT inp.BarCode, inp.GoodsID, inp.GoodsCode, inp.GoodsName, inp.UserID, u.UserCode, u.UserName,
+           inp.ProductionLineID, inp.ProductionLineCode, inp.ProductionLineName,
+           inp.ProcedureID AS CompleteProcedureID, p.ProcedureName AS CompleteProcedureName, inp.ProcedureTime,
+           inp.ModelType, inp.IsPublicBody, inp.IsReFire, inp.IsReworkFlag, inp.InScrapFlag, inp.SpecialRepairFlag,
+           inp.GroutingDailyID, inp.GroutingDailyDetailID, inp.GroutingDate, inp.GroutingLineID, inp.GroutingLineCode,
+           inp.GroutingLineName, inp.GMouldTypeID, gmt.GMouldTypeName, inp.GroutingMouldCode, inp.GroutingUserCode,
+           inp.GoodsLevelID, gl.GoodsLevelName, inp.KilnCode, inp.KilnCarCode, inp.Remarks,
+           inp.CreateTime, inp.CreateUserID, cu.UserName AS CreateUserName
+      FROM TP_PM_InProduction inp
+      LEFT JOIN TP_MST_User u ON u.UserID = inp.UserID
+      LEFT JOIN TP_MST_User cu ON cu.UserID = inp.CreateUserID
+      LEFT JOIN TP_PC_Procedure p ON p.ProcedureID = inp.ProcedureID
+      LEFT JOIN TP_MST_GMouldType gmt ON gmt.GMouldTypeID = inp.GMouldTypeID
+      LEFT JOIN TP_MST_GoodsLevel gl ON gl.GoodsLevelID = inp.GoodsLevelID
+     WHERE inp.AccountID = in_accountID
+       AND inp.ValueFlag = '1'
+       AND (in_barCode IS NULL OR instr(inp.BarCode, in_barCode) > 0)
+       AND (in_productionLineId IS NULL OR instr(',' || in_productionLineId || ',', ',' || inp.ProductionLineID || ',') > 0)
+       AND (in_completeProcedureId IS NULL OR instr(',' || in_completeProcedureId || ',', ',' || inp.ProcedureID || ',') > 0)
+       AND (in_goodsId IS NULL OR instr(',' || in_goodsId || ',', ',' || inp.GoodsID || ',') > 0)
+       AND (in_userId IS NULL OR instr(',' || in_userId || ',', ',' || inp.UserID || ',') > 0)
+       AND (in_groutingLineId IS NULL OR instr(',' || in_groutingLineId || ',', ',' || inp.GroutingLineID || ',') > 0)
+       AND (in_gMouldTypeId IS NULL OR instr(',' || in_gMouldTypeId || ',', ',' || inp.GMouldTypeID || ',') > 0)
+       AND (in_createTimeStart IS NULL OR inp.CreateTime >= CAST(in_createTimeStart AS TIMESTAMP))
+       AND (in_createTimeEnd IS NULL OR inp.CreateTime <= CAST(in_createTimeEnd AS TIMESTAMP))
+     ORDER BY inp.ProcedureTime DESC, inp.BarCode;
+END;
+$$;
+
+-- Job: production-data queries
+
+-- 生产数据综合查询：帐套内有效的生产数据，文字条件按部分匹配（产品类别编码按前缀，含下级类别），
+-- 工序、组织机构、是否返工、窑车位置按值，扫描时间的起止（含）可选；空条件不限定。
+-- in_userID 与 in_currentUserID 都是当前用户，不作条件
+CREATE OR REPLACE PROCEDURE PRO_PM_GetProductionData(
+    in_procedureID NUMERIC,
+    in_barCode VARCHAR,
+    in_goodsCode VARCHAR,
+    in_goodsName VARCHAR,
+    in_userCode VARCHAR,
+    in_organizationID NUMERIC,
+    in_remarks VARCHAR,
+    in_isReworked VARCHAR,
+    in_begindate DATE,
+    in_enddate DATE,
+    in_accountID NUMERIC,
+    in_userID NUMERIC,
+    in_kilnCode VARCHAR,
+    in_kilnCarCode VARCHAR,
+    in_kilnCarPosition NUMERIC,
+    in_currentUserID NUMERIC,
+    INOUT out_result refcursor,
+    in_goodsTypeCode VARCHAR)
+LANGUAGE plpgsql
+AS $$
+BEGIN
+    OPEN out_result FOR
+    SELECT pd.ProductionDataID, pd.BarCode, pd.ProcedureID, pd.ProcedureCode, pd.ProcedureName,
+           pd.ProductionLineID, pd.ProductionLineName, pd.GoodsID, pd.GoodsCode, pd.GoodsName, gt.GoodsTypeCode,
+           gt.GoodsTypeName, pd.UserID, pd.UserCode, pd.UserName, pd.OrganizationID, o.OrganizationName,
+           pd.IsReworked, pd.ReworkProcedureName, pd.IsPublicBody, pd.IsReFire, pd.GoodsLevelID, gl.GoodsLevelName,
+           pd.KilnCode, pd.KilnName, pd.KilnCarCode, pd.KilnCarName, pd.KilnCarPosition,
+           dd.DictionaryValue AS KilnCarPositionName, pd.Remarks, pd.AccountDate, pd.CreateTime
+      FROM TP_PM_ProductionData pd
+      LEFT JOIN TP_MST_Goods g ON g.GoodsID = pd.GoodsID
+      LEFT JOIN TP_MST_GoodsType gt ON gt.GoodsTypeID = g.GoodsTypeID
+      LEFT JOIN TP_MST_Organization o ON o.OrganizationID = pd.OrganizationID
+      LEFT JOIN TP_MST_GoodsLevel gl ON gl.GoodsLevelID = pd.GoodsLevelID
+      LEFT JOIN TP_MST_DataDictionary dd ON dd.DictionaryID = pd.KilnCarPosition
+     WHERE pd.AccountID = in_accountID
+       AND pd.ValueFlag = '1'
+       AND (in_procedureID IS NULL OR pd.ProcedureID = in_procedureID)
+       AND (in_barCode IS NULL OR instr(pd.BarCode, in_barCode) > 0)
+       AND (in_goodsCode IS NULL OR instr(pd.GoodsCode, in_goodsCode) > 0)
+       AND (in_goodsName IS NULL OR instr(pd.GoodsName, in_goodsName) > 0)
+       AND (in_userCode IS NULL OR instr(pd.UserCode, in_userCode) > 0)
+       AND (in_organizationID IS NULL OR pd.OrganizationID = in_organizationID)
+       AND (in_remarks IS NULL OR instr(pd.Remarks, in_remarks) > 0)
+       AND (in_isReworked IS NULL OR pd.IsReworked = CAST(in_isReworked AS CHAR(1)))
+       AND (in_begindate IS NULL OR pd.CreateTime >= in_begindate)
+       AND (in_enddate IS NULL OR pd.CreateTime <= in_enddate)
+       AND (in_kilnCode IS NULL OR instr(pd.KilnCode, in_kilnCode) > 0)
+       AND (in_kilnCarCode IS NULL OR instr(pd.KilnCarCode, in_kilnCarCode) > 0)
+       AND (in_kilnCarPosition IS NULL OR pd.KilnCarPosition = in_kilnCarPosition)
+       AND (in_goodsTypeCode IS NULL OR instr(gt.GoodsTypeCode, in_goodsTypeCode) = 1)
+     ORDER BY pd.CreateTime DESC, pd.ProductionDataID DESC;
+END;
+$$;
+
+-- 生产数据分页统计：有效的生产数据按工序、产品统计件数（其中返工件数），扫描时间的起止（含）、
+-- 工序、工序模型、组织机构、是否返工可选；空条件不限定
+CREATE OR REPLACE PROCEDURE PRO_PM_SearchProductionData(
+    in_beginDate DATE,
+    in_endDate DATE,
+    in_procedureID NUMERIC,
+    in_modeltype NUMERIC,
+    in_organizationid NUMERIC,
+    in_isreworked VARCHAR,
+    INOUT out_result refcursor)
+LANGUAGE plpgsql
+AS $$
+BEGIN
+    OPEN out_result FOR
+    SELECT pd.ProcedureID, pd.ProcedureCode, pd.ProcedureName, pd.GoodsID, pd.GoodsCode, pd.GoodsName,
+           count(*) AS ProductionNum, count(CASE WHEN pd.IsReworked = '1' THEN 1 END) AS ReworkedNum
+      FROM TP_PM_ProductionData pd
+     WHERE pd.ValueFlag = '1'
+       AND (in_beginDate IS NULL OR pd.CreateTime >= in_beginDate)
+       AND (in_endDate IS NULL OR pd.CreateTime <= in_endDate)
+       AND (in_procedureID IS NULL OR pd.ProcedureID = in_procedureID)
+       AND (in_modeltype IS NULL OR pd.ModelType = in_modeltype)
+       AND (in_organizationid IS NULL OR pd.OrganizationID = in_organizationid)
+       AND (in_isreworked IS NULL OR pd.IsReworked = CAST(in_isreworked AS CHAR(1)))
+     GROUP BY pd.ProcedureID, pd.ProcedureCode, pd.ProcedureName, pd.GoodsID, pd.GoodsCode, pd.GoodsName
+     ORDER BY pd.ProcedureCode, pd.GoodsCode;
+END;
+$$;

@@ -55,3 +55,6 @@ CREATE OPERATOR || (LEFTARG = text, RIGHTARG = text, FUNCTION = oracle_concat);
 -- wants the column and the literal of one type).
 CREATE FUNCTION decode(a numeric, b integer, c text, d text) RETURNS text IMMUTABLE LANGUAGE sql
     AS 'SELECT CASE WHEN a = b THEN c ELSE d END';
+
+-- TRUNC of a text (a date parameter, bound untyped) is the day of that date.
+CREATE FUNCTION trunc(a text) RETURNS timestamp IMMUTABLE LANGUAGE sql AS 'SELECT oracle.trunc(a::timestamp)';
