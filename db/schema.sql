@@ -1653,3 +1653,163 @@ $$;
 
 CREATE TRIGGER TRG_PM_UsedBarCode_Insert BEFORE INSERT ON TP_PM_UsedBarCode
     FOR EACH ROW EXECUTE FUNCTION TRG_PM_UsedBarCode_Insert();
+
+-- Job: mud delivery, dry repair, recycling and public bodies
+
+-- 干补条码检查：工序有效；条码是本工序可用的注浆条码（被替换的条码报新条码）；产品已报损（在产品垃圾桶中）
+-- 且最后一条有效报损记录的等级类别可以干补（8、13、14，与干补时更新报损记录的条件相同）。
+-- 出参：错误信息（无错为 NULL），产品ID、编码、名称，成型工号。
+CREATE OR REPLACE PROCEDURE pro_pm_checkdryrepairbarcode(in_procedureid NUMERIC, in_barcode VARCHAR,
+    INOUT out_errMsg VARCHAR, INOUT out_goodsID NUMERIC, INOUT out_goodsCode VARCHAR, INOUT out_goodsName VARCHAR,
+    INOUT out_groutingUserCode VARCHAR)
+LANGUAGE plpgsql
+SET search_path = public, oracle, pg_catalog
+AS $$
+DECLARE
+    v_NewBarCode VARCHAR;
+    v_LevelType NUMERIC;
+BEGIN
+    out_errMsg := NULL;
+    IF NOT EXISTS (SELECT 1 FROM TP_PC_Procedure p WHERE p.ProcedureID = in_procedureid AND p.ValueFlag = '1') THEN
+        out_errMsg := '当前工序在系统中不存在';
+        RETURN;
+    END IF;
+    SELECT gdd.GoodsID, gdd.GoodsCode, gdd.GoodsName, gdd.UserCode
+      INTO out_goodsID, out_goodsCode, out_goodsName, out_groutingUserCode
+      FROM TP_PM_GroutingDailyDetail gdd
+     WHERE gdd.BarCode = in_barcode AND gdd.ValueFlag = '1'
+     ORDER BY gdd.GroutingDailyDetailID DESC
+     LIMIT 1;
+    IF NOT FOUND THEN
+        SELECT max(r.NewBarCode) INTO v_NewBarCode FROM TP_PM_BarCodeRecord r WHERE r.BarCode = in_barcode;
+        IF v_NewBarCode IS NULL THEN
+            out_errMsg := '无效条码[' || in_barcode || ']';
+        ELSE
+            out_errMsg := '条码[' || in_barcode || ']已经被[' || v_NewBarCode || ']替换';
+        END IF;
+        RETURN;
+    END IF;
+    IF (SELECT count(pg.GoodsID) FROM TP_PC_ProcedureGoods pg
+         WHERE pg.GoodsID = out_goodsID AND pg.ProcedureID = in_procedureid) <> 1 THEN
+        out_errMsg := '条码[' || in_barcode || ']不可以经过该工序\n\r原因：条码对应的产品编码[' || out_goodsCode || ']没有在该工序中配置';
+        RETURN;
+    END IF;
+    IF EXISTS (SELECT 1 FROM TP_PM_InProduction ip WHERE ip.BarCode = in_barcode) THEN
+        out_errMsg := '条码[' || in_barcode || ']在产，不能干补';
+        RETURN;
+    END IF;
+    IF EXISTS (SELECT 1 FROM TP_PM_FinishedProduct fp WHERE fp.BarCode = in_barcode) THEN
+        out_errMsg := '条码[' || in_barcode || ']已是成品，不能干补';
+        RETURN;
+    END IF;
+    IF NOT EXISTS (SELECT 1 FROM TP_PM_InProductionTrash t WHERE t.BarCode = in_barcode) THEN
+        out_errMsg := '条码[' || in_barcode || ']没有报损数据，不能干补';
+        RETURN;
+    END IF;
+    SELECT sp.GoodsLevelTypeID INTO v_LevelType
+      FROM TP_PM_ScrapProduct sp
+     WHERE sp.BarCode = in_barcode AND sp.ValueFlag = '1'
+     ORDER BY sp.CreateTime DESC, sp.ScrapProductID DESC
+     LIMIT 1;
+    IF v_LevelType IS NULL OR v_LevelType NOT IN (8, 13, 14) THEN
+        out_errMsg := '条码[' || in_barcode || ']的报损等级不能干补';
+    END IF;
+END;
+$$;
+
+-- Job: kiln cars
+
+-- 窑车检查（扫窑车号时与各窑车工序保存前）：窑车须是本帐套有效的窑车；按工序模型检查窑车状态
+-- （窑车状态 KilnCarStatus：0 未入窑，1 已入窑；出窑只记出窑时间）：
+--   1 装窑车：已入窑的车不能装；2 补窑车：车上须有产品且未入窑；
+--   3 入窑：车上须有产品且未入窑；4 出窑：须已入窑且未出窑；6 卸窑车：车上须有产品且已出窑。
+-- 出参：错误信息（无错为 NULL）；游标：窑车ID、编码、名称、状态（没有状态记录时状态为空，装车时据此新建状态）。
+CREATE OR REPLACE PROCEDURE PRO_PM_CheckKilnCar(in_accountID NUMERIC, in_kilnCarCode VARCHAR, in_modelType NUMERIC,
+    INOUT out_errMsg VARCHAR, INOUT out_result REFCURSOR, in_procedureid NUMERIC, in_UserID NUMERIC)
+LANGUAGE plpgsql
+SET search_path = public, oracle, pg_catalog
+AS $$
+DECLARE
+    v_KilnCarID NUMERIC;
+    v_Status NUMERIC;
+    v_OutKilnTime DATE;
+    v_Goods NUMERIC;
+BEGIN
+    out_errMsg := NULL;
+    SELECT kc.KilnCarID INTO v_KilnCarID
+      FROM TP_MST_KilnCar kc
+     WHERE kc.KilnCarCode = in_kilnCarCode AND kc.AccountID = in_accountID AND kc.ValueFlag = '1';
+    IF v_KilnCarID IS NULL THEN
+        out_errMsg := '窑车[' || in_kilnCarCode || ']在系统中不存在';
+    ELSE
+        SELECT ks.KilnCarStatus, ks.OutKilnTime INTO v_Status, v_OutKilnTime
+          FROM TP_PM_KilnCarStatus ks WHERE ks.KilnCarID = v_KilnCarID;
+        SELECT count(*) INTO v_Goods
+          FROM TP_PM_KilnCarGoods g WHERE g.KilnCarID = v_KilnCarID AND g.ValueFlag = '1';
+        IF in_modelType = 1 AND v_Status = 1 THEN
+            out_errMsg := '窑车[' || in_kilnCarCode || ']已入窑，不能装车';
+        ELSIF in_modelType IN (2, 3, 6) AND v_Goods = 0 THEN
+            out_errMsg := '窑车[' || in_kilnCarCode || ']上没有产品';
+        ELSIF in_modelType IN (2, 3) AND v_Status = 1 THEN
+            out_errMsg := '窑车[' || in_kilnCarCode || ']已入窑';
+        ELSIF in_modelType = 4 AND NVL(v_Status, 0) <> 1 THEN
+            out_errMsg := '窑车[' || in_kilnCarCode || ']未入窑，不能出窑';
+        ELSIF in_modelType = 4 AND v_OutKilnTime IS NOT NULL THEN
+            out_errMsg := '窑车[' || in_kilnCarCode || ']已出窑';
+        ELSIF in_modelType = 6 AND (NVL(v_Status, 0) <> 1 OR v_OutKilnTime IS NULL) THEN
+            out_errMsg := '窑车[' || in_kilnCarCode || ']未出窑，不能卸车';
+        END IF;
+    END IF;
+    OPEN out_result FOR
+        SELECT kc.KilnCarID, kc.KilnCarCode, kc.KilnCarName, ks.KilnCarStatus
+          FROM TP_MST_KilnCar kc
+          LEFT JOIN TP_PM_KilnCarStatus ks ON ks.KilnCarID = kc.KilnCarID
+         WHERE kc.KilnCarID = v_KilnCarID;
+END;
+$$;
+
+-- 撤销装车检查：条码须在产、未报损待审、在某窑车上，在产记录停在装窑车（模型 1，之后没有经过其他工序），
+-- 所在窑车未入窑。出参：错误信息（无错为 NULL），产品编码、名称，窑车编码。
+CREATE OR REPLACE PROCEDURE PRO_PM_CheckCancelLoadCar(in_barcode VARCHAR, in_procedureid NUMERIC, in_accountID NUMERIC,
+    INOUT out_errMsg VARCHAR, INOUT out_goodscode VARCHAR, INOUT out_goodsname VARCHAR, INOUT out_kilncarcode VARCHAR)
+LANGUAGE plpgsql
+SET search_path = public, oracle, pg_catalog
+AS $$
+DECLARE
+    v_ModelType NUMERIC;
+    v_InScrapFlag CHAR(1);
+    v_KilnCarID NUMERIC;
+    v_Status NUMERIC;
+BEGIN
+    out_errMsg := NULL;
+    SELECT ip.GoodsCode, ip.GoodsName, ip.KilnCarCode, ip.ModelType, ip.InScrapFlag
+      INTO out_goodscode, out_goodsname, out_kilncarcode, v_ModelType, v_InScrapFlag
+      FROM TP_PM_InProduction ip
+     WHERE ip.BarCode = in_barcode AND ip.AccountID = in_accountID AND ip.ValueFlag = '1';
+    IF NOT FOUND THEN
+        out_errMsg := '条码[' || in_barcode || ']不是在产产品';
+        RETURN;
+    END IF;
+    IF v_InScrapFlag = '1' THEN
+        out_errMsg := '条码[' || in_barcode || ']报损待审，不能撤销装车';
+        RETURN;
+    END IF;
+    SELECT g.KilnCarID INTO v_KilnCarID
+      FROM TP_PM_KilnCarGoods g
+     WHERE g.BarCode = in_barcode AND g.ValueFlag = '1'
+     LIMIT 1;
+    IF v_KilnCarID IS NULL THEN
+        out_errMsg := '条码[' || in_barcode || ']没有装车';
+        RETURN;
+    END IF;
+    SELECT kc.KilnCarCode INTO out_kilncarcode FROM TP_MST_KilnCar kc WHERE kc.KilnCarID = v_KilnCarID;
+    IF v_ModelType IS DISTINCT FROM 1 THEN
+        out_errMsg := '条码[' || in_barcode || ']装车后已经过其他工序，不能撤销装车';
+        RETURN;
+    END IF;
+    SELECT ks.KilnCarStatus INTO v_Status FROM TP_PM_KilnCarStatus ks WHERE ks.KilnCarID = v_KilnCarID;
+    IF v_Status = 1 THEN
+        out_errMsg := '窑车[' || out_kilncarcode || ']已入窑，不能撤销装车';
+    END IF;
+END;
+$$;

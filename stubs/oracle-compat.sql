@@ -27,3 +27,20 @@ $$;
 
 -- TO_CHAR of a text is the text.
 CREATE FUNCTION to_char(a text) RETURNS text IMMUTABLE LANGUAGE sql AS 'SELECT a';
+
+-- A VARCHAR compared with VARCHAR, CHAR or an untyped value: the number operators above would
+-- otherwise make "varchar = 'text'" ambiguous, since PostgreSQL has no operators of its own on VARCHAR.
+DO $$
+DECLARE
+    t record;
+    op record;
+BEGIN
+    FOR t IN SELECT * FROM (VALUES ('varchar', 'varchar'), ('varchar', 'bpchar'), ('bpchar', 'varchar')) AS a(l, r) LOOP
+        FOR op IN SELECT * FROM (VALUES ('=', 'eq'), ('<>', 'ne'), ('<', 'lt'), ('>', 'gt'), ('<=', 'le'), ('>=', 'ge')) AS o(sym, name) LOOP
+            EXECUTE format('CREATE FUNCTION oracle_%s_%s_%s(a %s, b %s) RETURNS boolean IMMUTABLE LANGUAGE sql AS ''SELECT a::text %s b::text''',
+                           op.name, t.l, t.r, t.l, t.r, op.sym);
+            EXECUTE format('CREATE OPERATOR %s (LEFTARG = %s, RIGHTARG = %s, FUNCTION = oracle_%s_%s_%s)', op.sym, t.l, t.r, op.name, t.l, t.r);
+        END LOOP;
+    END LOOP;
+END;
+$$;

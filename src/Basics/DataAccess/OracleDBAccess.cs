@@ -32,6 +32,11 @@ namespace Brisalin.LANLEVO.PRD.Basics.DataAccess
 
         public void Connect()
         {
+            // 首次执行时已自动连接的，沿用当前事务
+            if (connection.State == ConnectionState.Open)
+            {
+                return;
+            }
             connection.Open();
             transaction = connection.BeginTransaction();
         }
@@ -76,7 +81,7 @@ namespace Brisalin.LANLEVO.PRD.Basics.DataAccess
         public string GetSqlResultToStr(string sql, params IDataParameter[] parameters)
         {
             object result = GetSqlResultToObj(sql, parameters);
-            return result == null ? null : result.ToString();
+            return result == null ? string.Empty : result.ToString();
         }
 
         public object GetSqlResultToObj(string sql, params IDataParameter[] parameters)
@@ -95,6 +100,11 @@ namespace Brisalin.LANLEVO.PRD.Basics.DataAccess
 
         private OracleCommand CreateCommand(string sql, IDataParameter[] parameters)
         {
+            // 事务连接未调用Connect时，首次执行自动连接
+            if (connection.State != ConnectionState.Open)
+            {
+                Connect();
+            }
             OracleCommand command = new OracleCommand(sql, connection) { Transaction = transaction };
             if (parameters != null)
             {
