@@ -1717,6 +1717,32 @@ BEGIN
 END;
 $$;
 
+-- 条码检查的最简版本（只为交坯检查走到 CheckBarcode 的路径可以运行；生产扫描任务写完整的版本，合并时以它为准）：
+-- 条码须在产，产品须配置在本工序。出参：错误信息、产品ID、编码、名称、成型工号、错误状态（都为 NULL 表示通过）。
+CREATE OR REPLACE PROCEDURE PRO_PM_CheckBarcode(in_procedureid NUMERIC, in_barcode VARCHAR, INOUT out_errMsg VARCHAR,
+    INOUT out_goodsID NUMERIC, INOUT out_goodsCode VARCHAR, INOUT out_goodsName VARCHAR, INOUT out_groutingUserCode VARCHAR,
+    INOUT out_errMsg_Status VARCHAR)
+LANGUAGE plpgsql
+SET search_path = public, oracle, pg_catalog
+AS $$
+BEGIN
+    out_errMsg := NULL;
+    out_errMsg_Status := NULL;
+    SELECT ip.GoodsID, ip.GoodsCode, ip.GoodsName, ip.GroutingUserCode
+      INTO out_goodsID, out_goodsCode, out_goodsName, out_groutingUserCode
+      FROM TP_PM_InProduction ip
+     WHERE ip.BarCode = in_barcode AND ip.ValueFlag = '1';
+    IF NOT FOUND THEN
+        out_errMsg := '无效条码[' || in_barcode || ']';
+        out_errMsg_Status := '0';
+    ELSIF (SELECT count(pg.GoodsID) FROM TP_PC_ProcedureGoods pg
+            WHERE pg.GoodsID = out_goodsID AND pg.ProcedureID = in_procedureid) <> 1 THEN
+        out_errMsg := '条码[' || in_barcode || ']不可以经过该工序\n\r原因：条码对应的产品编码[' || out_goodsCode || ']没有在该工序中配置';
+        out_errMsg_Status := '0';
+    END IF;
+END;
+$$;
+
 -- Job: kiln cars
 
 -- 窑车检查（扫窑车号时与各窑车工序保存前）：窑车须是本帐套有效的窑车；按工序模型检查窑车状态
