@@ -1,0 +1,106 @@
+using System;
+using System.Data;
+using System.Linq;
+using Brisalin.LANLEVO.PRD.Service.PMModuleLogic;
+using Xunit;
+using Logic = Brisalin.LANLEVO.PRD.Service.PMModuleLogic.PMModuleLogic;
+
+namespace PMModuleLogic.Tests
+{
+    public class KilnCarTests
+    {
+        public KilnCarTests()
+        {
+            // Procedure 10 delivers mud, 40 loads cars, 43 supplements them. K01 carries B006 and B008
+            // (loaded at 40), K02 is empty, K03 carries B007 (loaded at 40, then supplemented at 43).
+            TestDb.Exec(@"TRUNCATE TP_MST_Goods, TP_MST_Kiln, TP_MST_KilnCar, TP_MST_DataDictionary, TP_MST_GoodsLevel, TP_PM_InProduction,
+                TP_PM_ProductionDataIn, TP_PM_ProductionData, TP_PM_KilnCarGoods, TP_PM_KilnCarStatus, TP_PM_KilnCarData,
+                TP_PM_GroutingDailyDetail;
+INSERT INTO TP_MST_Goods (GoodsID, GoodsCode, GoodsName) VALUES (1, 'G-101', 'Basin'), (2, 'G-202', 'Closestool');
+INSERT INTO TP_MST_Kiln (KilnID, KilnCode, KilnName) VALUES (1, 'Y1', 'Kiln 1');
+INSERT INTO TP_MST_DataDictionary (DictionaryID, DictionaryValue) VALUES (1, 'Upper');
+INSERT INTO TP_MST_KilnCar (KilnCarID, AccountID, KilnCarCode, KilnCarName, KilnID, ValueFlag) VALUES
+    (1, 1, 'K01', 'Car 1', 1, '1'), (2, 1, 'K02', 'Car 2', 1, '1'), (3, 1, 'K03', 'Car 3', 1, '1');
+INSERT INTO TP_PM_InProduction (BarCode, AccountID, GoodsID, GoodsCode, GoodsName, ModelType, ProcedureID, FlowProcedureID,
+    InScrapFlag, ProductionDataID, KilnID, KilnCode, KilnCarID, KilnCarCode, KilnCarPosition) VALUES
+    ('B006', 1, 1, 'G-101', 'Basin', 1, 40, 40, '0', 105, 1, 'Y1', 1, 'K01', 1),
+    ('B008', 1, 2, 'G-202', 'Closestool', 1, 40, 40, '0', 110, 1, 'Y1', 1, 'K01', 1),
+    ('B007', 1, 1, 'G-101', 'Basin', 2, 43, 43, '0', 108, 1, 'Y1', 3, 'K03', 1);
+INSERT INTO TP_PM_ProductionDataIn (ProductionDataID, BarCode, AccountID, ProcedureID, ProcedureModel, ModelType, UserID) VALUES
+    (104, 'B006', 1, 10, 1, 5, 2), (105, 'B006', 1, 40, 1, 1, 1), (109, 'B008', 1, 10, 1, 5, 2), (110, 'B008', 1, 40, 1, 1, 1),
+    (106, 'B007', 1, 10, 1, 5, 2), (107, 'B007', 1, 40, 1, 1, 1), (108, 'B007', 1, 43, 1, 2, 1);
+INSERT INTO TP_PM_KilnCarStatus (KilnCarID, AccountID, KilnCarStatus, KilnID, ProcedureID, ModelType, KilnCarBatchNo) VALUES
+    (1, 1, 0, 1, 40, 1, 'BATCH-1'), (3, 1, 0, 1, 43, 2, 'BATCH-3');
+INSERT INTO TP_PM_KilnCarGoods (AccountID, BarCode, GoodsID, KilnCarBatchNo, KilnCarID, KilnCarPosition, UserCode) VALUES
+    (1, 'B006', 1, 'BATCH-1', 1, 1, 'U001'), (1, 'B008', 2, 'BATCH-1', 1, 1, 'U001'), (1, 'B007', 1, 'BATCH-3', 3, 1, 'U001');
+INSERT INTO TP_PM_KilnCarData (KilnCarDataID, AccountID, KilnCarBatchNo, KilnCarID, ProductionLineID, ProcedureID, ProcedureCode,
+    ProcedureModel, ModelType, PieceType, KilnCarStatus) VALUES
+    (1, 1, 'BATCH-1', 1, 1, 40, 'P40', 1, 1, '1', 0), (2, 1, 'BATCH-3', 3, 1, 40, 'P40', 1, 1, '1', 0),
+    (3, 1, 'BATCH-3', 3, 1, 43, 'P43', 1, 2, '1', 0)");
+        }
+
+        private static string[] Column(DataTable table, string name)
+        {
+            return table.Rows.Cast<DataRow>().Select(r => r[name].ToString()).ToArray();
+        }
+
+        [Fact]
+        public void LoadedCarIsFoundAndSentBackBeforeLoading()
+        {
+            var check = Logic.CheckKilnCar(41, "K01", 3, TestDb.User);
+            Assert.Equal("", check.ErrMsg);
+            Assert.Equal(1, Assert.Single(check.KilnCarInfos).KilnCarID);
+            Assert.Equal(new[] { "B006", "B008" }, Column(Logic.GetKilnCarGoodsByKilnCarID(1).Tables[0], "Barcode").OrderBy(b => b));
+            Assert.Equal(new object[] { "K01", "Y1", "Upper" }, Logic.GetKilnCarByBarCode("B008").Tables[0].Rows[0].ItemArray);
+
+            Assert.Equal(1, PMModuleLogicDAL.CheckKilnCarByIntoCar("K01", 40, TestDb.User));
+            Assert.Empty(Column(TestDb.Query("select BarCode from TP_PM_KilnCarGoods where KilnCarID = 1"), "BarCode"));
+            Assert.Equal(new[] { "5", "5" }, Column(TestDb.Query("select ModelType from TP_PM_InProduction where KilnCarID = 1"), "ModelType"));
+            Assert.Equal(new[] { "0", "0" }, Column(TestDb.Query("select ValueFlag from TP_PM_ProductionDataIn where ProductionDataID in (105, 110)"), "ValueFlag"));
+        }
+
+        [Fact]
+        public void CheckByStepAnswersTheCarsState()
+        {
+            Assert.Equal("窑车[K99]在系统中不存在", Logic.CheckKilnCar(41, "K99", 3, TestDb.User).ErrMsg);
+            Assert.Equal("窑车[K02]上没有产品", Logic.CheckKilnCar(41, "K02", 3, TestDb.User).ErrMsg);
+            Assert.Equal("窑车[K01]未入窑，不能出窑", Logic.CheckKilnCar(44, "K01", 4, TestDb.User).ErrMsg);
+            TestDb.Exec("UPDATE TP_PM_KilnCarStatus SET KilnCarStatus = 1 WHERE KilnCarID = 1");
+            Assert.Equal("窑车[K01]已入窑，不能装车", Logic.CheckKilnCar(40, "K01", 1, TestDb.User).ErrMsg);
+            Assert.Equal("", Logic.CheckKilnCar(44, "K01", 4, TestDb.User).ErrMsg);
+        }
+
+        [Fact]
+        public void IntoCarReturnCodes()
+        {
+            Assert.Equal(-99, PMModuleLogicDAL.CheckKilnCarByIntoCar("K99", 40, TestDb.User));
+            Assert.Equal(-98, PMModuleLogicDAL.CheckKilnCarByIntoCar("K02", 40, TestDb.User));
+            Assert.Equal(-97, PMModuleLogicDAL.CheckKilnCarByIntoCar2("K03", 40, TestDb.User));
+            // The second form keeps loading records, and K01's goods have nothing after loading to undo.
+            Assert.Equal(-1, PMModuleLogicDAL.CheckKilnCarByIntoCar2("K01", 40, TestDb.User));
+            Assert.Equal(2, TestDb.Query("select 1 from TP_PM_KilnCarGoods where KilnCarID = 1").Rows.Count);
+
+            Assert.Equal(1, PMModuleLogicDAL.CheckKilnCarByIntoCar2("K03", 43, TestDb.User));
+            DataRow status = TestDb.Query("select ProcedureID, ModelType from TP_PM_KilnCarStatus where KilnCarID = 3").Rows[0];
+            Assert.Equal(new[] { "40", "1" }, status.ItemArray.Select(v => v.ToString()));
+            Assert.Equal("0", TestDb.Query("select ValueFlag from TP_PM_KilnCarData where KilnCarDataID = 3").Rows[0][0]);
+        }
+
+        [Fact]
+        public void LoadingIsUndoneBarcodeByBarcode()
+        {
+            var check = Logic.CheckCancelLoadCar(42, "B006", TestDb.User);
+            Assert.Equal(new[] { "", "G-101", "K01" }, new[] { check.ErrMsg, check.GoodsCode, check.KilnCarCode });
+            Assert.Equal("条码[B007]装车后已经过其他工序，不能撤销装车", Logic.CheckCancelLoadCar(42, "B007", TestDb.User).ErrMsg);
+            Assert.Equal("条码[X999]不是在产产品", PMModuleLogicDAL.AddCancelLoadCar(42, "X999", TestDb.User));
+
+            Assert.Equal("", PMModuleLogicDAL.AddCancelLoadCar(42, "B006", TestDb.User));
+            Assert.Single(TestDb.Query("select 1 from TP_PM_KilnCarStatus where KilnCarID = 1").Rows);
+            Assert.Equal("", PMModuleLogicDAL.AddCancelLoadCar(42, "B008", TestDb.User));
+            // The car is empty now: its loading record is void and it has no state left.
+            Assert.Empty(TestDb.Query("select 1 from TP_PM_KilnCarStatus where KilnCarID = 1").Rows);
+            Assert.Equal("0", TestDb.Query("select ValueFlag from TP_PM_KilnCarData where KilnCarDataID = 1").Rows[0][0]);
+            Assert.Equal("条码[B006]没有装车", PMModuleLogicDAL.AddCancelLoadCar(42, "B006", TestDb.User));
+        }
+    }
+}
