@@ -88,7 +88,7 @@ namespace Brisalin.LANLEVO.PRD.Basics.DataAccess
         public string GetSqlResultToStr(string sql, params IDataParameter[] parameters)
         {
             object result = GetSqlResultToObj(sql, parameters);
-            return result == null ? null : result.ToString();
+            return result == null ? string.Empty : result.ToString();
         }
 
         public object GetSqlResultToObj(string sql, params IDataParameter[] parameters)
