@@ -54,7 +54,7 @@ app.MapPost("/{cls}/{method}", async (string cls, string method, HttpRequest req
     }
     catch (TargetInvocationException ex)
     {
-        return Results.Text(ex.InnerException.Message, "text/plain", null, 500);
+        return Results.Text(ex.GetBaseException().Message, "text/plain", null, 500);
     }
 });
 

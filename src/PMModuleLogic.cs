@@ -57,8 +57,12 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
             dataTable.Columns.Add("PlateLimitNum", typeof(int));
             // 其余的检查结果列（列名不分大小写，同名只加一次）
             foreach (string column in Enum.GetNames(typeof(BarCodeResultTableColumns)))
+            {
                 if (!dataTable.Columns.Contains(column))
+                {
                     dataTable.Columns.Add(column);
+                }
+            }
 
             return dataTable;
         }

@@ -96,8 +96,10 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
 
                     object1 = Convert.ToDateTime(object2);
 
-                    // The date text is written in the to_date mask's own form, whatever the culture.
-                    sbSql.Append(string.Format(" ,AuditDate=to_date('{0}','yyyy-mm-dd hh24:mi:ss'),Auditor={1}", ((DateTime)object1).ToString("yyyy-MM-dd HH:mm:ss"), userInfo.UserID));
+                    // The date text comes from DateTime.ToString in the current culture, with
+                    // slashes turned into dashes. It only parses if that culture gives
+                    // year-month-day order with a 24-hour time that matches the to_date mask.
+                    sbSql.Append(string.Format(" ,AuditDate=to_date('{0}','yyyy-mm-dd hh24:mi:ss'),Auditor={1}", object1.ToString().Replace("/", "-"), userInfo.UserID));
                 }
 
                 sbSql.Append(" where ScrapProductID=:ScrapProductID");
@@ -105,7 +107,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
                 // The parameters are not in placeholder order (ScrapFine comes after
                 // ScrapProductID), so values must be bound by name. Keep each name identical to
                 // its placeholder in the SQL.
-                OracleParameter[] oracleParameters ={new OracleParameter(":ScrapDate",OracleDbType.Varchar2,UpdateSProductEntity.ScrapDate?.ToString("yyyy-MM-dd HH:mm:ss"),ParameterDirection.Input),
+                OracleParameter[] oracleParameters ={new OracleParameter(":ScrapDate",OracleDbType.Varchar2,UpdateSProductEntity.ScrapDate.ToString(),ParameterDirection.Input),
                                                      new OracleParameter(":Rreason",OracleDbType.Varchar2,UpdateSProductEntity.Rreason,ParameterDirection.Input),                                                    
                                                      new OracleParameter(":Remarks",OracleDbType.Varchar2,UpdateSProductEntity.Remarks,ParameterDirection.Input),
                                                      new OracleParameter(":ResponType",OracleDbType.Char,UpdateSProductEntity.ResponType,ParameterDirection.Input),                                                     
