@@ -29,15 +29,15 @@ app.MapPost("/{cls}/{method}", async (string cls, string method, HttpRequest req
     JObject input = string.IsNullOrWhiteSpace(body) ? new JObject() : JObject.Parse(body);
     MethodInfo target = type?.GetMethods(BindingFlags.Public | BindingFlags.Static)
         .FirstOrDefault(m => m.Name == method
-            && m.GetParameters().Where(p => !p.IsOut).All(p => input.ContainsKey(p.Name))
-            && input.Properties().All(j => m.GetParameters().Any(p => p.Name == j.Name)));
+            && m.GetParameters().Where(p => !p.IsOut).All(p => input.GetValue(p.Name, StringComparison.OrdinalIgnoreCase) != null)
+            && input.Properties().All(j => m.GetParameters().Any(p => string.Equals(p.Name, j.Name, StringComparison.OrdinalIgnoreCase))));
     if (target == null)
     {
         return Results.NotFound(cls + "." + method + "(" + string.Join(", ", input.Properties().Select(p => p.Name)) + ")");
     }
     ParameterInfo[] parameters = target.GetParameters();
     object[] arguments = parameters
-        .Select(p => p.IsOut ? null : input[p.Name].ToObject(p.ParameterType.IsByRef ? p.ParameterType.GetElementType() : p.ParameterType, serializer))
+        .Select(p => p.IsOut ? null : input.GetValue(p.Name, StringComparison.OrdinalIgnoreCase).ToObject(p.ParameterType.IsByRef ? p.ParameterType.GetElementType() : p.ParameterType, serializer))
         .ToArray();
     try
     {
