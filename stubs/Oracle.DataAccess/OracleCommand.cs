@@ -30,11 +30,6 @@ namespace Oracle.DataAccess.Client
 
         public int ExecuteNonQuery()
         {
-            if (CommandType == CommandType.StoredProcedure)
-            {
-                ExecuteProcedure(new DataSet());
-                return -1;
-            }
             List<string> into;
             string sql = OracleSql.Translate(CommandText, out into);
             return Run(sql, cmd =>
@@ -94,14 +89,20 @@ namespace Oracle.DataAccess.Client
             {
                 cmd.Parameters.Add(ToServer(p, new NpgsqlParameter { ParameterName = p.BareName }));
             }
+            return Statement(() => work(cmd));
+        }
+
+        /// <summary>Inside a transaction a failed statement is undone alone, as in Oracle.</summary>
+        private T Statement<T>(Func<T> work)
+        {
             if (Transaction == null)
             {
-                return work(cmd);
+                return work();
             }
             Transaction.Inner.Save("oracle_statement");
             try
             {
-                T result = work(cmd);
+                T result = work();
                 Transaction.Inner.Release("oracle_statement");
                 return result;
             }
@@ -120,39 +121,30 @@ namespace Oracle.DataAccess.Client
         private int ExecuteProcedure(DataSet dataSet)
         {
             List<string> args = new List<string>();
-            List<OracleParameter> inputs = new List<OracleParameter>();
             List<OracleParameter> outputs = new List<OracleParameter>();
-            foreach (OracleParameter p in Parameters)
-            {
-                if (p.Direction == ParameterDirection.Input)
-                {
-                    inputs.Add(p);
-                    args.Add("$" + inputs.Count);
-                }
-                else
-                {
-                    outputs.Add(p);
-                    args.Add(p.Direction == ParameterDirection.InputOutput ? "$" + (inputs.Count + outputs.Count) : "NULL");
-                }
-            }
-            string sql = "CALL " + CommandText + "(" + string.Join(", ", args) + ")";
             OracleTransaction own = Transaction == null ? Connection.BeginTransaction() : null;
             OracleTransaction tx = Transaction ?? own;
             try
             {
-                NpgsqlCommand cmd = new NpgsqlCommand(sql, Connection.Inner, tx.Inner);
-                foreach (OracleParameter p in inputs.Concat(outputs.Where(x => x.Direction == ParameterDirection.InputOutput)))
+                NpgsqlCommand cmd = new NpgsqlCommand(null, Connection.Inner, tx.Inner);
+                foreach (OracleParameter p in Parameters)
                 {
-                    // untyped, so that each takes the type the procedure declares
-                    cmd.Parameters.Add(new NpgsqlParameter { NpgsqlDbType = NpgsqlDbType.Unknown, Value = p.ServerValue });
+                    if (p.Direction == ParameterDirection.Input)
+                    {
+                        // untyped, so that each takes the type the procedure declares
+                        cmd.Parameters.Add(new NpgsqlParameter { NpgsqlDbType = NpgsqlDbType.Unknown, Value = p.ServerValue });
+                        args.Add("$" + cmd.Parameters.Count);
+                    }
+                    else
+                    {
+                        outputs.Add(p);
+                        args.Add("NULL");
+                    }
                 }
-                object[] values = new object[outputs.Count];
-                if (Transaction != null)
+                cmd.CommandText = "CALL " + CommandText + "(" + string.Join(", ", args) + ")";
+                int rows = Statement(() =>
                 {
-                    Transaction.Inner.Save("oracle_statement");
-                }
-                try
-                {
+                    object[] values = new object[outputs.Count];
                     using (NpgsqlDataReader reader = cmd.ExecuteReader())
                     {
                         if (reader.Read())
@@ -163,7 +155,7 @@ namespace Oracle.DataAccess.Client
                             }
                         }
                     }
-                    int rows = 0;
+                    int fetched = 0;
                     for (int i = 0; i < outputs.Count; i++)
                     {
                         outputs[i].Value = new OracleValue(values[i]);
@@ -171,26 +163,15 @@ namespace Oracle.DataAccess.Client
                         {
                             DataTable table = new DataTable("Table" + (dataSet.Tables.Count == 0 ? "" : dataSet.Tables.Count.ToString()));
                             NpgsqlCommand fetch = new NpgsqlCommand("FETCH ALL FROM \"" + portal.Replace("\"", "\"\"") + "\"", Connection.Inner, tx.Inner);
-                            rows += new NpgsqlDataAdapter(fetch).Fill(table);
+                            fetched += new NpgsqlDataAdapter(fetch).Fill(table);
                             UpperCaseColumns(table);
                             dataSet.Tables.Add(table);
                         }
                     }
-                    if (Transaction != null)
-                    {
-                        Transaction.Inner.Release("oracle_statement");
-                    }
-                    own?.Commit();
-                    return rows;
-                }
-                catch (PostgresException)
-                {
-                    if (Transaction != null)
-                    {
-                        Transaction.Inner.Rollback("oracle_statement");
-                    }
-                    throw;
-                }
+                    return fetched;
+                });
+                own?.Commit();
+                return rows;
             }
             finally
             {

@@ -7,9 +7,9 @@ using Npgsql;
 
 namespace Oracle.DataAccess.Client
 {
-    public class OracleConnection : IDisposable
+    public class OracleConnection
     {
-        internal const string SearchPath = "public,oracle,pg_catalog";
+        private const string SearchPath = "public,oracle,pg_catalog";
 
         public OracleConnection(string connectionString)
         {
@@ -37,24 +37,16 @@ namespace Oracle.DataAccess.Client
 
         public OracleTransaction BeginTransaction()
         {
-            return new OracleTransaction(this, Inner.BeginTransaction());
-        }
-
-        public void Dispose()
-        {
-            Inner.Dispose();
+            return new OracleTransaction(Inner.BeginTransaction());
         }
     }
 
     public class OracleTransaction : IDisposable
     {
-        internal OracleTransaction(OracleConnection connection, NpgsqlTransaction inner)
+        internal OracleTransaction(NpgsqlTransaction inner)
         {
-            Connection = connection;
             Inner = inner;
         }
-
-        public OracleConnection Connection { get; }
 
         internal NpgsqlTransaction Inner { get; }
 

@@ -118,8 +118,6 @@ namespace Oracle.DataAccess.Client
 
         public object Value { get; }
 
-        public bool IsNull => Value == null;
-
         public override string ToString()
         {
             return Value == null ? "null" : Convert.ToString(Value, CultureInfo.InvariantCulture);
