@@ -709,6 +709,10 @@ and (TP_PM_ProductionDataIn.modeltype <> 5 or (exists (select 1 from tp_pm_grout
                     {
                         result.Message = string.Format(Messages.MSG_S_PM_009, orgTime.ToString("yyyy-MM-dd"), days.ToString(), orgTime.AddDays(days - 1).ToString("yyyy-MM-dd"));
                     }
+                    else if (settingCode.Equals(((int)SettingType.DeliverLimitCycle).ToString()))
+                    {
+                        result.Message = string.Format(Messages.MSG_PM_DeliverLimitCycle, orgTime.ToString("yyyy-MM-dd"), days.ToString(), orgTime.AddDays(days - 1).ToString("yyyy-MM-dd"));
+                    }
                 }
 
                 return result;

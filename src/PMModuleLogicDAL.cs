@@ -102,6 +102,10 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
                         }
                         if (result != null)
                         {
+                            // 单点检查的结论写在PromptMessage中，即本次扫描结果；单点检查不经PDA；成型工号写在GroutingUserCode中
+                            result.Tables[0].Rows[0][BarCodeResultTableColumns.BarcodeScanResult.ToString()] = result.Tables[0].Rows[0][BarCodeResultTableColumns.PromptMessage.ToString()];
+                            result.Tables[0].Rows[0][BarCodeResultTableColumns.IsPDA.ToString()] = "0";
+                            result.Tables[0].Rows[0][BarCodeResultTableColumns.userCode.ToString()] = result.Tables[0].Rows[0][BarCodeResultTableColumns.GroutingUserCode.ToString()];
                             // Only an empty scan message together with IsPDA "0" lets the piece be
                             // added. Any other combination leaves errorMsg empty, so this call
                             // still reaches the commit.
@@ -140,6 +144,11 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
                         }
                         if (result != null)
                         {
+                            // 单点检查的结论写在PromptMessage中，即本次扫描结果；单点检查不经PDA；成型工号写在GroutingUserCode中，脱模时间即成型日期
+                            result.Tables[0].Rows[0][BarCodeResultTableColumns.BarcodeScanResult.ToString()] = result.Tables[0].Rows[0][BarCodeResultTableColumns.PromptMessage.ToString()];
+                            result.Tables[0].Rows[0][BarCodeResultTableColumns.IsPDA.ToString()] = "0";
+                            result.Tables[0].Rows[0][BarCodeResultTableColumns.userCode.ToString()] = result.Tables[0].Rows[0][BarCodeResultTableColumns.GroutingUserCode.ToString()];
+                            result.Tables[0].Rows[0][BarCodeResultTableColumns.demouldTime.ToString()] = result.Tables[0].Rows[0][BarCodeResultTableColumns.Groutingdate.ToString()];
                             if (result.Tables[0].Rows[0][BarCodeResultTableColumns.BarcodeScanResult.ToString()].ToString() == "" && result.Tables[0].Rows[0][BarCodeResultTableColumns.IsPDA.ToString()].ToString() == "0")
                             {
                                 //判断多人时是否可以生产

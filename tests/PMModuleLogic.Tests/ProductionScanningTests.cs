@@ -107,6 +107,39 @@ INSERT INTO TP_MST_GoodsLevel VALUES (4, 1, '优等品', 4, '1'), (5, 1, '半成
             Assert.Equal(1, TestDb.Query("SELECT 1 FROM TP_PM_InProduction WHERE FlowProcedureID = 1").Rows.Count);
         }
 
+        /// <summary>P01 改为单点交坯（成型工号须与交坯工号一致），P02 改为单点过程工序</summary>
+        private static string HandOverSinglePoint(string barcode)
+        {
+            TestDb.Exec("UPDATE TP_PC_Procedure SET CollectType = 2, ModelType = 5, DeliverType = 0 WHERE ProcedureID = 1; UPDATE TP_PC_Procedure SET CollectType = 2 WHERE ProcedureID = 2");
+            DataTable scan = Scan(barcode);
+            scan.Columns.Add("GroutingUserCode");
+            scan.Rows[0]["GroutingUserCode"] = "W001";
+            ProcedureEntity procedure;
+            return PMModuleLogicDAL.AddWorkPiece(1, scan, TestDb.User, out procedure).Rows[0]["BarcodeScanResult"].ToString();
+        }
+
+        [Fact]
+        public void SinglePointStepsHandOverAndMoveOn()
+        {
+            Assert.Equal("", HandOverSinglePoint("B001"));
+            Assert.Equal("1,1", TestDb.Query("SELECT BeginningFlag || ',' || DeliverFlag FROM TP_PM_GroutingDailyDetail WHERE BarCode = 'B001'").Rows[0][0]);
+            Assert.Equal("", AddWorkPiece(2, "B001"));
+            Assert.Equal("2", TestDb.Query("SELECT FlowProcedureID FROM TP_PM_InProduction WHERE BarCode = 'B001'").Rows[0][0].ToString());
+            Assert.Equal("2", TestDb.Query("SELECT count(*) FROM TP_PM_ProductionData WHERE BarCode = 'B001'").Rows[0][0].ToString());
+        }
+
+        [Fact]
+        public void SinglePointStepsRefuseWithTheCheckMessage()
+        {
+            AddWorkPiece(1, "B001");
+            // 交坯限制周期3天，B002 成型于5天前
+            TestDb.Exec("UPDATE TP_MST_Goods SET DeliverLimitCycle = 3; UPDATE TP_PM_GroutingDailyDetail SET GroutingDate = GroutingDate - interval '5 days' WHERE BarCode = 'B002'");
+            Assert.StartsWith("成型日期为", HandOverSinglePoint("B002"));
+            Assert.Equal("条码[B001]不可以经过该工序\n\r原因：产品当前所在工序[P01 交坯]之后不能到达该工序", HandOverSinglePoint("B001"));
+            Assert.Equal("无效条码", AddWorkPiece(2, "B009"));
+            Assert.Equal("1", TestDb.Query("SELECT count(*) FROM TP_PM_ProductionData").Rows[0][0].ToString());
+        }
+
         [Fact]
         public void OnlyProductionUsersOfTheStepAreAccepted()
         {

@@ -69,5 +69,10 @@ namespace Brisalin.LANLEVO.PRD.Basics.BaseResources
         /// 报废撤销期限（S_PM_009）。{0}：数据日期，{1}：天数，{2}：最后日期
         /// </summary>
         public const string MSG_S_PM_009 = "数据日期为{0}，撤销期限为{1}天（截止{2}），已不能撤销或修改。";
+
+        /// <summary>
+        /// 交坯限制周期（DeliverLimitCycle）。{0}：成型日期，{1}：天数，{2}：最后日期
+        /// </summary>
+        public const string MSG_PM_DeliverLimitCycle = "成型日期为{0}，交坯期限为{1}天（截止{2}），已不能交坯。";
     }
 }
