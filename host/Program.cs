@@ -1,4 +1,5 @@
 using System;
+using System.Data;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -29,7 +30,7 @@ app.MapPost("/{cls}/{method}", async (string cls, string method, HttpRequest req
     JObject input = string.IsNullOrWhiteSpace(body) ? new JObject() : JObject.Parse(body);
     MethodInfo target = type?.GetMethods(BindingFlags.Public | BindingFlags.Static)
         .FirstOrDefault(m => m.Name == method
-            && m.GetParameters().Where(p => !p.IsOut).All(p => input.GetValue(p.Name, StringComparison.OrdinalIgnoreCase) != null)
+            && m.GetParameters().Where(p => !p.IsOut && !p.HasDefaultValue).All(p => input.GetValue(p.Name, StringComparison.OrdinalIgnoreCase) != null)
             && input.Properties().All(j => m.GetParameters().Any(p => string.Equals(p.Name, j.Name, StringComparison.OrdinalIgnoreCase))));
     if (target == null)
     {
@@ -37,8 +38,21 @@ app.MapPost("/{cls}/{method}", async (string cls, string method, HttpRequest req
     }
     ParameterInfo[] parameters = target.GetParameters();
     object[] arguments = parameters
-        .Select(p => p.IsOut ? null : input.GetValue(p.Name, StringComparison.OrdinalIgnoreCase).ToObject(p.ParameterType.IsByRef ? p.ParameterType.GetElementType() : p.ParameterType, serializer))
+        .Select(p => p.IsOut ? null : input.GetValue(p.Name, StringComparison.OrdinalIgnoreCase) is JToken value ? value.ToObject(p.ParameterType.IsByRef ? p.ParameterType.GetElementType() : p.ParameterType, serializer) : p.DefaultValue)
         .ToArray();
+    // A row of a DataTable comes Added unless it carries "RowState": "Modified" or "Unchanged"; that property is no column.
+    foreach (DataTable table in arguments.OfType<DataTable>().Where(t => t.Columns.Contains("RowState")))
+    {
+        foreach (DataRow row in table.Rows.Cast<DataRow>().Where(r => r["RowState"] is "Modified" or "Unchanged"))
+        {
+            row.AcceptChanges();
+            if (row["RowState"] is "Modified")
+            {
+                row.SetModified();
+            }
+        }
+        table.Columns.Remove("RowState");
+    }
     try
     {
         object result = target.Invoke(null, arguments);

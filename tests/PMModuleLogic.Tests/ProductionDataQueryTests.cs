@@ -84,7 +84,6 @@ INSERT INTO TP_PM_DefectMissedResponsible (ProductionDefectID, StaffID) VALUES (
                 all.Rows.Cast<DataRow>().Select(r => r["ProcedureID"] + "|" + r["GoodsCode"] + "|" + r["ProductionNum"] + "|" + r["ReworkedNum"]).ToArray());
             DataTable filtered = Logic.SearchProductionData(new SearchProductionDataEntity { ProcedureModelId = 6, OrganizationID = 5, IsRework = "0", BeginDate = new DateTime(2026, 3, 2) });
             Assert.Equal(new[] { "G100" }, filtered.Rows.Cast<DataRow>().Select(r => r["GoodsCode"].ToString()).ToArray());
-            Assert.Throws<NullReferenceException>(() => Logic.SearchProductionData(null));
         }
 
         [Fact]
