@@ -593,7 +593,7 @@ CREATE TABLE TP_PM_GroutingDailyDetail (
     MaterialCode VARCHAR(50),
     MouldCode VARCHAR(50),
     OnlyCode VARCHAR(50),
-    OPTimeStamp DATE,
+    OPTimeStamp TIMESTAMP,
     OutLabelCode VARCHAR(100),
     RecyclingFlag CHAR(1),
     SAPFHUndoFlag CHAR(1),
@@ -602,6 +602,19 @@ CREATE TABLE TP_PM_GroutingDailyDetail (
     UpdateUserID NUMERIC,
     UserID NUMERIC
 );
+
+-- 日报明细每次修改都换新的时间戳，保存（UpdateGroutingDaily）以读取时的 OPTimeStamp 拒绝已被改过的明细。
+CREATE FUNCTION TRG_PM_GroutingDailyDetail_Update() RETURNS TRIGGER
+LANGUAGE plpgsql
+AS $$
+BEGIN
+    NEW.OPTimeStamp := LOCALTIMESTAMP;
+    RETURN NEW;
+END;
+$$;
+
+CREATE TRIGGER TRG_PM_GroutingDailyDetail_Update BEFORE UPDATE ON TP_PM_GroutingDailyDetail
+    FOR EACH ROW EXECUTE FUNCTION TRG_PM_GroutingDailyDetail_Update();
 
 -- 注浆日报的生产员工
 CREATE TABLE TP_PM_GroutingProducer (

@@ -60,6 +60,11 @@ INSERT INTO TP_PM_UsedBarCode (BarCode, AccountID) VALUES ('B01', 1)");
             };
         }
 
+        private static DateTime Stamp(int detailId)
+        {
+            return (DateTime)Logic.GetGroutingDailyDetailByMainId(9001, TestDb.User).Tables[0].Select("GroutingDailyDetailID = " + detailId)[0]["OPTimeStamp"];
+        }
+
         private static int AddReport(DateTime day, int userId)
         {
             GroutingDailyEntity daily = new GroutingDailyEntity { GroutingLineID = 10, GroutingLineCode = "L1", GroutingDate = day, UserID = userId, GMouldTypeID = 1, CanManyTimes = 0, ValueFlag = 1 };
@@ -110,12 +115,31 @@ INSERT INTO TP_PM_UsedBarCode (BarCode, AccountID) VALUES ('B01', 1)");
             row.CreateTime = Day.AddHours(8);
             row.OPTimeStamp = Day.AddHours(9);
             Assert.Equal(0, PMModuleLogicDAL.UpdateGroutingDaily(new List<GroutingDailyDetailEntity> { row }, TestDb.User));
-            row.OPTimeStamp = Day.AddHours(8);
+            row.OPTimeStamp = Stamp(9001);
             Assert.Equal(1, PMModuleLogicDAL.UpdateGroutingDaily(new List<GroutingDailyDetailEntity> { row }, TestDb.User));
             DataTable t = TestDb.Query(@"SELECT (SELECT GroutingCount FROM TP_PC_GroutingLineDetail WHERE GroutingLineDetailID = 101) AS Mould,
                 GroutingCount, GroutingFlag FROM TP_PM_GroutingDailyDetail WHERE GroutingDailyDetailID IN (9001, 9003) ORDER BY GroutingDailyDetailID");
             Assert.Equal(new object[] { 4m, 1m, "0" }, t.Rows[0].ItemArray);
             Assert.Equal(5m, t.Rows[1]["GroutingCount"]);
+        }
+
+        [Fact]
+        public void SameSaveSentAgainIsRefused()
+        {
+            GroutingDailyDetailEntity row = Detail(102, "02", Day);
+            row.GroutingDailyDetailID = 9002;
+            row.GroutingFlag = 0;
+            row.GroutingFlagIsChange = true;
+            row.CreateTime = Day.AddHours(8);
+            row.OPTimeStamp = Stamp(9002);
+            List<GroutingDailyDetailEntity> save = new List<GroutingDailyDetailEntity> { row };
+            Assert.Equal(1, PMModuleLogicDAL.UpdateGroutingDaily(save, TestDb.User));
+            Assert.Equal(0, PMModuleLogicDAL.UpdateGroutingDaily(save, TestDb.User));
+            Assert.Equal(6m, TestDb.Query("SELECT GroutingCount FROM TP_PC_GroutingLineDetail WHERE GroutingLineDetailID = 102").Rows[0][0]);
+            // a fresh read goes through once, also within the same second
+            row.OPTimeStamp = Stamp(9002);
+            Assert.Equal(1, PMModuleLogicDAL.UpdateGroutingDaily(save, TestDb.User));
+            Assert.Equal(0, PMModuleLogicDAL.UpdateGroutingDaily(save, TestDb.User));
         }
 
         [Fact]
