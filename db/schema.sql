@@ -1815,7 +1815,7 @@ BEGIN
         out_goodsName := v_in.GoodsName;
         out_groutingUserCode := v_in.GroutingUserCode;
     ELSE
-        -- 开始工序：注浆后尚未开始生产的条码取注浆日报明细
+        -- 开始工序：注浆后尚未开始生产的条码取注浆日报明细；已完成生产或已报损的不可经过
         SELECT d.GoodsID, d.GoodsCode, d.GoodsName, d.UserCode
           INTO out_goodsID, out_goodsCode, out_goodsName, out_groutingUserCode
           FROM TP_PM_GroutingDailyDetail d
@@ -1826,7 +1826,8 @@ BEGIN
             out_errMsg_Status := '0';
             RETURN;
         END IF;
-        IF v_proc.NodeType <> 1 THEN
+        IF v_proc.NodeType <> 1 OR EXISTS (SELECT 1 FROM TP_PM_FinishedProduct WHERE BarCode = in_barcode)
+           OR EXISTS (SELECT 1 FROM TP_PM_InProductionTrash WHERE BarCode = in_barcode) THEN
             IF EXISTS (SELECT 1 FROM TP_PM_FinishedProduct WHERE BarCode = in_barcode) THEN
                 out_errMsg := '条码[' || in_barcode || ']不可以经过该工序\n\r原因：产品已完成生产';
             ELSE

@@ -13,10 +13,10 @@ namespace PMModuleLogic.Tests
             string today = DateTime.Today.ToString("yyyy-MM-dd");
             string old = DateTime.Today.AddDays(-5).ToString("yyyy-MM-dd");
             // Procedure 10 delivers mud (first node), 20 repairs dry bodies, 30 marks recycling.
-            // B001/B002 are cast, B003 was handed over today, B004 five days ago, B005 is scrapped.
+            // B001/B002 are cast, B003 was handed over today, B004 five days ago, B005 is scrapped, B006 finished.
             TestDb.Exec(@"TRUNCATE TP_MST_User, TP_MST_Goods, TP_MST_Logo, TP_PC_Procedure, TP_PC_ProcedureGoods, TP_PM_GroutingDaily,
                 TP_PM_GroutingDailyDetail, TP_PM_UsedBarCode, TP_PM_InProduction, TP_PM_ProductionDataIn, TP_PM_ProductionData,
-                TP_PM_InProductionTrash, TP_PM_ScrapProduct, TP_MST_SystemSetting, TP_PM_BarCodeRecord, TP_PM_FinishedProduct;
+                TP_PM_InProductionTrash, TP_PM_ScrapProduct, TP_MST_SystemSetting, TP_PM_BarCodeRecord, TP_PM_FinishedProduct, TP_PC_ProcedureFlow;
 INSERT INTO TP_MST_User (UserID, UserCode, UserName, AccountID) VALUES (2, 'C002', 'Li', 1);
 INSERT INTO TP_MST_Goods (GoodsID, GoodsCode, GoodsName, DeliverLimitCycle) VALUES (1, 'G-101', 'Basin', 3), (2, 'G-202', 'Closestool', 0);
 INSERT INTO TP_PC_Procedure (ProcedureID, AccountID, NodeType, ModelType, ValueFlag, BarCodeFlag) VALUES
@@ -29,9 +29,10 @@ INSERT INTO TP_PM_GroutingDailyDetail (GroutingDailyDetailID, GroutingDailyID, A
     (2, 1, 1, 'B002', 2, 'G-202', 'Closestool', 2, 'C002', 6, 'M-8', '0', '0', '0', NULL, '1'),
     (3, 1, 1, 'B003', 1, 'G-101', 'Basin', 2, 'C002', 7, 'M-7', '0', '1', '1', TO_DATE('" + today + @"', 'yyyy-mm-dd'), '1'),
     (4, 1, 1, 'B004', 1, 'G-101', 'Basin', 2, 'C002', 8, 'M-7', '0', '1', '1', TO_DATE('" + old + @"', 'yyyy-mm-dd'), '1'),
-    (5, 1, 1, 'B005', 1, 'G-101', 'Basin', 2, 'C002', 9, 'M-7', '0', '1', '1', TO_DATE('" + old + @"', 'yyyy-mm-dd'), '1');
+    (5, 1, 1, 'B005', 1, 'G-101', 'Basin', 2, 'C002', 9, 'M-7', '0', '1', '1', TO_DATE('" + old + @"', 'yyyy-mm-dd'), '1'),
+    (6, 1, 1, 'B006', 1, 'G-101', 'Basin', 2, 'C002', 4, 'M-7', '0', '1', '1', TO_DATE('" + old + @"', 'yyyy-mm-dd'), '1');
 INSERT INTO TP_PM_UsedBarCode (AccountID, BarCode, BarCodeStatus, GroutingDailyDetailID) VALUES
-    (1, 'B001', 1, 1), (1, 'B002', 1, 2), (1, 'B003', 3, 3), (1, 'B004', 3, 4), (1, 'B005', 2, 5);
+    (1, 'B001', 1, 1), (1, 'B002', 1, 2), (1, 'B003', 3, 3), (1, 'B004', 3, 4), (1, 'B005', 2, 5), (1, 'B006', 3, 6);
 INSERT INTO TP_PM_InProduction (BarCode, AccountID, GoodsID, GoodsCode, ModelType, ProcedureID, FlowProcedureID, IsPublicBody,
     SpecialRepairFlag, ProductionDataID) VALUES
     ('B003', 1, 1, 'G-101', 5, 10, 10, '0', '0', 101), ('B004', 1, 1, 'G-101', 5, 10, 10, '0', '0', 102);
@@ -40,6 +41,7 @@ INSERT INTO TP_PM_ProductionDataIn (ProductionDataID, BarCode, AccountID, Proced
 INSERT INTO TP_PM_InProductionTrash (BarCode, GoodsID, IsPublicBody, SpecialRepairFlag) VALUES ('B005', 1, '0', '1');
 INSERT INTO TP_PM_ScrapProduct (ScrapProductID, BarCode, AccountID, GoodsID, GoodsLevelTypeID, ValueFlag, RecyclingFlag, AuditStatus, ScrapType)
     VALUES (1, 'B005', 1, 1, 8, '1', '0', 1, 0);
+INSERT INTO TP_PM_FinishedProduct (BarCode, AccountID, GoodsID, GoodsCode) VALUES ('B006', 1, 1, 'G-101');
 INSERT INTO TP_MST_SystemSetting (AccountID, SettingCode, SettingValue) VALUES (1, 'S_PM_011', '2'), (1, 'S_PM_017', '1')");
         }
 
@@ -77,6 +79,17 @@ INSERT INTO TP_MST_SystemSetting (AccountID, SettingCode, SettingValue) VALUES (
             Assert.Equal(-200, Convert.ToInt32(PMModuleLogicDAL.AddChancelDeliverMudBarCode("B004", TestDb.User).Result));
             Assert.Equal(-1, Convert.ToInt32(PMModuleLogicDAL.AddChancelDeliverMudBarCode("X999", TestDb.User).Result));
             Assert.Equal(1, Convert.ToInt32(TestDb.Query("select count(*) from TP_PM_InProduction where BarCode = 'B004'").Rows[0][0]));
+        }
+
+        [Fact]
+        public void FirstStepRefusesBegunBodiesThatLeftProduction()
+        {
+            Assert.Equal("条码[B005]不可以经过该工序\n\r原因：产品不在生产中", Row(Logic.CheckBarcodeDeliverMud(10, "B005", TestDb.User))["errorInfo"]);
+            Assert.Equal("条码[B006]不可以经过该工序\n\r原因：产品已完成生产", Row(Logic.CheckBarcodeDeliverMud(10, "B006", TestDb.User))["errorInfo"]);
+            // B004, back from dry repair, is due at mud delivery again.
+            TestDb.Exec(@"UPDATE TP_PM_InProduction SET FlowProcedureID = 20 WHERE BarCode = 'B004';
+INSERT INTO TP_PC_ProcedureFlow (ProcedureID, ArriveProcedureID, FlowFlag) VALUES (20, 10, 2)");
+            Assert.Equal("", Row(Logic.CheckBarcodeDeliverMud(10, "B004", TestDb.User))["errorInfo"]);
         }
 
         [Fact]
