@@ -2,6 +2,7 @@ using System;
 using System.Data;
 using System.Linq;
 using Brisalin.LANLEVO.PRD.Service.PMModuleLogic;
+using Brisalin.LANLEVO.PRD.WCF.DataModels;
 using Xunit;
 using Logic = Brisalin.LANLEVO.PRD.Service.PMModuleLogic.PMModuleLogic;
 
@@ -13,9 +14,20 @@ namespace PMModuleLogic.Tests
         {
             // Procedure 10 delivers mud, 40 loads cars, 43 supplements them. K01 carries B006 and B008
             // (loaded at 40), K02 is empty, K03 carries B007 (loaded at 40, then supplemented at 43).
+            // B009 and B010 are delivered at 10; the line runs 10 → 40 → 45 (into kiln) → 46 (out) → 47 (unloading).
             TestDb.Exec(@"TRUNCATE TP_MST_Goods, TP_MST_Kiln, TP_MST_KilnCar, TP_MST_DataDictionary, TP_MST_GoodsLevel, TP_PM_InProduction,
                 TP_PM_ProductionDataIn, TP_PM_ProductionData, TP_PM_KilnCarGoods, TP_PM_KilnCarStatus, TP_PM_KilnCarData,
-                TP_PM_GroutingDailyDetail;
+                TP_PM_GroutingDailyDetail, TP_MST_User, TP_HR_Staff, TP_MST_UserStaff, TP_PC_Procedure, TP_PC_ProcedureFlow,
+                TP_PC_ProcedureGoods, TP_PC_ClassesSetting, TP_PC_ClassesDetail;
+ALTER SEQUENCE SEQ_PM_KilnCarData_ID RESTART WITH 4;
+INSERT INTO TP_MST_User (UserID, UserCode, UserName, AccountID, IsPublicBody, IsWorker, OrganizationID, ValueFlag) VALUES (1, 'U001', 'Admin', 1, '0', '1', 5, '1');
+INSERT INTO TP_HR_Staff (StaffID, AccountID, StaffCode, StaffName, StaffStatus, ValueFlag) VALUES (1, 1, 'S1', 'Admin', 1, '1');
+INSERT INTO TP_MST_UserStaff (StaffID, UJobsID, UserID) VALUES (1, 1, 1);
+INSERT INTO TP_PC_Procedure (ProcedureID, AccountID, CollectType, DeliverType, IsSpecialRework, ModelType, NodeType, OrganizationID, PieceType,
+    ProcedureCode, ProcedureModel, ProductionLineID, ValueFlag) VALUES (40, 1, 1, 1, '0', 1, 2, 5, '1', 'P40', 1, 1, '1'),
+    (45, 1, 1, 1, '0', 3, 2, 5, '1', 'P45', 1, 1, '1'), (46, 1, 1, 1, '0', 4, 2, 5, '1', 'P46', 1, 1, '1'), (47, 1, 1, 1, '0', 6, 2, 5, '1', 'P47', 1, 1, '1');
+INSERT INTO TP_PC_ProcedureFlow (ProcedureID, ArriveProcedureID, FlowFlag) VALUES (10, 40, 2), (40, 45, 2), (45, 46, 2), (46, 47, 2);
+INSERT INTO TP_PC_ProcedureGoods (GoodsID, ProcedureID) VALUES (1, 40), (1, 45), (1, 46), (1, 47);
 INSERT INTO TP_MST_Goods (GoodsID, GoodsCode, GoodsName) VALUES (1, 'G-101', 'Basin'), (2, 'G-202', 'Closestool');
 INSERT INTO TP_MST_Kiln (KilnID, KilnCode, KilnName) VALUES (1, 'Y1', 'Kiln 1');
 INSERT INTO TP_MST_DataDictionary (DictionaryID, DictionaryValue) VALUES (1, 'Upper');
@@ -26,6 +38,8 @@ INSERT INTO TP_PM_InProduction (BarCode, AccountID, GoodsID, GoodsCode, GoodsNam
     ('B006', 1, 1, 'G-101', 'Basin', 1, 40, 40, '0', 105, 1, 'Y1', 1, 'K01', 1),
     ('B008', 1, 2, 'G-202', 'Closestool', 1, 40, 40, '0', 110, 1, 'Y1', 1, 'K01', 1),
     ('B007', 1, 1, 'G-101', 'Basin', 2, 43, 43, '0', 108, 1, 'Y1', 3, 'K03', 1);
+INSERT INTO TP_PM_InProduction (BarCode, AccountID, GoodsID, GoodsCode, GoodsName, ModelType, ProcedureID, FlowProcedureID, InScrapFlag,
+    ProductionDataID, IsPublicBody) VALUES ('B009', 1, 1, 'G-101', 'Basin', 5, 10, 10, '0', 111, '0'), ('B010', 1, 1, 'G-101', 'Basin', 5, 10, 10, '0', 112, '0');
 INSERT INTO TP_PM_ProductionDataIn (ProductionDataID, BarCode, AccountID, ProcedureID, ProcedureModel, ModelType, UserID) VALUES
     (104, 'B006', 1, 10, 1, 5, 2), (105, 'B006', 1, 40, 1, 1, 1), (109, 'B008', 1, 10, 1, 5, 2), (110, 'B008', 1, 40, 1, 1, 1),
     (106, 'B007', 1, 10, 1, 5, 2), (107, 'B007', 1, 40, 1, 1, 1), (108, 'B007', 1, 43, 1, 2, 1);
@@ -42,6 +56,31 @@ INSERT INTO TP_PM_KilnCarData (KilnCarDataID, AccountID, KilnCarBatchNo, KilnCar
         private static string[] Column(DataTable table, string name)
         {
             return table.Rows.Cast<DataRow>().Select(r => r[name].ToString()).ToArray();
+        }
+
+        private static string AddWorkPiece(int procedureID, string barcode)
+        {
+            DataTable t = new DataTable();
+            foreach (string c in new[] { "Barcode", "UserID", "UserCode", "UserName", "Remarks", "KilnID", "KilnCode", "KilnName",
+                "KilnCarID", "KilnCarCode", "KilnCarName", "KilnCarPosition" })
+                t.Columns.Add(c);
+            t.Rows.Add(barcode, 1, "U001", "Admin", "", 1, "Y1", "Kiln 1", 2, "K02", "Car 2", 1);
+            ProcedureEntity procedure;
+            return PMModuleLogicDAL.AddWorkPiece(procedureID, t, TestDb.User, out procedure).Rows[0]["BarcodeScanResult"].ToString();
+        }
+
+        [Fact]
+        public void UnloadedCarIsFreeAndLoadsANewBatch()
+        {
+            foreach (int procedureID in new[] { 40, 45, 46, 47 })
+                Assert.Equal("", AddWorkPiece(procedureID, "B009"));
+            const string car = "select KilnCarStatus, ProcedureID, UnloadingTime is not null, KilnCarBatchNo from ";
+            object[] status = TestDb.Query(car + "TP_PM_KilnCarStatus where KilnCarID = 2").Rows[0].ItemArray;
+            Assert.Equal(new object[] { "0", "47", "True" }, status.Take(3).Select(v => v.ToString()));
+            Assert.Equal(status, TestDb.Query(car + "TP_PM_KilnCarData where KilnCarID = 2 and ProcedureID = 47").Rows[0].ItemArray);
+
+            Assert.Equal("", AddWorkPiece(40, "B010"));
+            Assert.NotEqual(status[3], TestDb.Query("select KilnCarBatchNo from TP_PM_KilnCarGoods where BarCode = 'B010'").Rows[0][0]);
         }
 
         [Fact]

@@ -43,9 +43,9 @@ namespace Brisalin.LANLEVO.PRD.Basics.BaseResources
             AdobeKilnCarExit = Out,
 
             /// <summary>
-            /// 进窑（进窑检验工序）
+            /// 下料（卸窑车，窑车转为无任务）
             /// </summary>
-            进窑 = -2,
+            进窑 = Unloading,
 
             /// <summary>
             /// 装窑车
