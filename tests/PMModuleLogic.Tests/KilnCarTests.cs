@@ -18,7 +18,8 @@ namespace PMModuleLogic.Tests
             TestDb.Exec(@"TRUNCATE TP_MST_Goods, TP_MST_Kiln, TP_MST_KilnCar, TP_MST_DataDictionary, TP_MST_GoodsLevel, TP_PM_InProduction,
                 TP_PM_ProductionDataIn, TP_PM_ProductionData, TP_PM_KilnCarGoods, TP_PM_KilnCarStatus, TP_PM_KilnCarData,
                 TP_PM_GroutingDailyDetail, TP_MST_User, TP_HR_Staff, TP_MST_UserStaff, TP_PC_Procedure, TP_PC_ProcedureFlow,
-                TP_PC_ProcedureGoods, TP_PC_ClassesSetting, TP_PC_ClassesDetail;
+                TP_PC_ProcedureGoods, TP_PC_ClassesSetting, TP_PC_ClassesDetail, TP_PC_ProductionLine;
+INSERT INTO TP_PC_ProductionLine VALUES (1, 'L1', 'Line 1');
 ALTER SEQUENCE SEQ_PM_KilnCarData_ID RESTART WITH 4;
 INSERT INTO TP_MST_User (UserID, UserCode, UserName, AccountID, IsPublicBody, IsWorker, OrganizationID, ValueFlag) VALUES (1, 'U001', 'Admin', 1, '0', '1', 5, '1');
 INSERT INTO TP_HR_Staff (StaffID, AccountID, StaffCode, StaffName, StaffStatus, ValueFlag) VALUES (1, 1, 'S1', 'Admin', 1, '1');
