@@ -603,8 +603,8 @@ CREATE TABLE TP_PM_GroutingDailyDetail (
     UserID NUMERIC
 );
 
--- 日报明细每次修改都换新的时间戳，保存（UpdateGroutingDaily）以读取时的 OPTimeStamp 拒绝已被改过的明细。
-CREATE FUNCTION TRG_PM_GroutingDailyDetail_Update() RETURNS TRIGGER
+-- 记录每次修改都换新的时间戳（到微秒），保存、审核时以读取时的 OPTimeStamp 拒绝读取后已被改过的记录。
+CREATE FUNCTION TRG_PM_OPTimeStamp_Update() RETURNS TRIGGER
 LANGUAGE plpgsql
 AS $$
 BEGIN
@@ -613,8 +613,9 @@ BEGIN
 END;
 $$;
 
+-- 日报明细：保存（UpdateGroutingDaily）
 CREATE TRIGGER TRG_PM_GroutingDailyDetail_Update BEFORE UPDATE ON TP_PM_GroutingDailyDetail
-    FOR EACH ROW EXECUTE FUNCTION TRG_PM_GroutingDailyDetail_Update();
+    FOR EACH ROW EXECUTE FUNCTION TRG_PM_OPTimeStamp_Update();
 
 -- 注浆日报的生产员工
 CREATE TABLE TP_PM_GroutingProducer (
@@ -1757,17 +1758,8 @@ END;
 $$;
 
 -- 每次修改时更新时间戳，保存、审核时按读取时的 OPTimeStamp 识别他人已改过的记录
-CREATE FUNCTION TRG_PM_ProgressRAP_Update() RETURNS TRIGGER
-LANGUAGE plpgsql
-AS $$
-BEGIN
-    NEW.OPTimeStamp := localtimestamp;
-    RETURN NEW;
-END;
-$$;
-
 CREATE TRIGGER TRG_PM_ProgressRAP_Update BEFORE UPDATE ON TP_PM_ProgressRAP
-    FOR EACH ROW EXECUTE FUNCTION TRG_PM_ProgressRAP_Update();
+    FOR EACH ROW EXECUTE FUNCTION TRG_PM_OPTimeStamp_Update();
 
 -- Job: production scanning at a step, desktop and PDA
 -- 工序信息（按工序ID，含生产线编码、名称），列名与 ProcedureEntity 属性一致
@@ -2112,17 +2104,8 @@ $$;
 -- Job: scrap and substandard products
 
 -- 报损记录每次修改都换新的时间戳，审核（AuditScrapProduct）以它发现读取后被他人改过的记录。
-CREATE FUNCTION TRG_PM_ScrapProduct_Update() RETURNS TRIGGER
-LANGUAGE plpgsql
-AS $$
-BEGIN
-    NEW.OPTimeStamp := LOCALTIMESTAMP;
-    RETURN NEW;
-END;
-$$;
-
 CREATE TRIGGER TRG_PM_ScrapProduct_Update BEFORE UPDATE ON TP_PM_ScrapProduct
-    FOR EACH ROW EXECUTE FUNCTION TRG_PM_ScrapProduct_Update();
+    FOR EACH ROW EXECUTE FUNCTION TRG_PM_OPTimeStamp_Update();
 
 -- 报损产品查询：本帐套有效的报损记录，文字条件为包含匹配（未给出的条件不限），报损日期含起止两天；
 -- 附责任工序（编码、名称、工号）、责任工号（多人时以逗号分隔）、产品等级名称及审核人名称。

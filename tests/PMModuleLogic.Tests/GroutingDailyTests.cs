@@ -60,6 +60,17 @@ INSERT INTO TP_PM_UsedBarCode (BarCode, AccountID) VALUES ('B01', 1)");
             };
         }
 
+        /// <summary>The shift's detail set to "not cast", as saved from the report.</summary>
+        private static GroutingDailyDetailEntity NotCast(int detailId, int lineDetailId, string mould)
+        {
+            GroutingDailyDetailEntity row = Detail(lineDetailId, mould, Day);
+            row.GroutingDailyDetailID = detailId;
+            row.GroutingFlag = 0;
+            row.GroutingFlagIsChange = true;
+            row.CreateTime = Day.AddHours(8);
+            return row;
+        }
+
         private static DateTime Stamp(int detailId)
         {
             return (DateTime)Logic.GetGroutingDailyDetailByMainId(9001, TestDb.User).Tables[0].Select("GroutingDailyDetailID = " + detailId)[0]["OPTimeStamp"];
@@ -108,11 +119,7 @@ INSERT INTO TP_PM_UsedBarCode (BarCode, AccountID) VALUES ('B01', 1)");
         [Fact]
         public void FlagChangeMovesMouldAndLaterCountsUnlessRowChanged()
         {
-            GroutingDailyDetailEntity row = Detail(101, "01", Day);
-            row.GroutingDailyDetailID = 9001;
-            row.GroutingFlag = 0;
-            row.GroutingFlagIsChange = true;
-            row.CreateTime = Day.AddHours(8);
+            GroutingDailyDetailEntity row = NotCast(9001, 101, "01");
             row.OPTimeStamp = Day.AddHours(9);
             Assert.Equal(0, PMModuleLogicDAL.UpdateGroutingDaily(new List<GroutingDailyDetailEntity> { row }, TestDb.User));
             row.OPTimeStamp = Stamp(9001);
@@ -126,11 +133,7 @@ INSERT INTO TP_PM_UsedBarCode (BarCode, AccountID) VALUES ('B01', 1)");
         [Fact]
         public void SameSaveSentAgainIsRefused()
         {
-            GroutingDailyDetailEntity row = Detail(102, "02", Day);
-            row.GroutingDailyDetailID = 9002;
-            row.GroutingFlag = 0;
-            row.GroutingFlagIsChange = true;
-            row.CreateTime = Day.AddHours(8);
+            GroutingDailyDetailEntity row = NotCast(9002, 102, "02");
             row.OPTimeStamp = Stamp(9002);
             List<GroutingDailyDetailEntity> save = new List<GroutingDailyDetailEntity> { row };
             Assert.Equal(1, PMModuleLogicDAL.UpdateGroutingDaily(save, TestDb.User));
