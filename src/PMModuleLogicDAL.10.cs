@@ -172,20 +172,20 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
                 p.GoodsLevelTypeID = p.GoodsLevelTypeID ;
                 string gmouldCode = "0";
                 System.Data.DataSet gDataSet = null;
-                if (procedure.NodeType == 1)
+                var nodeType = procedure.NodeType;
+                if (nodeType == 1)
                 {
-                    // IsNodeBegin returning 0 moves the procedure's NodeType from 1 to 2 for the
-                    // rest of the call. Because the shared procedure object is changed, every
-                    // later barcode in the batch also takes the non-begin path and skips the
-                    // mud-delivery and in-production insert steps.
+                    // IsNodeBegin returning 0 moves this item's node type from 1 to 2 for the
+                    // rest of its handling. Only a local copy is changed, so each later barcode
+                    // in the batch starts again from the procedure's own NodeType.
                     int j = PMModuleLogicDAL.IsNodeBegin(oracleTrConn, p.Barcode);
                     if (j == 0)
                     {
-                        procedure.NodeType = 2;
+                        nodeType = 2;
                     }
                 }
 
-                if (procedure.NodeType == 1)
+                if (nodeType == 1)
                 {
                     result = PMModuleLogicDAL.AddProductionDataDeliverMud(oracleTrConn, accountDate, p, sUserInfo, out gmouldCode, out gDataSet, false);
 
@@ -213,7 +213,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
                 p.GoodsLevelID = Convert.ToInt32(levelrow[0]["GoodsLevelID"]);
 
                 //1.0,预处理烧成上线之前的链接
-                if (procedure.NodeType == 1)
+                if (nodeType == 1)
                 {
 
                     InProductionEntity inModel = new InProductionEntity();
@@ -281,7 +281,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
                                 scrapPModel.BarCode = p.Barcode;
                                 scrapPModel.ScrapType = (short?)(Constant.ScrapType.ProductionRelation).GetHashCode();
 
-                                if (procedure.NodeType == (short)Constant.ProcedureNodeType.ClinkerOff)
+                                if (nodeType == (short)Constant.ProcedureNodeType.ClinkerOff)
                                 {
                                     scrapPModel.ResponType = Constant.ScrapResponType.TechnologyResponsibility.GetHashCode();
                                 }
@@ -316,7 +316,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
                                 // so no responsible procedure or people are recorded. At every
                                 // other station the defect's responsible procedure and staff are
                                 // stored against the new scrap record.
-                                if (procedure.NodeType != (short)Constant.ProcedureNodeType.ClinkerOff)//非出窑过站(S004)情况
+                                if (nodeType != (short)Constant.ProcedureNodeType.ClinkerOff)//非出窑过站(S004)情况
                                 {
                                     ResponProcedureEntity responProce = new ResponProcedureEntity();
                                     responProce.BarCode = p.Barcode;
@@ -365,8 +365,8 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
                 // leaves the item's in-production row as it is.
                 if (!scrapResonFlag)
                 {
-                    if (procedure.NodeType == (short)Constant.ProcedureNodeType.ClinkerOff ||
-                        procedure.NodeType == (short)Constant.ProcedureNodeType.DeliverMudBegin
+                    if (nodeType == (short)Constant.ProcedureNodeType.ClinkerOff ||
+                        nodeType == (short)Constant.ProcedureNodeType.DeliverMudBegin
                         || p.GoodsLevelTypeID == (int)Constant.GoodsLevelType.DoubleLevelTop)
                     {
                         InProductionEntity inModel = new InProductionEntity();
@@ -391,7 +391,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
                             return result;
                         }
                     }
-                    else if (procedure.NodeType == (short)Constant.ProcedureNodeType.ProductionQC
+                    else if (nodeType == (short)Constant.ProcedureNodeType.ProductionQC
                               && (p.GoodsLevelTypeID == (int)Constant.GoodsLevelType.HighGrade)) //成品质检合格产品新增成品
                     {
 
