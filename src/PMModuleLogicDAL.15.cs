@@ -353,12 +353,12 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
                     // row is copied back into TP_PM_InProduction, and only after that copy is the
                     // trash row deleted. Deleting before the insert would leave nothing to copy
                     // from.
-                    iNum += oracleTrConn.ExecuteNonQuery(producerSql, parameters);
+                    iNum = oracleTrConn.ExecuteNonQuery(producerSql, parameters);
                     iNum += oracleTrConn.ExecuteNonQuery(inproductionSql, inproductionParameters);
                     iNum += oracleTrConn.ExecuteNonQuery(deletetrashSql, deletetrashpara);
                     iNum += oracleTrConn.ExecuteNonQuery(SpecialRepairFlagSql, pareply);
-                    // iNum is declared outside the loop, so it adds up the affected-row counts of
-                    // all four statements for all rows handled so far. This check only fires when
+                    // iNum is restarted for each row, so it adds up the affected-row counts of
+                    // all four statements for the current row only. This check only fires when
                     // none of them has touched a row.
                     if (iNum == 0)//更新字段如没执行将会返回未保存成功
                     {
