@@ -825,20 +825,21 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
                     string specialFlag = "0";
                     DataSet inspectResult = null;
                     // When IsNodeBegin returns 0, a start node is treated as a middle node. This
-                    // changes the shared procedure object, so every later barcode in the same
-                    // batch is also handled as NodeType 2.
-                    if (procedure.NodeType == 1)
+                    // applies to the current barcode only; later barcodes in the same batch
+                    // start again from the procedure's own node type.
+                    var nodeType = procedure.NodeType;
+                    if (nodeType == 1)
                     {
                         int cnt = IsNodeBegin(oracleTrConn, entity.Barcode);
                         if (cnt == 0)
                         {
-                            procedure.NodeType = 2;
+                            nodeType = 2;
                         }
                     }
 
                     // The branch on NodeType must come after the change above, so the production
                     // record and the in-process step agree.
-                    if (procedure.NodeType == 1)
+                    if (nodeType == 1)
                     {
                         msg = AddProductionDataDeliverMud(oracleTrConn, curAccountDate, entity, sUserInfo, out specialFlag,out inspectResult,false);
                     }
@@ -856,7 +857,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
 
                     // A start node creates the in-process row and passes on the special-repair
                     // flag and inspection result from the production insert.
-                    if (procedure.NodeType == 1)
+                    if (nodeType == 1)
                     {
                         InProductionEntity inEntity = new InProductionEntity();
                         inEntity.BarCode = barcode;
@@ -874,7 +875,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
                             return msg;
                         }
                     }
-                    else if (procedure.NodeType == 2)
+                    else if (nodeType == 2)
                     {
                         InProductionEntity inEntity = new InProductionEntity();
                         inEntity.BarCode = barcode;
