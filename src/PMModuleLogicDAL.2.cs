@@ -153,6 +153,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
                     if (string.IsNullOrEmpty(checkInfo))
                     {
                         //添加车辆状态信息
+                        kilnCarBatchNo = System.Guid.NewGuid().ToString();
                         info = AddkilnCarStatus(oracleTrConn, procedure, kilnCarID, kilnID, kilnCarBatchNo, sUserInfo);
                         if (!string.IsNullOrEmpty(info))
                         {
