@@ -184,8 +184,8 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
                         new OracleParameter(":barcode", OracleDbType.Varchar2, barcode, ParameterDirection.Input)
                     };
                 DataSet mDataArray = dbTransaction.GetSqlResultToDs(selectSql, selectParaArr);
-                // Only a missing result table is treated as no records here.
-                if (mDataArray == null || mDataArray.Tables.Count == 0)
+                // A missing or empty result table is treated as no records here.
+                if (mDataArray == null || mDataArray.Tables.Count == 0 || mDataArray.Tables[0].Rows.Count == 0)
                 {
                     mRefreshCommandResult = -5;// 无记录无法撤销
                     dbTransaction.Rollback();
