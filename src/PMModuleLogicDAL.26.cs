@@ -211,10 +211,10 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
                         scrapEntity.ScrapType = 3;
                         // A failed scrap insert returns at once. Stage and staff rows, the level
                         // change and the move are then not attempted.
-                        message = AddScrapProduct(oracleTrConn, scrapEntity, sUserInfo);
-                        if (!string.IsNullOrEmpty(message))
+                        string scrapMessage = AddScrapProduct(oracleTrConn, scrapEntity, sUserInfo);
+                        if (!string.IsNullOrEmpty(scrapMessage))
                         {
-                            return message;
+                            return scrapMessage;
                         }
                     }
                     // 判断是需要生成工段
@@ -259,10 +259,10 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
                                 proceEntity.ScrapProductID = Convert.ToInt32(iScrapProductID);
 
 
-                                message = AddSemiCheckResponProcedure(oracleTrConn, proceEntity, defect, sUserInfo);
-                                if (!string.IsNullOrEmpty(message))
+                                string responMessage = AddSemiCheckResponProcedure(oracleTrConn, proceEntity, defect, sUserInfo);
+                                if (!string.IsNullOrEmpty(responMessage))
                                 {
-                                    return message;
+                                    return responMessage;
                                 }
 
                             }
