@@ -445,6 +445,14 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
             {
                 throw ex;
             }
+            finally
+            {
+                if (oracleTrConn.ConnState == System.Data.ConnectionState.Open)
+                {
+                    oracleTrConn.Rollback();
+                    oracleTrConn.Disconnect();
+                }
+            }
 
         }
         #endregion
@@ -531,6 +539,14 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
             catch (Exception ex)
             {
                 throw ex;
+            }
+            finally
+            {
+                if (oracleTrConn.ConnState == System.Data.ConnectionState.Open)
+                {
+                    oracleTrConn.Rollback();
+                    oracleTrConn.Disconnect();
+                }
             }
 
         }
