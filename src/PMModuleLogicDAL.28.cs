@@ -744,10 +744,9 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
                         checkResult = "不存在回收数据，不能回收";
                     }
 
-                    // This runs only when a check above has already failed. A disabled setting
-                    // then replaces that message with one naming the setting. When every check
-                    // passes, the settings are never consulted.
-                    if (!string.IsNullOrEmpty(checkResult))
+                    // This runs only when every check above has passed. A disabled setting
+                    // then refuses recovery with a message naming the setting.
+                    if (string.IsNullOrEmpty(checkResult))
                     {
                         if (Convert.ToInt32(ds.Tables[0].Rows[0]["ScrapType"]) == 0)
                         {
