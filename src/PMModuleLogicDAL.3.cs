@@ -347,8 +347,8 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
 
                         DataSet ds = oracleTrConn.GetSqlResultToDs(Sql, orclPw);
 
-                        // If the barcode has no grouting detail row, the goods values keep those
-                        // of the previous item. For the first item they keep 0 and null.
+                        // If the barcode has no grouting detail row, the save stops with a
+                        // message.
                         if (ds != null && ds.Tables[0].Rows.Count > 0)
                         {
                             goodsID = Convert.ToInt32(ds.Tables[0].Rows[0]["goodsid"]);
@@ -356,6 +356,10 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
                             goodsName = ds.Tables[0].Rows[0]["goodsName"].ToString();
                             // The grouting user code is read but not written anywhere below.
                             goodsSupplementUserCode = ds.Tables[0].Rows[0]["groutingUserCode"].ToString();
+                        }
+                        else
+                        {
+                            return string.Format(Messages.MSG_CMN_W001, "条码", "保存");
                         }
                     }
 
