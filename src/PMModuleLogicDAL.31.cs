@@ -469,12 +469,12 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
                         iaddCount2 = iaddCount2 + dbTran.ExecuteNonQuery(strBuilder.ToString(), ParamsResponsible);
                     }
 
-                    // The grouped subquery must give at most one row. Entries that share a UserID
-                    // and UserCode collapse into one row, but two different users make Oracle
-                    // raise ORA-01427, which lands in the catch and rolls back the whole save.
+                    // The subquery gives at most one row: the user of the first responsible row
+                    // written (lowest ResponsibleID), even when several different users are
+                    // responsible.
                     // With an empty list the subquery gives no row and both columns are set to
                     // null. Rows whose SCRAPTYPE is outside 0, 2 and 3 are left as they are.
-                    string sSql1 = "UPDATE TP_PM_SCRAPPRODUCT SP\n   SET (SP.RESPONSIBLEUSERID, SP.RESPONSIBLEUSERCODE) =\n       (SELECT SR.USERID, SR.USERCODE\n          FROM TP_PM_SCRAPRESPONSIBLE SR\n         WHERE SR.SCRAPPRODUCTID = SP.SCRAPPRODUCTID\n         GROUP BY SR.USERID, SR.USERCODE)\n WHERE SP.SCRAPTYPE IN (0, 2, 3)\n   AND SP.SCRAPPRODUCTID = :SCRAPPRODUCTID";
+                    string sSql1 = "UPDATE TP_PM_SCRAPPRODUCT SP\n   SET (SP.RESPONSIBLEUSERID, SP.RESPONSIBLEUSERCODE) =\n       (SELECT SR.USERID, SR.USERCODE\n          FROM TP_PM_SCRAPRESPONSIBLE SR\n         WHERE SR.RESPONSIBLEID = (SELECT MIN(R.RESPONSIBLEID) FROM TP_PM_SCRAPRESPONSIBLE R WHERE R.SCRAPPRODUCTID = SP.SCRAPPRODUCTID))\n WHERE SP.SCRAPTYPE IN (0, 2, 3)\n   AND SP.SCRAPPRODUCTID = :SCRAPPRODUCTID";
 
                     OracleParameter[] paramsScrap1 = {  
                                            new OracleParameter(":SCRAPPRODUCTID",OracleDbType.Int32, iScrapProductID, ParameterDirection.Input)
