@@ -227,13 +227,13 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
   
                 // For an approval, num is 0 only when the barcode was found in neither the
                 // work-in-progress nor the finished-product table. In that case the audit update
-                // and the trash insert are both undone, but count (from the earlier update) is
-                // still returned.
+                // and the trash insert are both undone, and 0 is returned because nothing was
+                // persisted.
                 if (spEntity.AuditStatus == 1 && num == 0)
                 {
                     trans.Rollback();
                     trans.Disconnect();
-                    return count;
+                    return 0;
                 }
                 else
                 {
