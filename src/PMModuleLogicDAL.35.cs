@@ -283,7 +283,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
                         return serviceResultEntity;
                     }
                     scrapProductId = Convert.ToInt32(ds.Tables[0].Rows[0]["ScrapProductID"]);
-                    auditDate = Convert.ToDateTime(ds.Tables[0].Rows[0]["auditDate"]);
+                    auditDate = Convert.IsDBNull(ds.Tables[0].Rows[0]["auditDate"]) ? (DateTime?)null : Convert.ToDateTime(ds.Tables[0].Rows[0]["auditDate"]);
                     // The cancel-period limit is checked only when the scrap record carries an
                     // audit date.
                     if (auditDate != null)
