@@ -25,7 +25,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
             string specialRepairflagString = "";
             // Node type 1 reads the piece straight from the casting detail and its header, with
             // IsReFire fixed at 0. Every other node reads the in-production record joined to the
-            // casting detail, which also yields logoid and ClassesSettingID.
+            // casting detail, which also yields logoid. Both queries yield ClassesSettingID.
             if (productionData.NodeType == 1)
             {
                 // GMouldTypeID and CanManyTimes come from the casting header through subqueries
@@ -43,6 +43,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
                                                    TP_PM_GroutingDailyDetail.GroutingLineName,
                                                    TP_PM_GroutingDailyDetail.GroutingLineDetailID,
                                                    TP_PM_GroutingDailyDetail.SpecialRepairflag,
+                                                   TP_PM_GroutingDailyDetail.ClassesSettingID,
                                                     (select GMouldTypeID
                                                                     from TP_PM_GroutingDaily
                                                                  where TP_PM_GroutingDaily.GroutingDailyID =
