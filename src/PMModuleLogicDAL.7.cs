@@ -160,7 +160,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
                 IsReFire = Convert.ToInt32(dsInProduction.Tables[0].Rows[0]["IsReFire"]);
                 // The logo ID column may be empty, so logoid stays null unless the value has text.
                 // A null logoid is inserted as DBNull.
-                if (dsInProduction.Tables[0].Rows[0]["logoid"].ToString() != "")
+                if (dsInProduction.Tables[0].Columns.Contains("logoid") && dsInProduction.Tables[0].Rows[0]["logoid"].ToString() != "")
                 {
                     logoid = Convert.ToInt32(dsInProduction.Tables[0].Rows[0]["logoid"]);
                 }
