@@ -300,9 +300,13 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
                 insertList.Add(new OracleParameter(":GoodsLevelID", finishedProduct.GoodsLevelID));
             }
             // GoodsLevelTypeID is tested on its own, apart from GoodsLevelID. A caller may pass
-            // one without the other, and the missing one falls back to the type resolved from the
-            // default lookup.
-            if (finishedProduct.GoodsLevelTypeID == null)//如果级别为空则赋值,有级别则此处不给参数赋值
+            // one without the other. A missing type is read from the given level, or falls back to
+            // the type resolved from the default lookup.
+            if (finishedProduct.GoodsLevelTypeID == null && finishedProduct.GoodsLevelID != null)
+            {
+                sql += " (select GoodsLevelTypeID from TP_MST_GoodsLevel where GoodsLevelID=:GoodsLevelID), ";
+            }
+            else if (finishedProduct.GoodsLevelTypeID == null)//如果级别为空则赋值,有级别则此处不给参数赋值
             {
                 sql = sql + GoodsLevelTypeId + " ,";
             }
