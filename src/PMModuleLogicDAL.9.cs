@@ -571,13 +571,13 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
 
 
                             // If the barcode is at the start of its flow, the procedure is treated
-                            // as node type 1, and the change holds on this procedure object for
-                            // later barcodes in the batch.
-                            if (IsNodeBegin(oracleTrConn, productionData.Barcode) == 1) procedure.NodeType = 1;
+                            // as node type 1 for this barcode only.
+                            var nodeType = procedure.NodeType;
+                            if (IsNodeBegin(oracleTrConn, productionData.Barcode) == 1) nodeType = 1;
                             // Rework responsibility is booked only when the node is not an initial
                             // check; it is charged to the defect's procedure and user, not the
                             // checker.
-                            if (procedure.NodeType != (int)Constant.ProcedureNodeType.ProcedureChuJian)
+                            if (nodeType != (int)Constant.ProcedureNodeType.ProcedureChuJian)
                             {
                                 ResponProcedureEntity responStru = new ResponProcedureEntity();
                                 responStru.BarCode = productionData.Barcode;
@@ -611,6 +611,10 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
                             InProductionStru.CompleteProcedureID = productionData.ProcedureID;
 
                             result = DeleteInProduction(oracleTrConn, InProductionStru, false, sUserInfo);
+                            if (!string.IsNullOrEmpty(result))
+                            {
+                                return result;
+                            }
 
                             #endregion
                         }
