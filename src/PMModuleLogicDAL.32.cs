@@ -458,17 +458,15 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
                 OracleParameter[] OracleParameter1 = { new OracleParameter(":SCRAPPRODUCTID", OracleDbType.Char, UpdateSProductEntity.ScrapProductID, ParameterDirection.Input) };
                 iResProcResult = iDBTransaction.ExecuteNonQuery(sSql, OracleParameter1);
 
-                // The GROUP BY folds several rows for the same user into one, but if this record
-                // has responsible rows for two or more different users, the scalar subquery
-                // returns more than one row. Oracle then raises an error, and the whole edit is
-                // rolled back. With no responsible rows, both columns are set to null. It runs
+                // The subquery gives at most one row: the user of the first responsible row
+                // written (lowest ResponsibleID), even when several different users are
+                // responsible. With no responsible rows, both columns are set to null. It runs
                 // after the deletes and inserts above, so it reads this transaction's own changes.
                 sSql = @"UPDATE TP_PM_SCRAPPRODUCT SP
    SET (SP.RESPONSIBLEUSERID, SP.RESPONSIBLEUSERCODE) =
        (SELECT SR.USERID, SR.USERCODE
           FROM TP_PM_SCRAPRESPONSIBLE SR
-         WHERE SR.SCRAPPRODUCTID = SP.SCRAPPRODUCTID
-         GROUP BY SR.USERID, SR.USERCODE)
+         WHERE SR.RESPONSIBLEID = (SELECT MIN(R.RESPONSIBLEID) FROM TP_PM_SCRAPRESPONSIBLE R WHERE R.SCRAPPRODUCTID = SP.SCRAPPRODUCTID))
  WHERE SP.SCRAPTYPE IN (0, 2, 3)
    AND SP.SCRAPPRODUCTID = :SCRAPPRODUCTID";
 
