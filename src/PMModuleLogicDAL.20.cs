@@ -211,21 +211,22 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
                     productionData.UserName = dr["UserName"].ToString();  // 操作人
                     string returnValue = "0";
                     DataSet inpruductionDataSet = null;
-                    if (procedure.NodeType == 1)
+                    var nodeType = procedure.NodeType;
+                    if (nodeType == 1)
                     {
                         // When IsNodeBegin returns 0, the start node is treated as an ordinary
-                        // node. This assignment changes the shared procedure object, so later rows
-                        // in this call and the caller also see node type 2 and skip this check.
+                        // node for this row only; later rows start again from the procedure's own
+                        // node type.
                         int isFirst = IsNodeBegin(oracleTrConn, productionData.Barcode);
                         if (isFirst == 0)
                         {
-                            procedure.NodeType = 2;
+                            nodeType = 2;
                         }
                     }
                     // Must follow the node-type adjustment above, because the adjusted type
                     // decides whether a new work-in-progress row is created or an existing one is
                     // updated.
-                    if (procedure.NodeType == 1)
+                    if (nodeType == 1)
                     {
                         // The start-node path also returns the data set that AddInProduction needs
                         // further down.
@@ -243,7 +244,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
 
                     // Node 1 inserts a new work-in-progress row. Node 2 updates the existing row.
                     // Any other node type moves the piece to finished goods.
-                    if (procedure.NodeType == 1)
+                    if (nodeType == 1)
                     {
                         //添加在制品
                         InProductionEntity inProductionEntity = new InProductionEntity();
@@ -265,7 +266,7 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
                         }
 
                     }
-                    else if (procedure.NodeType == 2)
+                    else if (nodeType == 2)
                     {
                         InProductionEntity inProductionEntity = new InProductionEntity();
                         inProductionEntity.BarCode = barcode;
