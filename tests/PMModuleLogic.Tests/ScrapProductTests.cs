@@ -84,6 +84,24 @@ INSERT INTO TP_MST_SystemSetting (AccountID, SettingCode, SettingValue) VALUES (
         }
 
         [Fact]
+        public void ScrapWithTwoDifferentResponsibleUsersIsEnteredAndChanged()
+        {
+            ResponProcedureEntity step = new ResponProcedureEntity { BarCode = "B001", ProductionDataID = 1001, ProcedureID = 20, ProcedureCode = "P20", UserID = 2, UserCode = "U002", ValueFlag = 1 };
+            List<ScrapResponsibleEntity> staff = Staff(2, 11);
+            staff.AddRange(Staff(1, 12));
+            Assert.Equal(1, PMModuleLogicDAL.AddScrapProduct(Scrap("B001", 20), step, staff, TestDb.User));
+            DataRow row = TestDb.Query("SELECT ScrapProductID, ResponsibleUserID FROM TP_PM_ScrapProduct").Rows[0];
+            Assert.Equal(2, Convert.ToInt32(row["ResponsibleUserID"]));
+
+            ScrapProductEntity change = Scrap("B001", 20);
+            change.ScrapProductID = Convert.ToInt32(row["ScrapProductID"]);
+            List<ScrapResponsibleEntity> changed = Staff(1, 13);
+            changed.AddRange(Staff(2, 14));
+            Assert.Equal(1, PMModuleLogicDAL.UpdateScrapProduct(change, step, changed, staff, TestDb.User));
+            Assert.Equal(1, Convert.ToInt32(TestDb.Query("SELECT ResponsibleUserID FROM TP_PM_ScrapProduct").Rows[0][0]));
+        }
+
+        [Fact]
         public void ScrapIsRefusedAwayFromItsStepOrOutOfProduction()
         {
             Assert.Equal(-7, PMModuleLogicDAL.AddScrapProduct(Scrap("B002", 21), null, Staff(2, 11), TestDb.User));
