@@ -85,6 +85,23 @@ INSERT INTO TP_PM_KilnCarData (KilnCarDataID, AccountID, KilnCarBatchNo, KilnCar
         }
 
         [Fact]
+        public void NewCarLoadedWithALoadedOneGetsItsOwnBatch()
+        {
+            DataTable t = new DataTable();
+            foreach (string c in new[] { "Barcode", "UserID", "UserCode", "UserName", "Remarks", "KilnID", "KilnCode", "KilnName",
+                "KilnCarID", "KilnCarCode", "KilnCarName", "KilnCarPosition" })
+                t.Columns.Add(c);
+            t.Rows.Add("B009", 1, "U001", "Admin", "", 1, "Y1", "Kiln 1", 1, "K01", "Car 1", 1);
+            t.Rows.Add("B010", 1, "U001", "Admin", "", 1, "Y1", "Kiln 1", 2, "K02", "Car 2", 1);
+            ProcedureEntity procedure;
+            Assert.Equal("", PMModuleLogicDAL.AddWorkPiece(40, t, TestDb.User, out procedure).Rows[0]["BarcodeScanResult"].ToString());
+            Assert.Equal("BATCH-1", TestDb.Query("select KilnCarBatchNo from TP_PM_KilnCarGoods where BarCode = 'B009'").Rows[0][0]);
+            object batch = TestDb.Query("select KilnCarBatchNo from TP_PM_KilnCarStatus where KilnCarID = 2").Rows[0][0];
+            Assert.NotEqual("BATCH-1", batch);
+            Assert.Equal(batch, TestDb.Query("select KilnCarBatchNo from TP_PM_KilnCarGoods where BarCode = 'B010'").Rows[0][0]);
+        }
+
+        [Fact]
         public void LoadedCarIsFoundAndSentBackBeforeLoading()
         {
             var check = Logic.CheckKilnCar(41, "K01", 3, TestDb.User);
