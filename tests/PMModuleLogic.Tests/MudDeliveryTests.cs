@@ -116,6 +116,22 @@ INSERT INTO TP_PC_ProcedureFlow (ProcedureID, ArriveProcedureID, FlowFlag) VALUE
         }
 
         [Fact]
+        public void RecyclingStepRefusesAScrapTypeWhoseRecoveryIsOff()
+        {
+            // B005 passes every recycling check, but recovery of scrapped pieces (S_PM_017) is off.
+            TestDb.Exec(@"UPDATE TP_PC_Procedure SET CollectType = 1 WHERE ProcedureID = 30;
+UPDATE TP_MST_SystemSetting SET SettingValue = '0' WHERE SettingCode = 'S_PM_017'");
+            DataTable scan = new DataTable();
+            foreach (string c in new[] { "Barcode", "UserID", "UserCode", "UserName", "LogoID" })
+                scan.Columns.Add(c);
+            scan.Rows.Add("B005", 2, "C002", "Li", "");
+            Assert.Equal("系统参数产品回收-报损未启用",
+                PMModuleLogicDAL.AddWorkPiece(30, scan, TestDb.User, out _).Rows[0]["BarcodeScanResult"]);
+            Assert.Equal(0, Convert.ToInt32(TestDb.Query("select count(*) from TP_PM_InProduction where BarCode = 'B005'").Rows[0][0]));
+            Assert.Equal("0", TestDb.Query("select RecyclingFlag from TP_PM_ScrapProduct where BarCode = 'B005'").Rows[0][0]);
+        }
+
+        [Fact]
         public void PublicBodyIsFlaggedOnce()
         {
             Assert.True(PMModuleLogicDAL.AddPublicBodyProduct("B004", TestDb.User) > 0);
