@@ -95,6 +95,18 @@ INSERT INTO TP_MST_GoodsLevel VALUES (4, 1, '优等品', 4, '1'), (5, 1, '半成
         }
 
         [Fact]
+        public void CheckAtStartStepStartsFreshPieceAfterAlreadyStartedOne()
+        {
+            // B001 已开始并在制，被退回 P01 返修；B002 尚未开始
+            AddWorkPiece(1, "B001");
+            TestDb.Exec("UPDATE TP_PM_InProduction SET ReworkProcedureID = 1 WHERE BarCode = 'B001'; UPDATE TP_PM_GroutingDaily SET GMouldTypeID = 1, CanManyTimes = '0'");
+            ProductionDataEntity[] batch = new[] { "B001", "B002" }.Select(b => new ProductionDataEntity
+                { Barcode = b, UserID = 2, UserCode = "W001", UserName = "张工", GoodsLevelTypeID = 4 }).ToArray();
+            Assert.Null(PMModuleLogicDAL.AddCheckBarcode(1, batch, TestDb.User));
+            Assert.Equal("1", TestDb.Query("SELECT FlowProcedureID FROM TP_PM_InProduction WHERE BarCode = 'B002'").Rows[0][0].ToString());
+        }
+
+        [Fact]
         public void BarcodeNotAllowedAtTheStepIsRefused()
         {
             AddWorkPiece(1, "B001");
