@@ -118,10 +118,9 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
                 // One centralized batch number is shared by every piece saved in this call, across
                 // all kiln cars.
                 string centralizedBatchNo = System.Guid.NewGuid().ToString();
-                // This starts as a fresh batch number. When a car already has a status row, the
-                // car's stored batch number replaces it, so pieces join the batch already on that
-                // car.
-                string kilnCarBatchNo = System.Guid.NewGuid().ToString();
+                // Set for each car below: a fresh batch number for a car with no status row, else
+                // the car's stored batch number, so pieces join the batch already on that car.
+                string kilnCarBatchNo = string.Empty;
                 string checkInfo = string.Empty;
 
 
