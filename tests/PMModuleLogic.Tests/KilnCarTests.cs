@@ -59,13 +59,14 @@ INSERT INTO TP_PM_KilnCarData (KilnCarDataID, AccountID, KilnCarBatchNo, KilnCar
             return table.Rows.Cast<DataRow>().Select(r => r[name].ToString()).ToArray();
         }
 
-        private static string AddWorkPiece(int procedureID, string barcode)
+        private static string AddWorkPiece(int procedureID, params (string Barcode, int KilnCarID)[] pieces)
         {
             DataTable t = new DataTable();
             foreach (string c in new[] { "Barcode", "UserID", "UserCode", "UserName", "Remarks", "KilnID", "KilnCode", "KilnName",
                 "KilnCarID", "KilnCarCode", "KilnCarName", "KilnCarPosition" })
                 t.Columns.Add(c);
-            t.Rows.Add(barcode, 1, "U001", "Admin", "", 1, "Y1", "Kiln 1", 2, "K02", "Car 2", 1);
+            foreach (var p in pieces)
+                t.Rows.Add(p.Barcode, 1, "U001", "Admin", "", 1, "Y1", "Kiln 1", p.KilnCarID, "K0" + p.KilnCarID, "Car " + p.KilnCarID, 1);
             ProcedureEntity procedure;
             return PMModuleLogicDAL.AddWorkPiece(procedureID, t, TestDb.User, out procedure).Rows[0]["BarcodeScanResult"].ToString();
         }
@@ -74,27 +75,20 @@ INSERT INTO TP_PM_KilnCarData (KilnCarDataID, AccountID, KilnCarBatchNo, KilnCar
         public void UnloadedCarIsFreeAndLoadsANewBatch()
         {
             foreach (int procedureID in new[] { 40, 45, 46, 47 })
-                Assert.Equal("", AddWorkPiece(procedureID, "B009"));
+                Assert.Equal("", AddWorkPiece(procedureID, ("B009", 2)));
             const string car = "select KilnCarStatus, ProcedureID, UnloadingTime is not null, KilnCarBatchNo from ";
             object[] status = TestDb.Query(car + "TP_PM_KilnCarStatus where KilnCarID = 2").Rows[0].ItemArray;
             Assert.Equal(new object[] { "0", "47", "True" }, status.Take(3).Select(v => v.ToString()));
             Assert.Equal(status, TestDb.Query(car + "TP_PM_KilnCarData where KilnCarID = 2 and ProcedureID = 47").Rows[0].ItemArray);
 
-            Assert.Equal("", AddWorkPiece(40, "B010"));
+            Assert.Equal("", AddWorkPiece(40, ("B010", 2)));
             Assert.NotEqual(status[3], TestDb.Query("select KilnCarBatchNo from TP_PM_KilnCarGoods where BarCode = 'B010'").Rows[0][0]);
         }
 
         [Fact]
         public void NewCarLoadedWithALoadedOneGetsItsOwnBatch()
         {
-            DataTable t = new DataTable();
-            foreach (string c in new[] { "Barcode", "UserID", "UserCode", "UserName", "Remarks", "KilnID", "KilnCode", "KilnName",
-                "KilnCarID", "KilnCarCode", "KilnCarName", "KilnCarPosition" })
-                t.Columns.Add(c);
-            t.Rows.Add("B009", 1, "U001", "Admin", "", 1, "Y1", "Kiln 1", 1, "K01", "Car 1", 1);
-            t.Rows.Add("B010", 1, "U001", "Admin", "", 1, "Y1", "Kiln 1", 2, "K02", "Car 2", 1);
-            ProcedureEntity procedure;
-            Assert.Equal("", PMModuleLogicDAL.AddWorkPiece(40, t, TestDb.User, out procedure).Rows[0]["BarcodeScanResult"].ToString());
+            Assert.Equal("", AddWorkPiece(40, ("B009", 1), ("B010", 2)));
             Assert.Equal("BATCH-1", TestDb.Query("select KilnCarBatchNo from TP_PM_KilnCarGoods where BarCode = 'B009'").Rows[0][0]);
             object batch = TestDb.Query("select KilnCarBatchNo from TP_PM_KilnCarStatus where KilnCarID = 2").Rows[0][0];
             Assert.NotEqual("BATCH-1", batch);
