@@ -158,9 +158,14 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
                     iDaily = oracleTrConn.ExecuteNonQuery(strSql.ToString(), parm);
                     #endregion
 
-                    // The return of AddGroutingProducer is kept in result but never checked, so a
-                    // report whose producers failed to book is still committed.
+                    // A report whose producers can't be booked is not kept.
                     result = AddGroutingProducer(oracleTrConn, accountDate, iGroutingDailyMaxID, Convert.ToInt32(daily.UserID), user);
+                    if (result == 0)
+                    {
+                        oracleTrConn.Rollback();
+                        oracleTrConn.Disconnect();
+                        return 0;
+                    }
 
                     #region GroutingDailyDetail
 
@@ -316,11 +321,12 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
 
                 // The save is kept only if at least one report, one detail row and one mould-count
                 // update took place, summed over all reports; a day where no mould was cast is
-                // therefore rolled back and the method still returns the insert count.
+                // therefore rolled back and the method answers 0.
                 if (iDaily == 0 || iDialyDeatil == 0 || iGMouldHistory == 0)
                 {
                     oracleTrConn.Rollback();
                     oracleTrConn.Disconnect();
+                    return 0;
                 }
                 else
                 {

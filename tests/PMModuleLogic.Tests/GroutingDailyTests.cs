@@ -76,11 +76,12 @@ INSERT INTO TP_PM_UsedBarCode (BarCode, AccountID) VALUES ('B01', 1)");
             return (DateTime)Logic.GetGroutingDailyDetailByMainId(9001, TestDb.User).Tables[0].Select("GroutingDailyDetailID = " + detailId)[0]["OPTimeStamp"];
         }
 
-        private static int AddReport(DateTime day, int userId)
+        private static int AddReport(DateTime day, int userId, int groutingFlag = 1)
         {
             GroutingDailyEntity daily = new GroutingDailyEntity { GroutingLineID = 10, GroutingLineCode = "L1", GroutingDate = day, UserID = userId, GMouldTypeID = 1, CanManyTimes = 0, ValueFlag = 1 };
-            return PMModuleLogicDAL.AddGroutingDaily(new List<GroutingDailyEntity> { daily },
-                new List<GroutingDailyDetailEntity> { Detail(101, "01", day), Detail(102, "02", day) }, TestDb.User);
+            List<GroutingDailyDetailEntity> details = new List<GroutingDailyDetailEntity> { Detail(101, "01", day), Detail(102, "02", day) };
+            details.ForEach(d => d.GroutingFlag = groutingFlag);
+            return PMModuleLogicDAL.AddGroutingDaily(new List<GroutingDailyEntity> { daily }, details, TestDb.User);
         }
 
         [Fact]
@@ -114,6 +115,19 @@ INSERT INTO TP_PM_UsedBarCode (BarCode, AccountID) VALUES ('B01', 1)");
             Assert.Equal(-50001, AddReport(Day, 2));
             Assert.Equal(-1, AddReport(DateTime.Today.AddDays(1), 1));
             Assert.Equal(1L, TestDb.Query("SELECT count(*) FROM TP_PM_GroutingDaily").Rows[0][0]);
+        }
+
+        [Fact]
+        public void ReportNotKeptAnswersZeroAndStoresNothing()
+        {
+            // no mould cast; then a back-dated shift whose user has no staff to book as producer
+            TestDb.Exec(@"INSERT INTO TP_MST_User (UserID, UserCode, UserName, AccountID) VALUES (4, 'G004', 'Caster', 1);
+INSERT INTO TP_PC_ClassesSetting (ClassesSettingID, AccountDate, AccountID, UserID, UserCode) VALUES (1, TO_DATE('2026-12-01', 'yyyy-mm-dd'), 1, 4, 'G004')");
+            Assert.Equal(0, AddReport(DateTime.Today.AddDays(1), 2, 0));
+            Assert.Equal(0, AddReport(Day, 4));
+            DataTable t = TestDb.Query(@"SELECT (SELECT count(*) FROM TP_PM_GroutingDaily), (SELECT count(*) FROM TP_PM_GroutingDailyDetail),
+                (SELECT count(*) FROM TP_PC_ClassesSetting), (SELECT sum(GroutingCount) FROM TP_PC_GroutingLineDetail)");
+            Assert.Equal(new object[] { 1L, 3L, 1L, 12m }, t.Rows[0].ItemArray);
         }
 
         [Fact]
