@@ -122,7 +122,7 @@ INSERT INTO TP_PM_UsedBarCode (BarCode, AccountID) VALUES ('B01', 1)");
         {
             // no mould cast; then a back-dated shift whose user has no staff to book as producer
             TestDb.Exec(@"INSERT INTO TP_MST_User (UserID, UserCode, UserName, AccountID) VALUES (4, 'G004', 'Caster', 1);
-INSERT INTO TP_PC_ClassesSetting (ClassesSettingID, AccountDate, AccountID, UserID, UserCode) VALUES (1, TO_DATE('2026-12-01', 'yyyy-mm-dd'), 1, 4, 'G004')");
+INSERT INTO TP_PC_ClassesSetting (ClassesSettingID, AccountDate, AccountID, UserID, UserCode) VALUES (9001, TO_DATE('2026-12-01', 'yyyy-mm-dd'), 1, 4, 'G004')");
             Assert.Equal(0, AddReport(DateTime.Today.AddDays(1), 2, 0));
             Assert.Equal(0, AddReport(Day, 4));
             DataTable t = TestDb.Query(@"SELECT (SELECT count(*) FROM TP_PM_GroutingDaily), (SELECT count(*) FROM TP_PM_GroutingDailyDetail),
