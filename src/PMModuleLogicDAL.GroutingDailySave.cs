@@ -370,8 +370,8 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
              //有班次明细计数大于0，也就是有班次检测人
              int ClassesSettingID = 0;
 
-             // A new shift ID is drawn even when a shift already exists; it is then unused for the
-             // shift but still written as classessettingid on the producer rows.
+             // A new shift ID is drawn even when a shift already exists; it is then unused, as the
+             // producer rows take the shift ID of the detail rows they are copied from.
              strSql = "select SEQ_PC_ClassesSetting_ID.nextval from dual";
              string strClassesSettingID = oracleTrConn.GetSqlResultToStr(strSql, null);
              if (!String.IsNullOrEmpty(strClassesSettingID))
@@ -439,14 +439,13 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
             #region 插入GroutingProducer
               strSql = @"insert into TP_PM_GroutingProducer
   (GroutingDailyID, StaffID, StaffCode, StaffStatus, UserID, UserCode, UJobsID, SJobsID, classessettingid )
-  select :GroutingDailyID, classes.staffid, staff.staffcode, staff.staffstatus, classes.userid, muser.usercode, classes.Ujobsid, classes.Sjobsid, :classessettingid
+  select :GroutingDailyID, classes.staffid, staff.staffcode, staff.staffstatus, classes.userid, muser.usercode, classes.Ujobsid, classes.Sjobsid, classes.classessettingid
    from tp_pc_classesdetail classes
   inner join TP_HR_Staff staff on classes.staffid = staff.staffid
    inner join TP_MST_User muser  on classes.userid = muser.userid
  where classes.ValueFlag = 1 and classes.classessettingid = (select max(ClassesSettingID) from TP_PC_ClassesSetting where ValueFlag = 1 and AccountDate=:accountDate and UserID = :userID)";
 
              parms = new OracleParameter[]{
-           new OracleParameter(":classessettingid",OracleDbType.Int32,ClassesSettingID,ParameterDirection.Input),
            new OracleParameter(":GroutingDailyID",groutingDailyID),
            new OracleParameter(":accountDate",accountDate),
            new OracleParameter(":userID",dailyUserID)
@@ -517,16 +516,17 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
                             dailyDetail.OPTimeStamp,ParameterDirection.Input),
                     };
 
-                        iDaily += oracleTrConn.ExecuteNonQuery(strSql.ToString(), parms);
+                        int iDetail = oracleTrConn.ExecuteNonQuery(strSql.ToString(), parms);
+                        iDaily += iDetail;
 
                         #endregion
 
                         #region 更新GroutingLineDetail或者GMouldHistory
 
-                        // Mould and later-record counts move only when the flag actually changed;
-                        // re-saving a row with the same flag leaves all counts alone, so adding 1
-                        // twice for one casting cannot happen through this path.
-                        if (dailyDetail.GroutingFlagIsChange == true)
+                        // Mould and later-record counts move only when the flag actually changed
+                        // and the row itself was updated; re-saving a row with the same flag, or a
+                        // row changed since it was read, leaves all counts alone.
+                        if (dailyDetail.GroutingFlagIsChange == true && iDetail > 0)
                         {
                             //新的状态标记为该次注浆
                             if (dailyDetail.GroutingFlag == 1)

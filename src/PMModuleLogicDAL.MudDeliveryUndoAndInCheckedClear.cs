@@ -364,8 +364,8 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
 #region 清除已关联
         /// <summary>
         /// Clears a comma-separated list of barcodes from the inspection-intake batch inCheckedID,
-        /// all in one transaction. Setting a result of 0 or less on any barcode rolls back the
-        /// whole batch, including barcodes already processed.
+        /// all in one transaction. A break code (-1 reworked, -2 scrapped) on any barcode, or
+        /// nothing changed at all, rolls back the whole batch, including barcodes already processed.
         /// </summary>
         public static int SaveClearInChecked(int inCheckedID, string barcodes, SUserInfo sUserInfo)
         {
@@ -581,13 +581,13 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
                     selectParaArr = new OracleParameter[1] { 
 					new OracleParameter(":barcode", OracleDbType.NVarchar2, barcode[i], ParameterDirection.Input)
 				};
-                    // This assigns the delete count for the current barcode instead of adding it,
-                    // so the check below tests only this barcode's delete.
-                    mRefreshCommandResult = mTransaction.ExecuteNonQuery(selectSql, selectParaArr);
+                    // The check below tests only this barcode's delete; the total keeps every barcode's count.
+                    int mDeleteResult = mTransaction.ExecuteNonQuery(selectSql, selectParaArr);
+                    mRefreshCommandResult += mDeleteResult;
 
                     // Production records are removed only when the in-production row was actually
                     // deleted. Skipped or filtered-out barcodes keep their history.
-                    if (mRefreshCommandResult > 0)
+                    if (mDeleteResult > 0)
                     {
                         // 清除过该条码，必须删除记录。
                         selectSql = " delete from tp_pm_productiondatain p where p.barcode = :barcode";
@@ -598,8 +598,8 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
                     }
                 }
 
-                // The final commit or rollback depends on the value left after the last barcode
-                // processed, or on a break code.
+                // The final commit or rollback depends on the total over all barcodes, or on a
+                // break code.
                 if (mRefreshCommandResult <= 0)
                 {
                     mTransaction.Rollback();

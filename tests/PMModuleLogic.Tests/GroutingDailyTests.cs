@@ -106,6 +106,10 @@ INSERT INTO TP_PM_UsedBarCode (BarCode, AccountID) VALUES ('B01', 1)");
             Assert.Equal("MAT1W1", info.Rows[0]["OutOnlyCode"]);
             Assert.Equal(101m, Logic.GetBarCodeInGroutingDailyDetail("NX1").Tables[0].Rows[0]["GroutingLineDetailID"]);
             Assert.Equal(1, PMModuleLogicDAL.BarCodeIsRepeat("NA01"));
+
+            // a second report that day books its producers under the shift the first one created
+            Assert.Equal(1, AddReport(day, 2));
+            Assert.Equal(2L, TestDb.Query("SELECT count(*) FROM TP_PM_GroutingProducer JOIN TP_PC_ClassesSetting USING (ClassesSettingID)").Rows[0][0]);
         }
 
         [Fact]
@@ -135,7 +139,10 @@ INSERT INTO TP_PC_ClassesSetting (ClassesSettingID, AccountDate, AccountID, User
         {
             GroutingDailyDetailEntity row = NotCast(9001, 101, "01");
             row.OPTimeStamp = Day.AddHours(9);
-            Assert.Equal(0, PMModuleLogicDAL.UpdateGroutingDaily(new List<GroutingDailyDetailEntity> { row }, TestDb.User));
+            GroutingDailyDetailEntity other = NotCast(9002, 102, "02");
+            other.OPTimeStamp = Stamp(9002);
+            // only the row read fresh is saved; the stale one moves no count
+            Assert.Equal(1, PMModuleLogicDAL.UpdateGroutingDaily(new List<GroutingDailyDetailEntity> { row, other }, TestDb.User));
             row.OPTimeStamp = Stamp(9001);
             Assert.Equal(1, PMModuleLogicDAL.UpdateGroutingDaily(new List<GroutingDailyDetailEntity> { row }, TestDb.User));
             DataTable t = TestDb.Query(@"SELECT (SELECT GroutingCount FROM TP_PC_GroutingLineDetail WHERE GroutingLineDetailID = 101) AS Mould,

@@ -84,8 +84,8 @@ INSERT INTO TP_PM_InProduction (BarCode, GoodsID, GoodsCode, AccountID, FlowProc
         public void ClearingRemovesListedBarcodesFromProductionButNotReworkedOnes()
         {
             int id = NewSheet("20", null, null);
-            // C004 is on a kiln car (model type 1) and is skipped
-            Assert.Equal(1, PMModuleLogicDAL.SaveClearInChecked(id, "C002,C004", TestDb.User));
+            // C004 is on a kiln car (model type 1) and is skipped; X999, last, is not in production and clears nothing
+            Assert.Equal(3, PMModuleLogicDAL.SaveClearInChecked(id, "C002,C004,X999", TestDb.User));
             TestDb.Exec("UPDATE TP_PM_InProduction SET IsReworkFlag = '1' WHERE BarCode = 'C001'");
             Assert.Equal(-1, PMModuleLogicDAL.SaveClearInChecked(id, "C001", TestDb.User));
             Assert.Equal(new[] { "C001", "C003", "C004" }, Barcodes(TestDb.Query("select BarCode from TP_PM_InProduction")));
