@@ -581,7 +581,8 @@ namespace Brisalin.LANLEVO.PRD.Service.PMModuleLogic
                     selectParaArr = new OracleParameter[1] { 
 					new OracleParameter(":barcode", OracleDbType.NVarchar2, barcode[i], ParameterDirection.Input)
 				};
-                    // The check below tests only this barcode's delete; the total keeps every barcode's count.
+                    // The check below tests only this barcode's delete; the total keeps every
+                    // barcode's count.
                     int mDeleteResult = mTransaction.ExecuteNonQuery(selectSql, selectParaArr);
                     mRefreshCommandResult += mDeleteResult;
 
